@@ -1,0 +1,157 @@
+using Zenvevel.Extensions;
+
+namespace Zenvevel.Postgres;
+
+public class ResultParser
+{
+    public string Name { get; } = null;
+    public string NameGen { get; internal set; }
+
+    public ResultParser(ResultParserItem[] items, string name)
+    {
+        IsVoid = items.Length == 0;
+        IsScalar = items is [{ Action: ResultAction.Return, Name: null }];
+        Items = items;
+        NameGen = name;
+        Work();
+    }
+
+    public ResultParserItem Result { get; internal set; }
+
+    private void Work()
+    {
+        if (IsScalar)
+        {
+            Result = Items.First();
+        }
+        else if (Items.NotAny())
+        {
+            IsVoid = true;
+        }
+        else
+        {
+            var first = Items.TakeWhile(v => v.Action == ResultAction.Property)
+                .DynamicForEach(v => v.NameGen = null)
+                .ToArray();
+            Items = Items.Skip(first.Length).ToArray();
+            var drt = Items.FirstOrDefault(v => v.Action == ResultAction.Return && v.Name == "@result");
+            if (drt == null)
+            {
+                /* если @result не задан, то вывод будет виртуальным */
+                Result = new()
+                {
+                    Type = NameGen + "_Result",
+                    Name = "@result",
+                    NameGen = NameGen,
+                    Action = ResultAction.Return,
+                    IsObject = true,
+                    IsVirtual = true
+                };
+                Result.Props.AddRange(first);
+                Recursive(Result);
+            }
+            /* если @result без имени и тип не object, то сразу результат */
+            else if (drt is { Name: null, IsObject: false })
+            {
+                Result = drt;
+                Result.NameGen = null;
+                IsScalar = true;
+                Items = Items.Skip(1).ToArray();
+            }
+            /* если @result есть, то начнется рекурсия для массивов и объектов */
+            else if (drt.Name == "@result")
+            {
+                Result = drt;
+                Result.Type += "_Result";
+                Items = Items.Skip(1).ToArray();
+                Result.Props.AddRange(first);
+                Recursive(Result);
+            }
+            else
+            {
+                Helpers.Throw<string>("при генерации результата что-то пошло не так");
+            }
+        }
+    }
+
+    public class ResultClassItem
+    {
+    }
+
+
+    private void Recursive(ResultParserItem parent)
+    {
+        var all = new List<ResultParserItem>();
+        var bad = new List<ResultParserItem>();
+        foreach (var item in Items)
+        {
+            if (item.Action == ResultAction.Return)
+            {
+                item.Props.AddRange(all);
+                all.Clear();
+                bad.Add(item);
+            }
+            else if (item.Action == ResultAction.Property)
+            {
+                item.NameGen = null;
+                all.Add(item);
+            }
+        }
+
+        if (parent.IsArray || !parent.IsObject)
+        {
+            (bad.Any()).ThrowIfTrue("ошибка количества результатов для " + parent.Name);
+        }
+        else
+        {
+            Items = [];
+            bad.Select(item => new
+                {
+                    names = item.Name.EmptyIfNull().Split('.').Skip(1).ToArray(),
+                    item
+                })
+                .OrderBy(v => v.names.Length)
+                .ForEach(v =>
+                {
+                    v.item.Path = string.Join('.', v.names).Prepend(".");
+                    WorkChild(parent, v.item, v.names);
+                });
+        }
+    }
+
+    internal static void WorkChild(ResultParserItem parent, ResultParserItem child, string[] names)
+    {
+        if (names.Length == 0)
+        {
+            return;
+        }
+
+        if (names.Length == 1)
+        {
+            child.Name = names[0];
+            if (child.IsObject)
+            {
+                child.Type = parent.NameGen + "_" + names[0] + "_Result";
+            }
+
+            child.NameGen = parent.NameGen + "_" + names[0];
+            parent.Props.Add(child);
+        }
+        else
+        {
+            var next = parent.Props.Where(v => v.Name == names[0]).FirstOrDefault();
+            (next == null).ThrowIfTrue("не верный путь результата " + child.Name);
+            WorkChild(next, child, names.Skip(1).ToArray());
+        }
+    }
+
+    public bool IsVoid { get; set; }
+    public bool IsScalar { get; set; }
+    public ResultParserItem[] Items { get; set; }
+
+    internal void Print(System.Text.StringBuilder sb)
+    {
+        if (IsVoid || IsScalar) return;
+        Result.Print(sb);
+    }
+}

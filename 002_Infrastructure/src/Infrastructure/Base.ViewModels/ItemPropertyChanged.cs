@@ -1,0 +1,36 @@
+using System.Runtime.CompilerServices;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.Timers;
+using LordaVel.Helpers;
+using LordaVel.Infrastructure.Base.Navigation;
+using LordaVel.Infrastructure.Base.Services;
+using LordaVel.Infrastructure.Base.TemplateViewModels;
+using LordaVel.Models;
+using LordaVel.Resources.Localization;
+using LordaVel.Services;
+using CommunityToolkit.Maui.Alerts;
+using CommunityToolkit.Maui.Core;
+using Zenvevel.Extensions;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Storage;
+
+namespace LordaVel.Infrastructure.Base.ViewModels;
+
+public class ItemPropertyChanged : BasePropertyChanged
+{
+	private bool _isSelected;
+
+	public bool IsSelected
+	{
+		get
+		{
+			return _isSelected;
+		}
+		set
+		{
+			SetProperty(ref _isSelected, value, "IsSelected");
+		}
+	}
+}

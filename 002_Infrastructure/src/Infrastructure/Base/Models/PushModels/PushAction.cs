@@ -1,0 +1,8 @@
+namespace LordaVel.Infrastructure.Base.Models;
+
+public enum PushAction
+{
+    ActionA,
+    ActionB,
+    Message
+}

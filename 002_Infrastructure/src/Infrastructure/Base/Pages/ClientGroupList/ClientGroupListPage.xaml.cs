@@ -1,0 +1,8 @@
+namespace LordaVel.Infrastructure.Base.Pages.ClientGroupList;
+
+/// <summary>
+/// Страница списка групп услуг
+/// </summary>
+public partial class ClientGroupListPage : BaseContentPage
+{
+}

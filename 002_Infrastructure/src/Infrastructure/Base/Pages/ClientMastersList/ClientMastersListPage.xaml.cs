@@ -1,0 +1,9 @@
+namespace LordaVel.Infrastructure.Base.Pages.ClientMastersList;
+
+/// <summary>
+/// Страница списка мастеров
+/// </summary>
+public partial class ClientMastersListPage : BaseContentPage
+{
+    
+}

@@ -1,0 +1,8 @@
+namespace LordaVel.Infrastructure.Base.Pages.ClientServiceList4Master;
+
+/// <summary>
+/// Страница списка услуг мастера
+/// </summary>
+public partial class ClientServiceList4MasterPage : BaseContentPage
+{
+}

@@ -1,0 +1,5 @@
+namespace LordaVel.Infrastructure.Base.Pages.ClientSlotList;
+
+public partial class ClientSlotListPage : BaseContentPage
+{
+}

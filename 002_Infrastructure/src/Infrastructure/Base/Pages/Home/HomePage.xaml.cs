@@ -1,0 +1,5 @@
+namespace LordaVel.Infrastructure.Base.Pages.Home;
+
+public partial class HomePage : BaseContentPage
+{
+}

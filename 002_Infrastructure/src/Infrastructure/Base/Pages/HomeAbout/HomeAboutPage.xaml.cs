@@ -1,0 +1,8 @@
+namespace LordaVel.Infrastructure.Base.Pages.HomeAbout;
+
+public partial class HomeAboutPage
+{
+	public HomeAboutPage()
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace LordaVel.Infrastructure.Base.Pages.MasterAppointmentConfirmation;
+
+public partial class MasterAppointmentConfirmationPage
+{
+	public MasterAppointmentConfirmationPage()
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls;
+using LordaVel.Infrastructure.Base.Ui;
+
+// ReSharper disable once CheckNamespace
+namespace LordaVel.Infrastructure.Base.Pages.MasterAppointmentEdit;
+
+public partial class MasterAppointmentEditPage : BaseContentPage
+{
+    public MasterAppointmentEditPage()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,11 @@
+using Microsoft.Maui.Controls;
+
+namespace LordaVel.Infrastructure.Base.Pages.MasterGroupList;
+
+public partial class MasterGroupListPage : BaseContentPage
+{
+	public MasterGroupListPage()
+	{
+		InitializeComponent();
+	}
+}

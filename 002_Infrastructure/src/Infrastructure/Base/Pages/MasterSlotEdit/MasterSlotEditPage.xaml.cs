@@ -1,0 +1,9 @@
+namespace LordaVel.Infrastructure.Base.Pages.MasterSlotEdit;
+
+public partial class MasterSlotEditPage : BaseContentPage
+{
+	public MasterSlotEditPage()
+	{
+		InitializeComponent();
+	}
+}

@@ -1,0 +1,7 @@
+namespace LordaVel.Services
+{
+	public interface IGlobalExceptionHandler
+	{
+		Task HandleExceptionAsync(Exception exception);
+	}
+}
