@@ -19,7 +19,7 @@ namespace Zenvevel.Postgres;
 public static class Helpers
 {
     private const string NpgUrlPattern =
-        @"^(postgres:\/\/)?(?:([^:]+):)?(?:([^@]+)@)?([^:\/]+)(?::(\d+))?(?:\/([A-Za-z_]+))?$";
+        @"^(postgres:\/\/)?(?:([^:@\/]+)(?::([^@]+))?@)?([^:\/]+)(?::(\d+))?(?:\/([A-Za-z0-9_]+))?$";
 
     public static async Task Close(this NpgsqlCommand @this, CancellationToken cancel = default)
     {
@@ -547,7 +547,7 @@ public static class Helpers
 
     public static async Task<string> CreateDbIfNotExists(this string @this, CancellationToken cancel = default)
     {
-        var builder = new NpgsqlConnectionStringBuilder(@this);
+        var builder = new NpgsqlConnectionStringBuilder(@this.NpgsqlConnectionString());
         var dbName = builder.Database;
         builder.Database = "postgres";
         await using var connection = await builder.CreateNpgsqlConnection(cancel);

@@ -79,7 +79,7 @@ public class RepoGenerator(string sqlDirectory, string repoDirectory)
             if (Result.IsScalar)
             {
                 sb.AppendLine();
-                sb.AppendTabLine(2, ".ExecuteScalarAsync(cancel) as " + tre + ";");
+                sb.AppendTabLine(2, ".ExecuteScalarAsync(cancel) is " + tre + arr + " scalar ? scalar : null;");
                 sb.AppendLine();
             }
             else if (Result.IsVoid)

@@ -47,11 +47,11 @@ public class ResultParser
                     IsObject = true,
                     IsVirtual = true
                 };
-                Result.Props.AddRange(first);
+                Items = [.. first, .. Items];
                 Recursive(Result);
             }
             /* если @result без имени и тип не object, то сразу результат */
-            else if (drt is { Name: null, IsObject: false })
+            else if (drt is { IsObject: false })
             {
                 Result = drt;
                 Result.NameGen = null;

@@ -50,7 +50,7 @@ public class ResultParserItem
         sb.AppendLine("{");
         foreach (var item in Props)
         {
-            var array = item.IsArray ? "?[]" : string.Empty;
+            var array = item.IsArray ? "[]" : string.Empty;
             sb.AppendLine($"    public {item.Type}{array}? {item.Name} {{ get; set; }}");
         }
 

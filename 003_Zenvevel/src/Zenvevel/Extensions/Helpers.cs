@@ -603,8 +603,8 @@ namespace Zenvevel.Extensions
         public static bool TrueIfNull(this bool? @this) => @this.GetValueOrDefault(true);
         public static bool? NullIfTrue(this bool @this) => !@this ? false : null;
         public static bool? NullIfTrue(this bool? @this) => !@this.GetValueOrDefault(true) ? false : null;
-        public static bool? NullIfFalse(this bool @this) => @this ? false : null;
-        public static bool? NullIfFalse(this bool? @this) => !(@this?.Not()).GetValueOrDefault() ? false : null;
+        public static bool? NullIfFalse(this bool @this) => @this ? true : null;
+        public static bool? NullIfFalse(this bool? @this) => @this.GetValueOrDefault() ? true : null;
 
         //------------------
         /// <summary>
@@ -662,7 +662,7 @@ namespace Zenvevel.Extensions
         public static IEnumerable<T> Out<T>(this IEnumerable<T> @this, int index, out T @out)
         {
             var items = @this as T[] ?? @this.ToArray();
-            @out = index > 0 && index < items.Length
+            @out = index >= 0 && index < items.Length
                 ? items[index]
                 : default!;
             return items;
@@ -673,7 +673,7 @@ namespace Zenvevel.Extensions
             var propertyName = (prop.Body as MemberExpression)?.Member.Name;
 
             @out =
-                index > 0 && index < items.Length && propertyName != null
+                index >= 0 && index < items.Length && propertyName != null
                     ? (TP)typeof(T).GetProperties().First(v => v.Name == propertyName).GetValue(items[index])
                     : default!;
             return items;
@@ -1112,7 +1112,7 @@ namespace Zenvevel.Extensions
             await (await async).WriteWhereStringAsync(where(value), value, encoding, cancel);
         //-------------
         public static bool ToBoolean(this string @this, bool defaultValue = false) =>
-            @this.Trim().AsEquals("true") | defaultValue;
+            @this.ToNullableBoolean() ?? defaultValue;
         public static bool? ToNullableBoolean(this string? @this, bool? defaultValue = null)
         {
             var str = @this?.Trim();
@@ -1222,7 +1222,7 @@ namespace Zenvevel.Extensions
         public static double ToDouble(this string? @this, double defaultValue = 0)
         {
             if (@this == null) return defaultValue;
-            var text = @this.ClearWithOut("0123456789.,")?
+            var text = @this.ClearWithOut("-0123456789.,")?
                 .Replace(',', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])
                 .Replace('.', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]);
             if (text == string.Empty) return defaultValue;
@@ -1232,7 +1232,7 @@ namespace Zenvevel.Extensions
         public static double? ToNullableDouble(this string? @this, double? defaultValue = null)
         {
             if (@this == null) return defaultValue;
-            var text = @this.ClearWithOut("0123456789.,")?.
+            var text = @this.ClearWithOut("-0123456789.,")?.
                 Replace(',', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])
                 .Replace('.', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]);
             if (text == string.Empty) return defaultValue;
@@ -1370,7 +1370,7 @@ namespace Zenvevel.Extensions
         public static int ToInt(this string @this, int defaultValue = 0)
         {
             if (@this == null) return defaultValue;
-            var text = @this.ClearWithOut("0123456789");
+            var text = @this.ClearWithOut("-0123456789");
             if (text == string.Empty) return defaultValue;
             return int.TryParse(text, CultureInfo.CurrentCulture, out var dtt)
                 ? dtt
@@ -1379,7 +1379,7 @@ namespace Zenvevel.Extensions
         public static int? ToNullableInt(this string @this, int? defaultValue = null)
         {
             if (@this == null) return defaultValue;
-            var text = @this.ClearWithOut("0123456789");
+            var text = @this.ClearWithOut("-0123456789");
             if (text == string.Empty) return defaultValue;
             return int.TryParse(text, CultureInfo.CurrentCulture, out var dtt)
                 ? dtt

@@ -1,0 +1,7 @@
+using Zenvevel.Extensions;
+
+public class HelpersSmoke
+{
+    [Fact]
+    public void ToIntKeepsSign() => Assert.Equal(-5, "-5".ToInt());
+}
