@@ -1,0 +1,8 @@
+-- Adds the services of ServiceIds to a rendered cart (name, price and duration as they are now)
+insert into beauty.rendered_services (rendered_cart_id, service_id, name, price, duration)
+select :RenderedCartId::uuid, s.id, s.name, s.price, s.duration
+from beauty.services s
+where s.id = any(:ServiceIds::uuid[])
+returning id as "Id" /*Property Guid Id*/,
+          service_id as "ServiceId" /*Property Guid ServiceId*/;
+/*Return object[] @result*/
