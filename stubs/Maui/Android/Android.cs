@@ -1,0 +1,149 @@
+// Stand-in for the Android SDK types that the app's Android code calls: the application context with its content
+// resolver (ANDROID_ID), package manager (the installed version), shared preferences (kept in memory), permission
+// checks and telephony, Build.VERSION, Java's UUID. Values come from PhoneHost.
+using Android.Content;
+using Android.Content.PM;
+using Maui.Stub;
+
+namespace Android.App
+{
+    public static class Application
+    {
+        public static Context Context { get; } = new();
+    }
+}
+
+namespace Android.Content
+{
+    public enum FileCreationMode { Private }
+
+    public sealed class ContentResolver;
+
+    public interface ISharedPreferencesEditor
+    {
+        ISharedPreferencesEditor PutString(string key, string? value);
+        ISharedPreferencesEditor Remove(string key);
+        void Apply();
+    }
+
+    public interface ISharedPreferences
+    {
+        string? GetString(string key, string? defValue);
+        ISharedPreferencesEditor Edit();
+    }
+
+    sealed class SharedPreferences : ISharedPreferences
+    {
+        readonly Dictionary<string, string?> _values = [];
+
+        public string? GetString(string key, string? defValue)
+        {
+            lock (_values) return _values.TryGetValue(key, out var value) ? value : defValue;
+        }
+
+        public ISharedPreferencesEditor Edit() => new Editor(this);
+
+        sealed class Editor(SharedPreferences owner) : ISharedPreferencesEditor
+        {
+            readonly List<Action<Dictionary<string, string?>>> _changes = [];
+
+            public ISharedPreferencesEditor PutString(string key, string? value) { _changes.Add(v => v[key] = value); return this; }
+            public ISharedPreferencesEditor Remove(string key) { _changes.Add(v => v.Remove(key)); return this; }
+
+            public void Apply()
+            {
+                lock (owner._values) _changes.ForEach(change => change(owner._values));
+            }
+        }
+    }
+
+    public sealed class Context
+    {
+        public const string TelephonyService = "phone";
+        readonly Dictionary<string, SharedPreferences> _preferences = [];
+
+        public string PackageName => PhoneHost.PackageName;
+        public PackageManager PackageManager { get; } = new();
+        public ContentResolver ContentResolver { get; } = new();
+
+        public ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode)
+        {
+            lock (_preferences) return _preferences.TryGetValue(name, out var p) ? p : _preferences[name] = new SharedPreferences();
+        }
+
+        public Permission CheckSelfPermission(string permission) =>
+            PhoneHost.Granted.Contains(permission) ? Permission.Granted : Permission.Denied;
+
+        public object? GetSystemService(string name) => name == TelephonyService ? new Android.Telephony.TelephonyManager() : null;
+    }
+}
+
+namespace Android.Content.PM
+{
+    public enum Permission { Denied = -1, Granted = 0 }
+
+    public sealed class PackageInfo
+    {
+        public string? VersionName { get; init; }
+        public long LongVersionCode { get; init; }
+        [Obsolete("Use LongVersionCode")] public int VersionCode => (int)LongVersionCode;
+    }
+
+    public sealed class PackageManager
+    {
+        public PackageInfo GetPackageInfo(string packageName, int flags) =>
+            packageName == PhoneHost.PackageName
+                ? new PackageInfo { VersionName = PhoneHost.VersionName, LongVersionCode = PhoneHost.VersionCode }
+                : throw new InvalidOperationException($"NameNotFoundException: {packageName}");
+    }
+}
+
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            public static string? GetString(ContentResolver? resolver, string name) => name == AndroidId ? PhoneHost.AndroidId : null;
+        }
+    }
+}
+
+namespace Android.OS
+{
+    public enum BuildVersionCodes { M = 23, P = 28, Tiramisu = 33 }
+
+    public static class Build
+    {
+        /// <summary>Apps have no access to the serial number since Android 8.</summary>
+        public static string Serial => "unknown";
+
+        public static class VERSION
+        {
+            public static BuildVersionCodes SdkInt => (BuildVersionCodes)PhoneHost.SdkInt;
+        }
+    }
+}
+
+namespace Android.Telephony
+{
+    /// <summary>IMEI and MEID are not given to apps since Android 10.</summary>
+    public sealed class TelephonyManager
+    {
+        public string? Imei => null;
+        public string? Meid => null;
+    }
+}
+
+namespace Java.Util
+{
+    public sealed class UUID
+    {
+        readonly Guid _value = Guid.NewGuid();
+
+        public static UUID RandomUUID() => new();
+        public override string ToString() => _value.ToString();
+    }
+}
