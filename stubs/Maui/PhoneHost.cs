@@ -27,6 +27,9 @@ public static class PhoneHost
     public static long VersionCode { get; set; } = 1;
     public static int SdkInt { get; set; } = 34;
 
+    /// <summary>The phone's network: Internet, or None to be offline.</summary>
+    public static Microsoft.Maui.Networking.NetworkAccess NetworkAccess { get; set; } = Microsoft.Maui.Networking.NetworkAccess.Internet;
+
     /// <summary>Android permissions the person has granted.</summary>
     public static HashSet<string> Granted { get; } = [];
 

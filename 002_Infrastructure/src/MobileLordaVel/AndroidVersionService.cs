@@ -3,7 +3,6 @@ using Android.Content;
 using Android.App;
 using Android.Content.PM;
 using Android.OS;
-using AndroidX.Core.Content.PM;
 using LordaVel.Infrastructure.Base;
 
 namespace LordaVel

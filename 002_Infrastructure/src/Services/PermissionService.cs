@@ -5,7 +5,6 @@ using LordaVel.Infrastructure.Base;
 using Android.OS;
 using Android.Content;
 using Android.Content.PM;
-using Android.Runtime;
 using Android.App;
 #endif
 

@@ -89,11 +89,28 @@ namespace Microsoft.Maui.Devices
     public readonly record struct DevicePlatform(string Name)
     {
         public static DevicePlatform Android { get; } = new("Android");
+        public override string ToString() => Name;
     }
 
     public static class DeviceInfo
     {
         public static DevicePlatform Platform => DevicePlatform.Android;
+    }
+}
+
+namespace Microsoft.Maui.Networking
+{
+    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+
+    public interface IConnectivity
+    {
+        NetworkAccess NetworkAccess { get; }
+    }
+
+    public sealed class Connectivity : IConnectivity
+    {
+        public static IConnectivity Current { get; } = new Connectivity();
+        public NetworkAccess NetworkAccess => PhoneHost.NetworkAccess;
     }
 }
 

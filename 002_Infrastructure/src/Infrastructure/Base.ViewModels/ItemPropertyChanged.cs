@@ -7,7 +7,6 @@ using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.Services;
 using LordaVel.Infrastructure.Base.TemplateViewModels;
 using LordaVel.Models;
-using LordaVel.Resources.Localization;
 using LordaVel.Services;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;

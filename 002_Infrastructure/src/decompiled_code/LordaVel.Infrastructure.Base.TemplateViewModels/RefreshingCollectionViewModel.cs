@@ -11,7 +11,6 @@ using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.Services;
 using LordaVel.Infrastructure.Base.ViewModels;
 using LordaVel.Models;
-using LordaVel.Resources.Localization;
 using LordaVel.Services;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;

@@ -10,7 +10,6 @@ using LordaVel.Infrastructure.Base.Services;
 using LordaVel.Infrastructure.Base.TemplateViewModels;
 using LordaVel.Infrastructure.Base.ViewModels;
 using LordaVel.Models;
-using LordaVel.Resources.Localization;
 using LordaVel.Services;
 using CommunityToolkit.Maui.Alerts;
 using CommunityToolkit.Maui.Core;

@@ -1,7 +1,7 @@
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.TemplateViewModels;
 using LordaVel.Infrastructure.Base.ViewModels;
-using DtoModels;
+using Beauty;
 using Zenvevel.Extensions;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -68,6 +68,11 @@ public partial class MasterAppointmentConfirmationViewModel : RefreshingViewMode
                || (!string.IsNullOrWhiteSpace(Alias)
                    && (string.IsNullOrWhiteSpace(PhoneNumber)
                        || PhoneNumber is { Length: 11 } && PhoneNumber.StartsWith("89")));
+    }
+
+    private bool ValidateSlot()
+    {
+        return (!SlotId.HasValue || SlotId.GetValueOrDefault() != Guid.Empty) || StartTime.HasValue;
     }
     
     // Новые команды для выбора пола
@@ -160,7 +165,7 @@ public partial class MasterAppointmentConfirmationViewModel : RefreshingViewMode
         try
         {
             const string url = "/api/bookingcart/create/4/master";
-            var model = new BookingCartCreateModel
+            var model = new Mobile_BookingCart_Create_Model
             {
                 UserId = ContactId,
                 SlotId = SlotId,
@@ -171,7 +176,7 @@ public partial class MasterAppointmentConfirmationViewModel : RefreshingViewMode
                 Phone = PhoneNumber.NullIfEmpty(),
                 Duration = TotalTime
             };
-            var response = await CallApiPost<BookingCartCreateResult>(url, model, true);
+            var response = await CallApiPost<Mobile_BookingCart_Create_Result>(url, model, true);
             if (response.Data is { BookingCartId: not null })
             {
                 await NavigationService.Instance.NavigateBack(); // Возврат после завершения

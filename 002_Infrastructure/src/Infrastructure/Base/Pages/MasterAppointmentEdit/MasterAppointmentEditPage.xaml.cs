@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls;
-using LordaVel.Infrastructure.Base.Ui;
 
 // ReSharper disable once CheckNamespace
 namespace LordaVel.Infrastructure.Base.Pages.MasterAppointmentEdit;

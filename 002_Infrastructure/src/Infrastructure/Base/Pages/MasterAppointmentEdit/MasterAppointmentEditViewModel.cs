@@ -245,7 +245,7 @@ public class MasterAppointmentEditViewModel : BaseViewModel
             var updateResult = updateResponse.Data;
             if (updateResult is not null && updateResult is { Id: not null })
             {
-                await NavigationService.Instance.NavigateBack(withLoading: true, doneIfFromOnNavigating: true);
+                await NavigationService.Instance.NavigateBack(forceReload: true);
             }
             else
             {
@@ -284,7 +284,7 @@ public class MasterAppointmentEditViewModel : BaseViewModel
             var updateResult = updateResponse.Data;
             if (updateResult is not null && updateResult is { Id: not null })
             {
-                await NavigationService.Instance.NavigateBack(withLoading: true, doneIfFromOnNavigating: true);
+                await NavigationService.Instance.NavigateBack(forceReload: true);
             }
             else
             {

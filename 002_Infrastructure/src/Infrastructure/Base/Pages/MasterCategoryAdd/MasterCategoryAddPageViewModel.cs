@@ -53,7 +53,7 @@ public class MasterCategoryAddPageViewModel : BaseViewModel
             var result = response.Data;
             if (result is not null && result is { Id: not null })
             {
-                await NavigationService.Instance.NavigateBack(withLoading: true, doneIfFromOnNavigating: true);
+                await NavigationService.Instance.NavigateBack(forceReload: true);
             }
             else
             {

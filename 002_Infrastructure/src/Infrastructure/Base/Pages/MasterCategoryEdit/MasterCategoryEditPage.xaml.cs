@@ -1,22 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LordaVel.Infrastructure.Base.Components.Button;
-using LordaVel.Infrastructure.Base.Components.Entry;
-using LordaVel.Infrastructure.Base.Cells;
-using LordaVel.Infrastructure.Base.Components.Stepper;
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.ViewModels;
 using LordaVel.Models;
 using Beauty;
-using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Zenvevel.Extensions;
-using Microsoft.Maui.Controls.Compatibility;
-using static Beauty.Helpers;
-using Body = Beauty.Body;
-using ListViewModel = Beauty.ListViewModels.ListViewModel;
 
 namespace LordaVel.Infrastructure.Base.Pages.MasterCategoryEdit;
 
@@ -130,7 +121,7 @@ public class MasterCategoryEditPageViewModel : BaseViewModel
         }
         catch (Exception ex)
         {
-            await WrapException(ex, SimpleAlert: true);
+            await WrapException(ex, alert: true);
         }
         finally
         {
@@ -167,7 +158,7 @@ public class MasterCategoryEditPageViewModel : BaseViewModel
             }
             catch (Exception ex)
             {
-                await WrapException(ex, SimpleAlert: true);
+                await WrapException(ex, alert: true);
             }
             finally
             {

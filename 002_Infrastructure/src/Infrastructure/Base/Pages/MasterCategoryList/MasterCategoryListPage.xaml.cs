@@ -1,22 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LordaVel.Infrastructure.Base.Components.Button;
-using LordaVel.Infrastructure.Base.Components.Entry;
-using LordaVel.Infrastructure.Base.Cells;
-using LordaVel.Infrastructure.Base.Components.Stepper;
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.TemplateViewModels;
 using LordaVel.Infrastructure.Base.ViewModels;
 using LordaVel.Models;
 using Beauty;
-using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Zenvevel.Extensions;
-using static Beauty.Helpers;
-using Body = Beauty.Body;
-using ListViewModel = Beauty.ListViewModels.ListViewModel;
 
 namespace LordaVel.Infrastructure.Base.Pages.MasterCategoryList;
 

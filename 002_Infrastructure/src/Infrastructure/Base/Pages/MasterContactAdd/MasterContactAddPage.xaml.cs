@@ -1,14 +1,6 @@
-using LordaVel.Infrastructure.Base.Components.Button;
-using LordaVel.Infrastructure.Base.Components.Entry;
-using LordaVel.Infrastructure.Base.Cells;
-using LordaVel.Infrastructure.Base.Components.Stepper;
 using LordaVel.Infrastructure.Base.Navigation;
-using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using static Beauty.Helpers;
-using Body = Beauty.Body;
-using ListViewModel = Beauty.ListViewModels.ListViewModel;
 
 namespace LordaVel.Infrastructure.Base.Pages.MasterContactAdd;
 

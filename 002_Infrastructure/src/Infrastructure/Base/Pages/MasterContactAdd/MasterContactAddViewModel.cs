@@ -4,7 +4,6 @@ using Zenvevel.Extensions;
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.ViewModels;
 using Beauty;
-using DtoModels;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 
@@ -225,7 +224,7 @@ public class MasterContactAddViewModel : BaseViewModel
             IsLoading = true;
 
             // Send contact data to API
-            var result = await CallApiPost<Mobile_Contact_Create4Master_Result>("/api/contact/create/4/master", new ContactCreateModel
+            var result = await CallApiPost<Mobile_Contact_Create4Master_Result>("/api/contact/create/4/master", new Mobile_Contact_Create4Master_Model
             {
                 Alias = Alias.Trim(),
                 Phone = PhoneNumber,
@@ -247,7 +246,7 @@ public class MasterContactAddViewModel : BaseViewModel
         }
         catch (Exception ex)
         {
-            await WrapException(ex, SimpleAlert: true);
+            await WrapException(ex, alert: true);
         }
         finally
         {

@@ -1,21 +1,13 @@
 using System;
-using CommunityToolkit.Maui.Markup;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LordaVel.Infrastructure.Base.Components.Button;
-using LordaVel.Infrastructure.Base.Components.Entry;
-using LordaVel.Infrastructure.Base.Cells;
-using LordaVel.Infrastructure.Base.Components.Stepper;
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.ViewModels;
 using LordaVel.Models;
 using Beauty;
-using Beauty.ListViewModels;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
-using Body = Beauty.Body;
-using ListViewModel = Beauty.ListViewModels.ListViewModel;
 
 namespace LordaVel.Infrastructure.Base.Pages.MasterContactComing;
 

@@ -54,7 +54,7 @@ public class MasterGroupEditPageViewModel : BaseViewModel
         try
         {
             IsRefreshing = true;
-            var response = await CallApiPost<DtoModels.MobileGroupReadResult>("/api/group/read", new Mobile_Group_Read_Model
+            var response = await CallApiPost<Mobile_Group_Read_Result>("/api/group/read", new Mobile_Group_Read_Model
             {
                 GroupId = _groupId
             });

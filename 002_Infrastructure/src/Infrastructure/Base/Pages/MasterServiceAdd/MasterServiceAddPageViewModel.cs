@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.ViewModels;
-using DtoModels;
+using Beauty;
 using Microsoft.Maui.Controls;
 
 namespace LordaVel.Infrastructure.Base.Pages.MasterServiceAdd
@@ -65,7 +65,7 @@ namespace LordaVel.Infrastructure.Base.Pages.MasterServiceAdd
             try
             {
                 IsLoading = true;
-                var response = await CallApiPost<ServiceCreateResult>("/api/service/create", new ServiceCreateModel
+                var response = await CallApiPost<Mobile_Service_Create_Result>("/api/service/create", new Mobile_Service_Create_Model
                 {
                     GroupId = _groupId,
                     Name = Name,

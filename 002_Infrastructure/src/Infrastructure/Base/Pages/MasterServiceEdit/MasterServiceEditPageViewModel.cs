@@ -1,6 +1,5 @@
 using System.Windows.Input;
-using DtoModels;
-using BackLordaVel.Core;
+using Beauty;
 using LordaVel.Infrastructure.Base.ViewModels;
 
 namespace LordaVel.Infrastructure.Base.Pages.MasterServiceEdit;
@@ -123,7 +122,7 @@ public class MasterServiceEditPageViewModel : BaseViewModel
             {
                   IsLoading = true;
 
-                  var request = new ServiceCreateModel
+                  var request = new Mobile_Service_Update_Model
                   {
                         ServiceId = _serviceId,
                         Name = Name,
@@ -134,7 +133,7 @@ public class MasterServiceEditPageViewModel : BaseViewModel
                         Active = IsActive
                   };
 
-                  var response = await CallApiPost<ServiceCreateResult>(
+                  var response = await CallApiPost<Mobile_Service_Update_Result>(
                         "/api/service/update",
                         request, true);
 

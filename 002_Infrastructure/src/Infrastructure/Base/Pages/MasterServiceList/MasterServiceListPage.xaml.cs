@@ -1,8 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Beauty;
-using BackLordaVel.Core;
-using LordaVel.Infrastructure.Base.Pages.Search;
 using LordaVel.Infrastructure.Base.ViewModels;
 
 using LordaVel.Infrastructure.Base.TemplateViewModels;

@@ -1,6 +1,5 @@
 using System.Windows.Input;
 using Beauty;
-using BackLordaVel.Core;
 using LordaVel.Infrastructure.Base.ViewModels;
 
 namespace LordaVel.Infrastructure.Base.Pages.MasterSlotEdit;

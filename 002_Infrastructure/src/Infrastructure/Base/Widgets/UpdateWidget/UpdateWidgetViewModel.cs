@@ -1,11 +1,7 @@
 using LordaVel.Infrastructure.Base.Models;
 using LordaVel.Infrastructure.Base.ViewModels;
 using System.Windows.Input;
-using LordaVel.Is.Localization;
 using LordaVel.Services;
-using CommunityToolkit.Maui.Layouts;
-using DtoModels.Models;
-using Newtonsoft.Json;
 using AppUpdateInfo = LordaVel.Infrastructure.Base.Models.AppUpdateInfo;
 
 namespace LordaVel.Infrastructure.Base.Widgets.UpdateWidget;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core;
-using MobileLordaVel;
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Models;
 using LordaVel.Services;
@@ -172,7 +171,7 @@ public class AppUpdateViewModel : BaseViewModel
             var updateInfo = await CallApiPost<AppUpdateInfo>(
                 "appupdate/check",
                 new { currentVersion = currentVersion, platform = "android", deviceId = deviceId },
-                isSilentCall: true);
+                useConnectionHandler: false);
 
             // ✅ Проверяем обновление перед сохранением
             if (updateInfo?.Data != null && await IsValidUpdate(updateInfo.Data, currentVersion))

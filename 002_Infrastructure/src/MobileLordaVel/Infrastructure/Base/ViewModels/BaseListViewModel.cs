@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using System.Windows.Input;
-using Finflaex.Extensions.Helpers;
-using MobileLordaVel;
+using Zenvevel.Extensions;
 using Microsoft.Extensions.DependencyInjection;
 namespace LordaVel.Infrastructure.Base.ViewModels;
 

@@ -11,7 +11,7 @@ namespace LordaVel.Infrastructure.Base.Widgets.UpdateWidget.State
         /// <summary>
         /// Текущее состояние UI
         /// </summary>
-        UpdateState CurrentState { get; set; }
+        UpdateState CurrentStateView { get; set; }
         
         /// <summary>
         /// Видимость виджета

@@ -2,15 +2,10 @@ using System.Windows.Input;
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.TemplateViewModels;
 using LordaVel.Models;
-using LordaVel.Models.Service;
-using LordaVel.ModelsUser.Entities;
 using LordaVel.Infrastructure.Base.Pages.MasterSlotAdd;
 using LordaVel.Infrastructure.Base.Pages.MasterSlotEdit;
 using LordaVel.Infrastructure.Base.ViewModels;
-using LordaVel.Models.Slot;
 using Beauty;
-using CommunityToolkit.Maui.Converters;
-using CommunityToolkit.Maui.Views;
 
 namespace LordaVel.Infrastructure.Base.Pages.MasterSlotList
 {
@@ -135,8 +130,7 @@ namespace LordaVel.Infrastructure.Base.Pages.MasterSlotList
                     { "SlotId", slot.SlotId }
                 },
                 PageNavigationMode.Normal,
-                true,
-                useHistory: true);
+                true);
         }
 
         /// <summary>

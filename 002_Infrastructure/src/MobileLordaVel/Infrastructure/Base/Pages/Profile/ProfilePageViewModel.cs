@@ -1,12 +1,10 @@
 using LordaVel.Models;
-using LordaVel.Models.Service;
 using System;
 using System.Linq;
 using System.Windows.Input;
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.ViewModels;
 using Beauty;
-using DtoModels;
 using Microsoft.Extensions.Logging;
 
 namespace LordaVel.Infrastructure.Base.Pages.Profile
@@ -95,27 +93,21 @@ namespace LordaVel.Infrastructure.Base.Pages.Profile
             {
                 await NavigationService.Instance.NavigateTo(
                     "MasterSlotListPage",
-                    pageNavigationMode: PageNavigationMode.Normal,
-                    useHistory: true,
-                    isRefreshAfterGoBack: true
+                    mode: PageNavigationMode.Normal
                 );
             });
             ServicesSetupCommand = new Command(async void () =>
             {
                 await NavigationService.Instance.NavigateTo(
                     "MasterCategoryListPage",
-                    pageNavigationMode: PageNavigationMode.Normal,
-                    useHistory: true,
-                    isRefreshAfterGoBack: true
+                    mode: PageNavigationMode.Normal
                 );
             });
             ContactsCommand = new Command(async void () =>
             {
                 await NavigationService.Instance.NavigateTo(
                     "MasterContactListPage",
-                    pageNavigationMode: PageNavigationMode.Normal,
-                    useHistory: true,
-                    isRefreshAfterGoBack: true
+                    mode: PageNavigationMode.Normal
                 );
             });
         }
@@ -137,9 +129,7 @@ namespace LordaVel.Infrastructure.Base.Pages.Profile
 
                 // 📌 Переход на страницу регистрации
                 await NavigationService.Instance.NavigateTo("RegistrationPage",
-                    pageNavigationMode: PageNavigationMode.Normal,
-                    useHistory: true,
-                    isRefreshAfterGoBack: true);
+                    mode: PageNavigationMode.Normal);
             }
             catch (Exception ex)
             {

@@ -1,9 +1,7 @@
 using System.Windows.Input;
 using LordaVel.Models;
-using LordaVel.ModelsUser.Entities;
 using LordaVel.Services;
-using CommunityToolkit.Maui.Views;
-using DtoModels;
+using Beauty;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using System;
@@ -173,7 +171,7 @@ namespace LordaVel.Infrastructure.Base.Pages.Registration
             {
                 IsLoading = true;
 
-                var result = await CallApiPost<UserCreateResult>("/api/user/create", new UserCreateModel()
+                var result = await CallApiPost<Mobile_User_Create_Result>("/api/user/create", new Mobile_User_Create_Model()
                 {
                     Name = Name.Trim(),
                     Surname = Surname.Trim(),
@@ -184,7 +182,7 @@ namespace LordaVel.Infrastructure.Base.Pages.Registration
 
                 if (result.Data is { UserId: not null, DeviceId: not null })
                 {
-                    await Navigation.NavigationService.Instance.NavigateToRoot("HomePage", useFade: true);
+                    await Navigation.NavigationService.Instance.NavigateToRoot("HomePage");
                 }
             }
             catch (Exception ex)

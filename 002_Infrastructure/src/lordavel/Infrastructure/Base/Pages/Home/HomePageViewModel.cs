@@ -1,5 +1,4 @@
 using LordaVel.Infrastructure.Base.ViewModels;
-using BackLordaVel.Core.Dtos;
 using LordaVel.Infrastructure.Base.Models;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
@@ -100,7 +99,7 @@ public class HomePageViewModel : BaseViewModel
 
         try
         {
-            var deviceRead = await CallApiPost<DeviceCheckDto>( "/api/device/check" );
+            var deviceRead = await CallApiPost<Mobile_Device_Exists_Result>( "/api/device/check" );
             if( deviceRead.Data is { Exists: false, UserBind: false } )
             {
                 await NavigationService.Instance.NavigateTo( "RegistrationPage" );
