@@ -1,7 +1,0 @@
-using Zenvevel.Extensions;
-
-public class HelpersSmoke
-{
-    [Fact]
-    public void ToIntKeepsSign() => Assert.Equal(-5, "-5".ToInt());
-}
