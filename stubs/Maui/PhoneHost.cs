@@ -31,7 +31,7 @@ public static class PhoneHost
     public static Microsoft.Maui.Networking.NetworkAccess NetworkAccess { get; set; } = Microsoft.Maui.Networking.NetworkAccess.Internet;
 
     /// <summary>Android permissions the person has granted.</summary>
-    public static HashSet<string> Granted { get; } = [];
+    internal static HashSet<string> Granted { get; } = [];
 
     public static Task<string?> Ask(string kind, string? title, string? message, params string?[] buttons) =>
         Handler?.Invoke(new PhoneRequest(kind, title, message, buttons.OfType<string>().ToArray()))
