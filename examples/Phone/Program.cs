@@ -24,7 +24,7 @@ PhoneHost.Handler = request =>
 };
 
 Console.WriteLine($"LordaVel on the stand-in phone; server {Config.CurrentBaseUrl}, ANDROID_ID {PhoneHost.AndroidId}");
-Console.WriteLine("Commands: show | set <Property> <value> | run <Command> [parameter] | answer [button] | back | quit");
+Console.WriteLine("Commands: show | set <Property> <value> | run <Command> [parameter] | answer [button] | back | tab Home|Profile | quit");
 Console.WriteLine("A command or parameter may be a path on the view model, e.g. run HomeTiles[0].Command, run SelectedItemCommand Collection[1]");
 PhoneHost.Start(MauiProgram.CreateMauiApp());
 await Show();
@@ -46,6 +46,9 @@ while (Console.ReadLine() is { } line)
                     if (!questions.TryDequeue(out question)) { Console.WriteLine("Nothing is asked."); continue; }
                 question.Item2.SetResult(parts.Length > 1 ? line.Trim()[7..].Trim() : null);
                 break;
+            case "tab" when parts.Length == 2:
+                await Microsoft.Maui.ApplicationModel.MainThread.InvokeOnMainThreadAsync(() => Shell.Current!.GoToAsync("//" + parts[1]));
+                break;
             case "back":
                 var navigation = Application.Current!.Windows[0].Page!.Navigation;
                 if (navigation.ModalStack.Count > 0) await navigation.PopModalAsync(false);
@@ -64,7 +67,7 @@ while (Console.ReadLine() is { } line)
                 else command.Execute(parameter);
                 break;
             default:
-                Console.WriteLine("Commands: show | set <Property> <value> | run <Command> [parameter] | answer [button] | back | quit");
+                Console.WriteLine("Commands: show | set <Property> <value> | run <Command> [parameter] | answer [button] | back | tab Home|Profile | quit");
                 continue;
         }
     }

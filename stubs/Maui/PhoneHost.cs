@@ -4,6 +4,7 @@
 // cancel, deny, false) is given.
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui;
+using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Hosting;
 
@@ -37,14 +38,14 @@ public static class PhoneHost
         Handler?.Invoke(new PhoneRequest(kind, title, message, buttons.OfType<string>().ToArray()))
         ?? Task.FromResult<string?>(null);
 
-    /// <summary>Does the platform's part of starting: takes the app registered by UseMauiApp, opens its window.</summary>
-    public static Window Start(MauiApp app)
+    /// <summary>Does the platform's part of starting, on the main thread: takes the app registered by UseMauiApp, opens its window.</summary>
+    public static Window Start(MauiApp app) => MainThread.InvokeOnMainThreadAsync(() =>
     {
         var application = (Application)app.Services.GetRequiredService<IApplication>();
         var window = application.CreateWindow(null);
         Transition(() => application.OpenWindow(window));
-        return window;
-    }
+        return Task.FromResult(window);
+    }).GetAwaiter().GetResult();
 
     /// <summary>The page the person sees: the top modal page, else the top of the window's navigation.</summary>
     public static Page? VisiblePage => Visible(Application.Current?.Windows.FirstOrDefault()?.Page);

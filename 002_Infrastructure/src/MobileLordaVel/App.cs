@@ -1,4 +1,5 @@
 using LordaVel.Infrastructure.Base.Pages.Home;
+using LordaVel.Infrastructure.Base.Pages.Profile;
 
 namespace LordaVel;
 
@@ -18,12 +19,13 @@ public class App : Application
 }
 
 /// <summary>
-/// The app's shell: the home page is its one route ("//Home"); every other page is pushed by NavigationService.
+/// The app's shell: its tabs, Home ("//Home") and Profile ("//Profile"); every other page is pushed by NavigationService.
 /// </summary>
 public class AppShell : Shell
 {
     public AppShell()
     {
         Items.Add(new ShellContent { Title = "LordaVel", Route = "Home", ContentTemplate = new DataTemplate(typeof(HomePage)) });
+        Items.Add(new ShellContent { Title = "Профиль", Route = "Profile", ContentTemplate = new DataTemplate(typeof(ProfilePage)) });
     }
 }
