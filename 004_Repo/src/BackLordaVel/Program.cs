@@ -102,8 +102,32 @@ Post("/api/sms/send/invitations", (Invitations m) =>
 	return Task.FromResult<object?>(m.PhoneNumbers?.Length ?? 0);
 });
 
+// The app's update, from the settings AppUpdate: the check answers the published version (Version, BuildNumber,
+// ReleaseNotes, IsMandatory, ReleaseDate, DownloadUrl, by default this server's download) as the reply's Data and, for the
+// update widget that reads the raw AppUpdateInfo, at its top too; the download sends the package file AppUpdate:File.
+app.MapPost("/api/appupdate/check", () =>
+{
+	var update = app.Configuration.GetSection("AppUpdate").Get<AppUpdate>()!;
+	update.DownloadUrl ??= app.Urls.First() + "/api/appupdate/download";
+	var reply = JsonSerializer.SerializeToNode(update, json)!.AsObject();
+	reply["Data"] = reply.DeepClone();
+	reply["Results"] = JsonSerializer.SerializeToNode(new[] { new Result(2, null) }, json);
+	return Results.Json(reply, json);
+});
+app.MapGet("/api/appupdate/download", () => Results.File(Path.Combine(AppContext.BaseDirectory, app.Configuration["AppUpdate:File"]!),
+	"application/vnd.android.package-archive", "LordaVel.apk"));
+
 app.Run();
 
 record Reply(object? Data, Result[] Results);
 record Result(int Code, string? Text);
 class Invitations { public string[]? PhoneNumbers { get; set; } }
+class AppUpdate
+{
+	public string? Version { get; set; }
+	public int BuildNumber { get; set; }
+	public string? ReleaseNotes { get; set; }
+	public bool IsMandatory { get; set; }
+	public DateTime ReleaseDate { get; set; }
+	public string? DownloadUrl { get; set; }
+}
