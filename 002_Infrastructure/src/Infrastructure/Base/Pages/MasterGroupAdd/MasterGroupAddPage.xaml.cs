@@ -6,4 +6,8 @@ namespace LordaVel.Infrastructure.Base.Pages.MasterGroupAdd;
 
 public partial class MasterGroupAddPage : BaseContentPage
 {
+    public MasterGroupAddPage()
+    {
+        InitializeComponent();
+    }
 }
