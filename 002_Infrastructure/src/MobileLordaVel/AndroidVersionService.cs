@@ -54,9 +54,6 @@ namespace LordaVel
             // Получаем версию из PackageManager
             string version = GetActualPackageVersion();
             
-            // Обновляем сохраненную версию
-            SaveLastKnownInstalledVersion(version);
-            
             // Кэшируем результат
             _cachedVersion = version;
             _lastVersionCheck = DateTime.Now;
@@ -176,20 +173,6 @@ namespace LordaVel
         {
             ClearVersionCache();
             _lastKnownInstalledVersion = null;
-            
-            // Очищаем SharedPreferences
-            try
-            {
-                var context = Android.App.Application.Context;
-                var prefs = context.GetSharedPreferences("AppVersionPrefs", FileCreationMode.Private);
-                var editor = prefs.Edit();
-                editor.Remove("LastInstalledVersion");
-                editor.Apply();
-            }
-            catch (Exception ex)
-            {
-                ServiceLocator.Logger.LogError($"[VERSION] Error clearing persistent storage: {ex.Message}");
-            }
         }
 
         /// <summary>

@@ -22,5 +22,6 @@ public partial class UpdateHistoryPage : BaseContentPage
 	public UpdateHistoryPage()
 	{
 		InitializeComponent();
+		BindingContext = ServiceLocator.GetService<ViewModels.AppUpdateViewModel>();
 	}
 }

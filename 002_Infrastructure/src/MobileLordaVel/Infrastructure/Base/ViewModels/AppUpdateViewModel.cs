@@ -39,7 +39,7 @@ public class AppUpdateViewModel : BaseViewModel
         _checkForUpdatesCommand = new Command(async () => await CheckForUpdatesAsync(), () => !IsLoading);
         _downloadUpdateCommand = new Command(DownloadUpdateAsync, () => !IsLoading && AvailableUpdate != null);
         _installUpdateCommand = new Command(InstallUpdateAsync, () => !IsLoading && IsUpdateDownloaded);
-        _cancelDownloadCommand = new Command(CancelDownloadAsync, () => !IsLoading && IsDownloading);
+        _cancelDownloadCommand = new Command(CancelDownloadAsync, () => IsDownloading);
         _navigateToUpdateHistoryCommand = new Command(GoToUpdateHistory);
 
         CheckForUpdatesCommand = _checkForUpdatesCommand;
@@ -148,6 +148,9 @@ public class AppUpdateViewModel : BaseViewModel
 
             Helper.UpdateCollection(history.ToArray(), UpdateHistory, (item, readItem) =>
             {
+                item.Version = readItem.Version;
+                item.InstallDate = readItem.InstallDate;
+                item.Success = readItem.Success;
             });
         }
         catch (Exception ex)
@@ -164,12 +167,12 @@ public class AppUpdateViewModel : BaseViewModel
             IsLoading = true;
 
             // Получаем текущую версию
-            var currentVersion = "1.2.0";
+            var currentVersion = await GetCurrentVersionAsync();
             var deviceId = await GetDeviceIdAsync();
 
             // Выполняем запрос на сервер через BaseViewModel
             var updateInfo = await CallApiPost<AppUpdateInfo>(
-                "appupdate/check",
+                Config.AppCheckEndpoint,
                 new { currentVersion = currentVersion, platform = "android", deviceId = deviceId },
                 useConnectionHandler: false);
 
@@ -364,8 +367,9 @@ public class AppUpdateViewModel : BaseViewModel
                 $"⚠️ Доступна новая версия {updateInfo.Version}.\n\n" +
                 "Нажмите 'ОК' для перехода на страницу обновления.");
 
-            // ✅ Автоматический переход на страницу обновления
-            await NavigationService.Instance.NavigateTo("AppUpdatePage");
+            // ✅ Автоматический переход на страницу обновления (когда она ещё не открыта)
+            if (Shell.Current?.CurrentPage is not Pages.AppUpdatePage)
+                await NavigationService.Instance.NavigateTo("AppUpdatePage");
         }
         catch (Exception ex)
         {
@@ -437,7 +441,8 @@ public class AppUpdateViewModel : BaseViewModel
 
     public async void GoToUpdateHistory()
     {
-        await LordaVel.Infrastructure.Base.Navigation.NavigationService.Instance.NavigateTo("UpdateHistoryPage");
+        await LordaVel.Infrastructure.Base.Navigation.NavigationService.Instance.NavigateTo("UpdateHistoryPage",
+            new Dictionary<string, object> { ["showHistory"] = true });
     }
 
     #endregion

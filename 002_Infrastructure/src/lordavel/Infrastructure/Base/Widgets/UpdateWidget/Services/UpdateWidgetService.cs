@@ -121,7 +121,7 @@ namespace LordaVel.Infrastructure.Base.Widgets.UpdateWidget.Services
                     ServiceLocator.Logger?.LogDebug($"[UPDATE WIDGET] Server response - Version: {updateInfo.Version}, Build: {updateInfo.BuildNumber}");
 
                     // Validate the update information before showing
-                    var isValidUpdate = ValidateUpdateInfo(updateInfo, currentVersionString);
+                    var isValidUpdate = new UpdateValidator().ValidateUpdateInfo(updateInfo, currentVersionString);
                     
                     if (isValidUpdate && updateInfo.IsNewerThan(currentVersionString))
                     {
