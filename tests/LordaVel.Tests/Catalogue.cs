@@ -11,6 +11,7 @@ using LordaVel.Infrastructure.Base.Pages.MasterServiceAdd;
 using LordaVel.Infrastructure.Base.Pages.MasterServiceEdit;
 using LordaVel.Infrastructure.Base.Pages.MasterServiceList;
 using LordaVel.Infrastructure.Base.Pages.Profile;
+using LordaVel.Infrastructure.Base.ViewModels;
 using Maui.Stub;
 using Microsoft.Maui.Controls;
 
@@ -42,12 +43,14 @@ sealed class MasterApp(Phone phone, Page? start) : IAsyncDisposable
     /// <summary>Posts as the app's phone, as another part of the program would (to set up data).</summary>
     public async Task<T> Post<T>(string path, object body) => (await phone.Post<T>(path, body, Device)).Data!;
 
-    /// <summary>Waits until the page shown has a view model of type T, and as long as a person takes to look at it (its parameters are read meanwhile).</summary>
-    public async Task<T> Shown<T>()
+    /// <summary>Waits until the page shown has a view model of type T that has stopped loading (300 ms quiet), as a person waits.</summary>
+    public async Task<T> Shown<T>() where T : BaseViewModel
     {
         await Phone.Until(() => PhoneHost.VisiblePage?.BindingContext is T);
-        await Task.Delay(300);
-        return (T)PhoneHost.VisiblePage!.BindingContext!;
+        var viewModel = (T)PhoneHost.VisiblePage!.BindingContext!;
+        var quiet = 0;
+        await Phone.Until(() => (quiet = viewModel.IsLoading || viewModel.IsRefreshing ? 0 : quiet + 1) >= 4);
+        return viewModel;
     }
 
     /// <summary>Waits until the page of this view model is shown again and the condition holds.</summary>

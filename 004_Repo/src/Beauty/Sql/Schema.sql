@@ -60,7 +60,8 @@ create table beauty.slots (
     master_id uuid not null references beauty.users (id),
     date_start timestamp not null,
     date_end timestamp not null,
-    active boolean not null default true);
+    active boolean not null default true,
+    check (date_end >= date_start));
 
 create table beauty.booking_carts (
     id uuid primary key default gen_random_uuid(),

@@ -25,7 +25,7 @@ public class MasterSlotEditPageViewModel : BaseViewModel
       public string ClientName { get => field; set => SetProperty(ref field, value); }= string.Empty;
       public string DurationFormat { get => field; set => SetProperty(ref field, value); } = string.Empty;
       public bool HasClient { get => field; set => SetProperty(ref field, value); } = false;
-      public bool CanSave { get => field; set => SetProperty(ref field, value); } = false;
+      public bool CanSave { get => field; set => SetProperty(ref field, value, ((Command)SaveChangesCommand).ChangeCanExecute); } = false;
 
       private void FieldUpdate()
       {

@@ -7,5 +7,9 @@ namespace LordaVel.Infrastructure.Base.Pages.MasterSlotList
     /// </summary>
     public partial class MasterSlotListPage : BaseContentPage
     {
+        public MasterSlotListPage()
+        {
+            InitializeComponent();
+        }
     }
 }
