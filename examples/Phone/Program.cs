@@ -25,7 +25,7 @@ PhoneHost.Handler = request =>
 
 Console.WriteLine($"LordaVel on the stand-in phone; server {Config.CurrentBaseUrl}, ANDROID_ID {PhoneHost.AndroidId}");
 Console.WriteLine("Commands: show | set <Property> <value> | run <Command> [parameter] | answer [button] | back | quit");
-Console.WriteLine("A command or parameter may be a path on the view model, e.g. run HomeTiles[0].Command, run SelectedItemCommand Collection[1]");
+Console.WriteLine("A property, command or parameter may be a path on the view model, e.g. run HomeTiles[0].Command, run SelectedItemCommand Collection[1], set Contacts[0].IsSelected true");
 PhoneHost.Start(MauiProgram.CreateMauiApp());
 await Show();
 
@@ -52,8 +52,10 @@ while (Console.ReadLine() is { } line)
                 else await navigation.PopAsync(false);
                 break;
             case "set" when parts.Length == 3 && vm is not null:
-                var property = vm.GetType().GetProperty(parts[1]) ?? throw new ArgumentException($"No property {parts[1]}");
-                property.SetValue(vm, Convert(parts[2], property.PropertyType));
+                var dot = parts[1].LastIndexOf('.');
+                var target = dot < 0 ? vm : Resolve(vm, parts[1][..dot]) ?? throw new ArgumentException($"No {parts[1][..dot]}");
+                var property = target.GetType().GetProperty(parts[1][(dot + 1)..]) ?? throw new ArgumentException($"No property {parts[1]}");
+                property.SetValue(target, Convert(parts[2], property.PropertyType));
                 break;
             case "run" when parts.Length >= 2 && vm is not null:
                 var command = Resolve(vm, parts[1]) as ICommand ?? throw new ArgumentException($"{parts[1]} is not a command");

@@ -20,6 +20,9 @@ public class BaseContentPage : ContentPage, IQueryAttributable
         }
     }
 
+    /// <summary>The page's bottom bar (set in XAML).</summary>
+    public View? BottomTemplate { get; set; }
+
     public void SetNavigationParameters(Dictionary<string, object>? parameters) =>
         (BindingContext as BaseViewModel)?.SetNavigationParameters(parameters!);
 

@@ -71,7 +71,7 @@ public class MasterContactComingPageViewModel : BaseViewModel
         {
             IsRefreshing = true;
 
-            var response = await CallApiPost<Mobile_Contact_List4Master_Result[]>("/api/contact/list/4/coming");
+            var response = await CallApiPost<Mobile_Contact_List4Coming_Result[]>("/api/contact/list/4/coming");
 
             Helper.UpdateCollection(response.Data, Contacts, (model, result) =>
             {

@@ -32,6 +32,7 @@ public class MasterContactEditPageViewModel : BaseViewModel
     private bool   _originalBlackList;
     private string _phone = string.Empty;
     public ObservableCollection<AppointmentModel> Appointments { get; } = new ObservableCollection<AppointmentModel>();
+    public string Phone { get => _phone; private set => SetProperty(ref _phone, value); }
 
 
     public bool BlackList
@@ -130,7 +131,7 @@ public class MasterContactEditPageViewModel : BaseViewModel
                 Alias        = _originalAlias;
                 _originalBlackList = response.Data.BlackList!.Value;
                 BlackList    = _originalBlackList;
-                _phone       = response.Data.Phone;
+                Phone        = response.Data.Phone;
                 Name         = response.Data.Name;
                 Surname      = response.Data.Surname;
                 IsMale       = response.Data.Male!.Value;

@@ -1,0 +1,9 @@
+namespace LordaVel.Infrastructure.Base.Pages.MasterContactEdit;
+
+public partial class MasterContactEditPage : BaseContentPage
+{
+    public MasterContactEditPage()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+namespace LordaVel.Infrastructure.Base.Pages.MasterContactList;
+
+public partial class MasterContactListPage : BaseContentPage
+{
+    public MasterContactListPage()
+    {
+        InitializeComponent();
+    }
+}
