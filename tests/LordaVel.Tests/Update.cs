@@ -92,11 +92,11 @@ public class Update(Phone phone) : IAsyncLifetime
         var package = RandomNumberGenerator.GetBytes(3_000_000);
         var file = Path.GetTempFileName();
         await File.WriteAllBytesAsync(file, package);
-        byte[]? installed = null;
+        string? installed = null;
         PhoneHost.Handler = request =>
         {
             phone.Asked.Enqueue(request);
-            if (request.Kind == "install") installed = File.ReadAllBytes(request.Message!);
+            if (request.Kind == "install") installed = request.Message;
             return Task.FromResult<string?>(request.Kind == "install" ? "Install" : "Да");
         };
         var updates = phone.App.Services.GetRequiredService<AppUpdateService>();
@@ -115,7 +115,7 @@ public class Update(Phone phone) : IAsyncLifetime
             Assert.Equal(100, _page.DownloadProgress);
             _page.InstallUpdateCommand.Execute(null);
             await Phone.Until(() => installed != null);
-            Assert.Equal(package, installed);
+            Assert.Equal(package, await File.ReadAllBytesAsync(installed!));
 
             // cancel (at the first progress) stops the next download
             progress.Clear();
@@ -144,6 +144,7 @@ public class Update(Phone phone) : IAsyncLifetime
         {
             updates.DownloadProgressChanged -= record;
             File.Delete(file);
+            if (installed != null) File.Delete(installed);
         }
     }
 
