@@ -23,12 +23,13 @@ static class Screen
     public static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2009/xaml";
 
     /// <summary>Opens a Home page of the app's phone (made a master by MasterApp) and taps one of its tiles.</summary>
-    public static async Task Home(MasterApp app, string tile)
+    public static async Task<HomePageViewModel> Home(MasterApp app, string? tile = null)
     {
         await Shell.Current!.Navigation.PushAsync(new HomePage(), false);
         var home = await app.Shown<HomePageViewModel>();
-        await Phone.Until(() => home.HomeTiles.Any(t => t.Title == tile));
-        home.HomeTiles.First(t => t.Title == tile).Command!.Execute(null);
+        await Phone.Until(() => home.HomeTiles.Count == 6);
+        home.HomeTiles.FirstOrDefault(t => t.Title == tile)?.Command!.Execute(null);
+        return home;
     }
 
     /// <summary>Presses the control of the page shown whose Command binds this command; false when it is disabled.</summary>
@@ -185,7 +186,7 @@ public class Contacts(Phone phone)
     public void ViewsBindWhatTheirViewModelsHave()
     {
         foreach (var view in typeof(HomePage).Assembly.GetTypes()
-                     .Where(t => Regex.IsMatch(t.Namespace ?? "", @"\.Pages\.(MasterContact|MasterSelectServiceList)") && t.IsSubclassOf(typeof(Page)))
+                     .Where(t => Regex.IsMatch(t.Namespace ?? "", @"\.Pages\.(MasterContact|MasterSelect|MasterAppointment|Client)") && t.IsSubclassOf(typeof(Page)))
                      .Select(Screen.View))
         {
             foreach (var element in view.Descendants())

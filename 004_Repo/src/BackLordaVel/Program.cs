@@ -88,6 +88,8 @@ Run("/api/contact/list/4/master", (C c, Mobile_Contact_List4Master_Model m) => c
 Run("/api/contact/list/4/coming", (C c, Mobile_Contact_List4Coming_Model m) => c.run(m));
 
 Run("/api/bookingcart/create/4/master", (C c, Mobile_BookingCart_Create_Model m) => c.run(m));
+// the client booking a master's slot (MasterId given: the caller is the client)
+Run("/api/bookingcart/create/4/service", (C c, Mobile_BookingCart_Create_Model m) => c.run(m));
 Run("/api/bookingcart/read", (C c, Mobile_BookingCart_Read_Model m) => c.run(m));
 Run("/api/bookingcart/update/4/master", (C c, Mobile_BookingCart_Update_Model m) => c.run(m));
 Run("/api/bookingcart/list/4/home", (C c, Mobile_BookingCart_List_Model m) => c.run(m));

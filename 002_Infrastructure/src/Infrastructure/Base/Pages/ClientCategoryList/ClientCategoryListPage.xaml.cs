@@ -5,5 +5,8 @@ namespace LordaVel.Infrastructure.Base.Pages.ClientCategoryList;
 /// </summary>
 public partial class ClientCategoryListPage : BaseContentPage
 {
-    
+    public ClientCategoryListPage()
+    {
+        InitializeComponent();
+    }
 }

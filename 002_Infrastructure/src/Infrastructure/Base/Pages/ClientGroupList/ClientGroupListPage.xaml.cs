@@ -5,4 +5,8 @@ namespace LordaVel.Infrastructure.Base.Pages.ClientGroupList;
 /// </summary>
 public partial class ClientGroupListPage : BaseContentPage
 {
+    public ClientGroupListPage()
+    {
+        InitializeComponent();
+    }
 }

@@ -5,4 +5,8 @@ namespace LordaVel.Infrastructure.Base.Pages.ClientMasterDetails;
 /// </summary>
 public partial class ClientMasterDetailsPage : BaseContentPage
 {
+    public ClientMasterDetailsPage()
+    {
+        InitializeComponent();
+    }
 }

@@ -5,5 +5,8 @@ namespace LordaVel.Infrastructure.Base.Pages.ClientMastersList;
 /// </summary>
 public partial class ClientMastersListPage : BaseContentPage
 {
-    
+    public ClientMastersListPage()
+    {
+        InitializeComponent();
+    }
 }

@@ -25,7 +25,7 @@ public class ClientMastersListViewModel : TemplateViewModels.RefreshingCollectio
     protected override async Task CollectionLoadData()
     {
         var apiResponse = await this.CallApiPost<Mobile_Master_List4Service_Result[]>(
-            "/api/master/list/4/service");
+            "/api/master/list/4/service", new Mobile_Master_List4Service_Model { GroupId = GroupId });
 
         ViewModels.Helper.UpdateCollection<Mobile_Master_List4Service_Result, MasterItem>(apiResponse.Data, Collection,
             (item, read) =>

@@ -5,4 +5,8 @@ namespace LordaVel.Infrastructure.Base.Pages.ClientSelectionPath;
 /// </summary>
 public partial class ClientSelectionPathPage : BaseContentPage
 {
+    public ClientSelectionPathPage()
+    {
+        InitializeComponent();
+    }
 }

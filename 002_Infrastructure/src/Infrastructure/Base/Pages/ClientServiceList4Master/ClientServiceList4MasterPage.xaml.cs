@@ -5,4 +5,8 @@ namespace LordaVel.Infrastructure.Base.Pages.ClientServiceList4Master;
 /// </summary>
 public partial class ClientServiceList4MasterPage : BaseContentPage
 {
+    public ClientServiceList4MasterPage()
+    {
+        InitializeComponent();
+    }
 }

@@ -1,8 +1,9 @@
 namespace LordaVel.Infrastructure.Base.Pages.MasterAppointmentConfirmation;
 
-public partial class MasterAppointmentConfirmationPage
+public partial class MasterAppointmentConfirmationPage : BaseContentPage
 {
 	public MasterAppointmentConfirmationPage()
     {
+        InitializeComponent();
     }
 }

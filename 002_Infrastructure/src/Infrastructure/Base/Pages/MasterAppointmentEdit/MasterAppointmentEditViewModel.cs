@@ -154,6 +154,8 @@ public class MasterAppointmentEditViewModel : BaseViewModel
                 
                 _prevSlot = response.Data.PrevSlot;  
                 _nextSlot = response.Data.NextSlot;  
+                CanDecreaseTime = CanIncreaseTime = true;
+                FormatTimeDelta = string.Empty;
             }
             else
             {
@@ -220,7 +222,7 @@ public class MasterAppointmentEditViewModel : BaseViewModel
     private async void ChooseDifferentSlot()
     {
         await NavigationService.Instance.NavigateTo(
-            "slotselection",
+            "MasterSelectSlotListPage",
             new Dictionary<string, object>()
             {
                 { "BookingCartId", _bookingCartId },
