@@ -34,7 +34,7 @@ public sealed class Phone : TraceListener, IAsyncLifetime
     public async Task InitializeAsync()
     {
         var pg = Environment.GetEnvironmentVariable("LORDAVEL_PG") ?? "Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres";
-        const string database = "lordavel_test_app";
+        var database = $"lordavel_test_app_{Environment.ProcessId}"; // one of its own per run: runs may overlap
         await using (var admin = new NpgsqlConnection(pg))
         {
             await admin.OpenAsync();
