@@ -24,7 +24,7 @@ PhoneHost.Handler = request =>
 };
 
 Console.WriteLine($"LordaVel on the stand-in phone; server {Config.CurrentBaseUrl}, ANDROID_ID {PhoneHost.AndroidId}");
-Console.WriteLine("Commands: show | set <Property> <value> | run <Command> [parameter] | answer [button] | back | tab Home|Profile | quit");
+Console.WriteLine("Commands: show | set <Property> <value> | run <Command> [parameter] | answer [button] | back | tab Home|Profile | network off|on | quit");
 Console.WriteLine("A property, command or parameter may be a path on the view model, e.g. run HomeTiles[0].Command, run SelectedItemCommand Collection[1], set Contacts[0].IsSelected true");
 PhoneHost.Start(MauiProgram.CreateMauiApp());
 await Show();
@@ -49,6 +49,9 @@ while (Console.ReadLine() is { } line)
             case "tab" when parts.Length == 2:
                 await Microsoft.Maui.ApplicationModel.MainThread.InvokeOnMainThreadAsync(() => Shell.Current!.GoToAsync("//" + parts[1]));
                 break;
+            case "network" when parts.Length == 2:
+                PhoneHost.NetworkAccess = parts[1] == "off" ? Microsoft.Maui.Networking.NetworkAccess.None : Microsoft.Maui.Networking.NetworkAccess.Internet;
+                break;
             case "back":
                 var navigation = Application.Current!.Windows[0].Page!.Navigation;
                 if (navigation.ModalStack.Count > 0) await navigation.PopModalAsync(false);
@@ -69,7 +72,7 @@ while (Console.ReadLine() is { } line)
                 else command.Execute(parameter);
                 break;
             default:
-                Console.WriteLine("Commands: show | set <Property> <value> | run <Command> [parameter] | answer [button] | back | tab Home|Profile | quit");
+                Console.WriteLine("Commands: show | set <Property> <value> | run <Command> [parameter] | answer [button] | back | tab Home|Profile | network off|on | quit");
                 continue;
         }
     }

@@ -22,5 +22,6 @@ public partial class OfflinePage : BaseContentPage
 {
 	public OfflinePage()
 	{
+		InitializeComponent();
 	}
 }

@@ -1,8 +1,9 @@
 namespace LordaVel.Infrastructure.Base.Pages.HomeAbout;
 
-public partial class HomeAboutPage
+public partial class HomeAboutPage : BaseContentPage
 {
 	public HomeAboutPage()
 	{
+		InitializeComponent();
 	}
 }

@@ -7,5 +7,9 @@ namespace LordaVel.Infrastructure.Base.Pages.Profile
     /// </summary>
     public partial class ProfilePage : BaseContentPage
     {
+        public ProfilePage()
+        {
+            InitializeComponent();
+        }
     }
 }

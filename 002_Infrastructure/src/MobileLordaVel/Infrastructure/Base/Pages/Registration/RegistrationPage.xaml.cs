@@ -7,5 +7,9 @@ namespace LordaVel.Infrastructure.Base.Pages.Registration
     /// </summary>
     public partial class RegistrationPage : BaseContentPage
     {
+        public RegistrationPage()
+        {
+            InitializeComponent();
+        }
     }
 }
