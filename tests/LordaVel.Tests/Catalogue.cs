@@ -1,3 +1,6 @@
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Beauty;
 using LordaVel.Infrastructure.Base.Navigation;
@@ -21,11 +24,13 @@ using Microsoft.Maui.Controls;
 /// </summary>
 sealed class MasterApp(Phone phone, Page? start) : IAsyncDisposable
 {
+    static MasterApp() => Trace.Listeners.Add(Loads.UnderWay);
+
     public string? Answer;
     public string Device => PhoneHost.AndroidId;
 
-    /// <summary>Registers the app's phone when the server does not know it, makes its user a master, opens Profile and runs one of its commands.</summary>
-    public static async Task<MasterApp> Open(Phone phone, Func<ProfilePageViewModel, ICommand> command)
+    /// <summary>Registers the app's phone when the server does not know it and makes its user a master.</summary>
+    public static async Task<MasterApp> Open(Phone phone)
     {
         var app = new MasterApp(phone, PhoneHost.VisiblePage);
         PhoneHost.Handler = request => { phone.Asked.Enqueue(request); return Task.FromResult(request.Buttons.Contains(app.Answer) ? app.Answer : null); };
@@ -35,32 +40,67 @@ sealed class MasterApp(Phone phone, Page? start) : IAsyncDisposable
                 Name = "Ольга", Surname = "Мастерова", PhoneNumber = "89990000701", TimeZone = TimeSpan.FromHours(3)
             });
         await app.Post<Mobile_Profile_SetMaster_Result>("/api/profile/set/master", new Mobile_Profile_SetMaster_Model { IsMaster = true });
-        await NavigationService.Instance.NavigateTo("ProfilePage");
-        command(await app.Shown<ProfilePageViewModel>()).Execute(null);
         return app;
+    }
+
+    /// <summary>Opens Profile and runs one of its commands.</summary>
+    public async Task FromProfile(Func<ProfilePageViewModel, ICommand> command)
+    {
+        await NavigationService.Instance.NavigateTo("ProfilePage");
+        command(await Shown<ProfilePageViewModel>()).Execute(null);
     }
 
     /// <summary>Posts as the app's phone, as another part of the program would (to set up data).</summary>
     public async Task<T> Post<T>(string path, object body) => (await phone.Post<T>(path, body, Device)).Data!;
 
-    /// <summary>Waits until the page shown has a view model of type T that has stopped loading (300 ms quiet), as a person waits.</summary>
+    /// <summary>Waits until the page shown has a view model of type T, and its loads are done, as a person waits.</summary>
     public async Task<T> Shown<T>() where T : BaseViewModel
     {
         await Phone.Until(() => PhoneHost.VisiblePage?.BindingContext is T);
-        var viewModel = (T)PhoneHost.VisiblePage!.BindingContext!;
-        var quiet = 0;
-        await Phone.Until(() => (quiet = viewModel.IsLoading || viewModel.IsRefreshing ? 0 : quiet + 1) >= 4);
-        return viewModel;
+        await Settled(typeof(T));
+        return (T)PhoneHost.VisiblePage!.BindingContext!;
     }
 
-    /// <summary>Waits until the page of this view model is shown again and the condition holds.</summary>
-    public static Task Back(object viewModel, Func<bool> condition) =>
-        Phone.Until(() => PhoneHost.VisiblePage?.BindingContext == viewModel && condition());
+    /// <summary>Waits until the page of this view model is shown again, the condition holds and its loads are done.</summary>
+    public static async Task Back(BaseViewModel viewModel, Func<bool> condition)
+    {
+        await Phone.Until(() => PhoneHost.VisiblePage?.BindingContext == viewModel && condition());
+        await Settled(viewModel.GetType());
+    }
+
+    private static Task Settled(Type viewModel)
+    {
+        var quiet = 0;
+        return Phone.Until(() => (quiet = Loads.UnderWay[viewModel] > 0 ? 0 : quiet + 1) >= 2);
+    }
 
     public async ValueTask DisposeAsync()
     {
         for (var i = 0; i < 10 && PhoneHost.VisiblePage != start; i++) await NavigationService.Instance.NavigateBack();
         PhoneHost.Handler = request => { phone.Asked.Enqueue(request); return Task.FromResult<string?>(null); };
+    }
+}
+
+/// <summary>
+/// Work under way per view model type, from the app's log: navigation parameters set and StartLoadData calls, less
+/// those processed and the loads done, skipped or failed.
+/// </summary>
+sealed class Loads : TraceListener
+{
+    public static readonly Loads UnderWay = new();
+    private static readonly Regex Begins = new(@"\[(?:LOAD DATA|NAVIGATION)\] (\w+) - (?:StartLoadData called|Navigation parameters set)");
+    private static readonly Regex Ends = new(@"\[(?:LOAD DATA|NAVIGATION)\] (\w+) - (?:Data loading (?:completed|already)|Navigation parameters processed)|\[LOAD DATA ERROR\] (\w+):|\[NAVIGATION ERROR\] (\w+) - Error processing");
+    private readonly ConcurrentDictionary<string, int> _count = new();
+
+    public int this[Type viewModel] => _count.GetValueOrDefault(viewModel.Name);
+
+    public override void Write(string? message) { }
+
+    public override void WriteLine(string? message)
+    {
+        var (match, step) = Begins.Match(message ?? "") is { Success: true } begins ? (begins, 1) : (Ends.Match(message ?? ""), -1);
+        var name = match.Groups.Values.Skip(1).FirstOrDefault(group => group.Success)?.Value;
+        if (name != null) _count.AddOrUpdate(name, step, (_, count) => count + step);
     }
 }
 
@@ -71,7 +111,8 @@ public class Catalogue(Phone phone)
     [Fact]
     public async Task Categories()
     {
-        await using var app = await MasterApp.Open(phone, profile => profile.ServicesSetupCommand);
+        await using var app = await MasterApp.Open(phone);
+        await app.FromProfile(profile => profile.ServicesSetupCommand);
         var list = await app.Shown<MasterCategoryListPageViewModel>();
         list.AddCommand.Execute(null);
         var add = await app.Shown<MasterCategoryAddPageViewModel>();
@@ -86,7 +127,7 @@ public class Catalogue(Phone phone)
 
         list.EditCategoryCommand.Execute(list.Collection.First(c => c.Name == "Маникюр"));
         var edit = await app.Shown<MasterCategoryEditPageViewModel>();
-        await Phone.Until(() => edit.Name == "Маникюр");
+        Assert.Equal(("Маникюр", "Ногти"), (edit.Name, edit.Description));
         edit.Name = "Педикюр";
         edit.SaveCommand.Execute(null);
         await MasterApp.Back(list, () => list.Collection.Any(c => c.Name == "Педикюр") && list.Collection.All(c => c.Name != "Маникюр"));
@@ -106,10 +147,10 @@ public class Catalogue(Phone phone)
     [Fact]
     public async Task GroupsOfACategory()
     {
-        await using var app = await MasterApp.Open(phone, profile => profile.ServicesSetupCommand);
+        await using var app = await MasterApp.Open(phone);
         var categoryId = (await app.Post<Mobile_Category_Create_Result>("/api/category/create", new Mobile_Category_Create_Model { Name = "Волосы" })).Id;
+        await app.FromProfile(profile => profile.ServicesSetupCommand);
         var categories = await app.Shown<MasterCategoryListPageViewModel>();
-        await Phone.Until(() => categories.Collection.Any(c => c.Id == categoryId));
         categories.SelectedItemCommand.Execute(categories.Collection.First(c => c.Id == categoryId));
         var list = await app.Shown<MasterGroupListPageViewModel>();
         list.AddCommand.Execute(null);
@@ -120,7 +161,7 @@ public class Catalogue(Phone phone)
 
         list.EditGroupCommand.Execute(list.Collection.First(g => g.Name == "Стрижки"));
         var edit = await app.Shown<MasterGroupEditPageViewModel>();
-        await Phone.Until(() => edit.Name == "Стрижки");
+        Assert.Equal("Стрижки", edit.Name);
         edit.Name = "Укладки";
         edit.Description = "Праздничные";
         edit.SaveCommand.Execute(null);
@@ -142,14 +183,13 @@ public class Catalogue(Phone phone)
     [Fact]
     public async Task ServicesOfAGroup()
     {
-        await using var app = await MasterApp.Open(phone, profile => profile.ServicesSetupCommand);
+        await using var app = await MasterApp.Open(phone);
         var categoryId = (await app.Post<Mobile_Category_Create_Result>("/api/category/create", new Mobile_Category_Create_Model { Name = "Лицо" })).Id;
         await app.Post<Mobile_Group_Create_Result>("/api/group/create", new Mobile_Group_Create_Model { CategoryId = categoryId, Name = "Брови" });
+        await app.FromProfile(profile => profile.ServicesSetupCommand);
         var categories = await app.Shown<MasterCategoryListPageViewModel>();
-        await Phone.Until(() => categories.Collection.Any(c => c.Id == categoryId));
         categories.SelectedItemCommand.Execute(categories.Collection.First(c => c.Id == categoryId));
         var groups = await app.Shown<MasterGroupListPageViewModel>();
-        await Phone.Until(() => groups.Collection.Count == 1);
         groups.SelectedItemCommand.Execute(groups.Collection[0]);
         var list = await app.Shown<MasterServiceListViewModel>();
         list.AddCommand.Execute(null);
@@ -164,7 +204,7 @@ public class Catalogue(Phone phone)
         var service = list.Collection.First(s => s.Name == "Коррекция");
         list.EditServiceCommand.Execute(service);
         var edit = await app.Shown<MasterServiceEditPageViewModel>();
-        await Phone.Until(() => edit.Name == "Коррекция" && edit.IsActive);
+        Assert.Equal(("Коррекция", 1500, TimeSpan.FromMinutes(90), true), (edit.Name, edit.Price, edit.Duration, edit.IsActive));
         edit.Price = 1800;
         edit.IsActive = false;
         edit.SaveCommand.Execute(null);

@@ -16,8 +16,11 @@ public class Schedule(Phone phone)
             DateStart = day.AddHours(from), DateEnd = day.AddHours(to), Active = true
         })).Id!.Value;
 
+    /// <summary>From Profile to the schedule, then the day chosen in its date picker.</summary>
     private static async Task<MasterSlotListPageViewModel> ChooseDay(MasterApp app, DateTime day)
     {
+        if (PhoneHost.VisiblePage?.BindingContext is not MasterSlotListPageViewModel)
+            await app.FromProfile(profile => profile.MasterSlotListCommand);
         var list = await app.Shown<MasterSlotListPageViewModel>();
         list.SelectedDate = day;
         return await app.Shown<MasterSlotListPageViewModel>();
@@ -26,7 +29,7 @@ public class Schedule(Phone phone)
     [Fact]
     public async Task DaySchedule()
     {
-        await using var app = await MasterApp.Open(phone, profile => profile.MasterSlotListCommand);
+        await using var app = await MasterApp.Open(phone);
         var slot = await Slot(app, Day, 10, 11);
         var next = await Slot(app, Day.AddDays(1), 12, 13.5);
         // the list sends no MasterId: the server takes the master from the device
@@ -47,7 +50,7 @@ public class Schedule(Phone phone)
     [Fact]
     public async Task AddSlot()
     {
-        await using var app = await MasterApp.Open(phone, profile => profile.MasterSlotListCommand);
+        await using var app = await MasterApp.Open(phone);
         var day = Day.AddDays(7);
         var list = await ChooseDay(app, day);
         list.AddCommand.Execute(null);
@@ -67,7 +70,7 @@ public class Schedule(Phone phone)
     [Fact]
     public async Task EditSlot()
     {
-        await using var app = await MasterApp.Open(phone, profile => profile.MasterSlotListCommand);
+        await using var app = await MasterApp.Open(phone);
         var day = Day.AddDays(14);
         var free = await Slot(app, day, 9, 10);
         var booked = await Slot(app, day, 11, 12);
@@ -103,7 +106,7 @@ public class Schedule(Phone phone)
     [Fact]
     public async Task CopyPasteAndClearADay()
     {
-        await using var app = await MasterApp.Open(phone, profile => profile.MasterSlotListCommand);
+        await using var app = await MasterApp.Open(phone);
         var day = Day.AddDays(21);
         await Slot(app, day, 9, 10);
         await Slot(app, day, 14, 15);
@@ -120,7 +123,8 @@ public class Schedule(Phone phone)
         list.CopyScheduleCommand.Execute(null);
         await Phone.Until(() => phone.Asked.Any(q => q.Title == "Успех"));
         list.NextDayCommand.Execute(null);
-        await Phone.Until(() => list.HasCopiedData);
+        await app.Shown<MasterSlotListPageViewModel>();
+        Assert.True(list.HasCopiedData);
         list.PasteScheduleCommand.Execute(null);
         await Phone.Until(() => list.Collection.Select(s => s.TimeRange).SequenceEqual(["09:00 - 10:00", "14:00 - 15:00"])
                                 && list.Collection.All(s => s.StartTime.Date == day.AddDays(1)));
