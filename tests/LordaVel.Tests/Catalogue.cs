@@ -43,6 +43,14 @@ sealed class MasterApp(Phone phone, Page? start) : IAsyncDisposable
         return app;
     }
 
+    /// <summary>Open, then Profile and one of its commands.</summary>
+    public static async Task<MasterApp> Open(Phone phone, Func<ProfilePageViewModel, ICommand> command)
+    {
+        var app = await Open(phone);
+        await app.FromProfile(command);
+        return app;
+    }
+
     /// <summary>Opens Profile and runs one of its commands.</summary>
     public async Task FromProfile(Func<ProfilePageViewModel, ICommand> command)
     {

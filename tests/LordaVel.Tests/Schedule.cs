@@ -1,4 +1,7 @@
 using Beauty;
+using LordaVel.Infrastructure.Base.Navigation;
+using LordaVel.Infrastructure.Base.Pages.MasterAppointmentEdit;
+using LordaVel.Infrastructure.Base.Pages.MasterContactEdit;
 using LordaVel.Infrastructure.Base.Pages.MasterSlotAdd;
 using LordaVel.Infrastructure.Base.Pages.MasterSlotEdit;
 using LordaVel.Infrastructure.Base.Pages.MasterSlotList;
@@ -96,11 +99,16 @@ public class Schedule(Phone phone)
         edit.DeleteCommand.Execute(null);
         await MasterApp.Back(list, () => list.Collection.Select(s => s.SlotId).SequenceEqual([booked]));
 
-        // a booked slot shows its client
+        // a booked slot opens its client and its booking
         Assert.Equal(("Занято", "Ирина"), (list.Collection[0].StatusText, list.Collection[0].ClientName));
         list.SelectedItemCommand.Execute(list.Collection[0]);
         edit = await app.Shown<MasterSlotEditPageViewModel>();
         Assert.True(edit.HasClient);
+        edit.ViewClientCommand.Execute(null);
+        Assert.Equal("Ирина", (await app.Shown<MasterContactEditPageViewModel>()).Alias);
+        await NavigationService.Instance.NavigateBack();
+        edit.ViewBookingCommand.Execute(null);
+        Assert.Equal("Ирина", (await app.Shown<MasterAppointmentEditViewModel>()).ClientName);
     }
 
     [Fact]
