@@ -38,14 +38,36 @@ public static class PhoneHost
         Handler?.Invoke(new PhoneRequest(kind, title, message, buttons.OfType<string>().ToArray()))
         ?? Task.FromResult<string?>(null);
 
-    /// <summary>Does the platform's part of starting, on the main thread: takes the app registered by UseMauiApp, opens its window.</summary>
+    /// <summary>The token that Firebase messaging gives this phone's app (null: none).</summary>
+    public static string? FcmToken { get; set; } = $"fcm-{Guid.NewGuid():N}";
+
+    static Android.App.Activity? _activity;
+
+    /// <summary>
+    /// Does the platform's part of starting, on the main thread: takes the app registered by UseMauiApp, opens its
+    /// window, creates the app's activity, and Firebase messaging hands the app's messaging service its token.
+    /// </summary>
     public static Window Start(MauiApp app) => MainThread.InvokeOnMainThreadAsync(() =>
     {
         var application = (Application)app.Services.GetRequiredService<IApplication>();
         var window = application.CreateWindow(null);
         Transition(() => application.OpenWindow(window));
+        var types = application.GetType().Assembly.GetTypes();
+        _activity = (Android.App.Activity?)Activator.CreateInstance(types.Single(t => t.IsSubclassOf(typeof(Android.App.Activity))));
+        _activity!.Create(new Android.Content.Intent());
+        foreach (var service in types.Where(t => t.IsSubclassOf(typeof(Firebase.Messaging.FirebaseMessagingService))))
+            if (FcmToken is { } token) ((Firebase.Messaging.FirebaseMessagingService)Activator.CreateInstance(service)!).OnNewToken(token);
         return Task.FromResult(window);
     }).GetAwaiter().GetResult();
+
+    /// <summary>The person opens the app from a push notification: its data reach the activity as the intent's extras.</summary>
+    public static Task OpenFromNotification(IDictionary<string, string> data) => MainThread.InvokeOnMainThreadAsync(() =>
+    {
+        var intent = new Android.Content.Intent();
+        foreach (var (key, value) in data) intent.PutExtra(key, value);
+        _activity!.NewIntent(intent);
+        return Task.CompletedTask;
+    });
 
     /// <summary>The page the person sees: the top modal page, else the top of the window's navigation.</summary>
     public static Page? VisiblePage => Visible(Application.Current?.Windows.FirstOrDefault()?.Page);

@@ -182,6 +182,8 @@ public class Home(Phone phone)
         await NewPhone.Shown<HomePageViewModel>();
         await NewPhone.Tab("Profile");
         var profile = await NewPhone.Shown<ProfilePageViewModel>();
+        // the tab's page shows what it showed last until it has loaded this phone's user, a client
+        await Phone.Until(() => !profile.IsMasterStatus && !profile.IsLoading);
 
         await Phone.Until(() => Screen.Press("BecomeMasterCommand"));
         await Phone.Until(() => profile.IsMasterStatus && profile.MasterButtonText == "👩‍💼 Вернуться в режим клиента");

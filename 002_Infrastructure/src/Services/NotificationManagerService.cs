@@ -1,15 +1,23 @@
-using Maui.Stub;
+using Android.App;
+using Android.Content;
 
 namespace LordaVel.Services;
 
 /// <summary>
-/// Local notifications: shown by the phone (here its stand-in, PhoneHost), at notifyTime when one is given.
+/// Local notifications: shown by the phone's notification manager on the app's channel, at notifyTime when one is given.
 /// </summary>
 public class NotificationManagerService
 {
+    private const string ChannelId = "lordavel";
+    private static int _lastId;
+
     public void SendNotification(string title, string message, DateTime? notifyTime = null)
     {
+        var context = Android.App.Application.Context;
+        var manager = (NotificationManager)context.GetSystemService(Context.NotificationService)!;
+        manager.CreateNotificationChannel(new NotificationChannel(ChannelId, "LordaVel", NotificationImportance.Default));
+        var notification = new Notification.Builder(context, ChannelId).SetContentTitle(title).SetContentText(message).Build();
         var delay = notifyTime > DateTime.Now ? notifyTime.Value - DateTime.Now : TimeSpan.Zero;
-        _ = Task.Delay(delay).ContinueWith(_ => PhoneHost.Ask("notification", title, message));
+        _ = Task.Delay(delay).ContinueWith(_ => manager.Notify(Interlocked.Increment(ref _lastId), notification));
     }
 }

@@ -95,7 +95,7 @@ namespace LordaVel.Services
             {
                 if (Build.VERSION.SdkInt >= BuildVersionCodes.Tiramisu) // Android 13+
                 {
-                    var status = await Permissions.RequestAsync<Permissions.StorageWrite>();
+                    var status = await Permissions.RequestAsync<Permissions.Photos>();
                     return status == PermissionStatus.Granted;
                 }
                 else

@@ -11,6 +11,42 @@ namespace Android.App
     {
         public static Context Context { get; } = new();
     }
+
+    /// <summary>An activity: created with the intent that started it; a single-top one gets later intents in OnNewIntent.</summary>
+    public class Activity
+    {
+        public Intent? Intent { get; set; }
+
+        protected virtual void OnCreate(Android.OS.Bundle? savedInstanceState) { }
+        protected virtual void OnNewIntent(Intent? intent) { }
+        internal void Create(Intent intent) { Intent = intent; OnCreate(null); }
+        internal void NewIntent(Intent intent) { Intent = intent; OnNewIntent(intent); }
+    }
+
+    public enum NotificationImportance { Default = 3 }
+
+    public sealed class NotificationChannel(string id, string name, NotificationImportance importance);
+
+    public sealed class Notification
+    {
+        internal string? Title, Text;
+
+        public sealed class Builder(Context context, string channelId)
+        {
+            readonly Notification _notification = new();
+
+            public Builder SetContentTitle(string? title) { _notification.Title = title; return this; }
+            public Builder SetContentText(string? text) { _notification.Text = text; return this; }
+            public Notification Build() => _notification;
+        }
+    }
+
+    /// <summary>Shows notifications on the phone (PhoneHost).</summary>
+    public sealed class NotificationManager
+    {
+        public void CreateNotificationChannel(NotificationChannel channel) { }
+        public void Notify(int id, Notification notification) => _ = PhoneHost.Ask("notification", notification.Title, notification.Text);
+    }
 }
 
 namespace Android.Content
@@ -60,6 +96,8 @@ namespace Android.Content
     public sealed class Context
     {
         public const string TelephonyService = "phone";
+        public const string NotificationService = "notification";
+        readonly Android.App.NotificationManager _notifications = new();
         readonly Dictionary<string, SharedPreferences> _preferences = [];
 
         public string PackageName => PhoneHost.PackageName;
@@ -74,7 +112,20 @@ namespace Android.Content
         public Permission CheckSelfPermission(string permission) =>
             PhoneHost.Granted.Contains(permission) ? Permission.Granted : Permission.Denied;
 
-        public object? GetSystemService(string name) => name == TelephonyService ? new Android.Telephony.TelephonyManager() : null;
+        public object? GetSystemService(string name) => name switch
+        {
+            TelephonyService => new Android.Telephony.TelephonyManager(),
+            NotificationService => _notifications,
+            _ => null
+        };
+    }
+
+    public sealed class Intent
+    {
+        public Android.OS.Bundle? Extras { get; private set; }
+
+        public Intent PutExtra(string name, string? value) { (Extras ??= new()).PutString(name, value); return this; }
+        public string? GetStringExtra(string name) => Extras?.GetString(name);
     }
 }
 
@@ -113,6 +164,15 @@ namespace Android.Provider
 
 namespace Android.OS
 {
+    public sealed class Bundle
+    {
+        readonly Dictionary<string, string?> _values = [];
+
+        public void PutString(string key, string? value) => _values[key] = value;
+        public string? GetString(string key) => _values.GetValueOrDefault(key);
+        public ICollection<string> KeySet() => _values.Keys;
+    }
+
     public enum BuildVersionCodes { M = 23, P = 28, Tiramisu = 33 }
 
     public static class Build
@@ -146,4 +206,19 @@ namespace Java.Util
         public static UUID RandomUUID() => new();
         public override string ToString() => _value.ToString();
     }
+}
+
+namespace Firebase.Messaging
+{
+    /// <summary>Firebase messaging's part in the app: the phone hands it this phone's token (PhoneHost.FcmToken).</summary>
+    public class FirebaseMessagingService
+    {
+        public virtual void OnNewToken(string token) { }
+    }
+}
+
+namespace Microsoft.Maui
+{
+    /// <summary>The activity that hosts a MAUI app.</summary>
+    public class MauiAppCompatActivity : Android.App.Activity;
 }

@@ -36,6 +36,9 @@ namespace Microsoft.Maui.ApplicationModel
             else Posted.Add(action);
         }
 
+        public static Task InvokeOnMainThreadAsync(Action action) =>
+            InvokeOnMainThreadAsync(() => { action(); return Task.CompletedTask; });
+
         public static async Task InvokeOnMainThreadAsync(Func<Task> funcTask) =>
             await InvokeOnMainThreadAsync(async () => { await funcTask(); return true; });
 
@@ -65,6 +68,11 @@ namespace Microsoft.Maui.ApplicationModel
         public class StorageWrite : BasePermission
         {
             internal override string[] AndroidNames => ["android.permission.WRITE_EXTERNAL_STORAGE"];
+        }
+
+        public class Photos : BasePermission
+        {
+            internal override string[] AndroidNames => ["android.permission.READ_MEDIA_IMAGES"];
         }
 
         public class PostNotifications : BasePermission
