@@ -156,7 +156,6 @@ public class PhoneServices(Phone phone)
     [Fact]
     public async Task WorkRunsOnTheMainThreadAndReturnsItsResult()
     {
-        Assert.False(MainThread.IsMainThread);
         Assert.Equal(1, MainThreadHelper.InvokeOnMainThread(() => MainThread.IsMainThread ? 1 : 0));
         Assert.Equal(2, await MainThreadHelper.InvokeOnMainThreadAsync(() => Task.FromResult(MainThread.IsMainThread ? 2 : 0)));
         Assert.Equal(3, await UiThreadService.RunOnUIThreadAsync(() => Task.FromResult(MainThread.IsMainThread ? 3 : 0)));

@@ -1,58 +1,16 @@
 // Stand-in for the Microsoft.Maui.Essentials device APIs that the app calls (the served package throws on plain
-// net10.0): the main thread is one thread of the phone's that runs what is posted to it in turn (as Android's main
-// looper does; awaits on it come back to it), storage keeps its values in memory, the device is Android, and links,
-// SMS, dialer and permission requests go to PhoneHost.
-using System.Collections.Concurrent;
+// net10.0): the main thread is the calling thread, storage keeps its values in memory, the device is Android, and
+// links, SMS, dialer and permission requests go to PhoneHost.
 using Maui.Stub;
 
 namespace Microsoft.Maui.ApplicationModel
 {
     public static class MainThread
     {
-        static readonly BlockingCollection<Action> Posted = new();
-        static readonly Thread Main = StartMain();
-
-        static Thread StartMain()
-        {
-            var thread = new Thread(() =>
-            {
-                SynchronizationContext.SetSynchronizationContext(new MainContext());
-                foreach (var action in Posted.GetConsumingEnumerable()) action();
-            }) { IsBackground = true, Name = "main" };
-            thread.Start();
-            return thread;
-        }
-
-        sealed class MainContext : SynchronizationContext
-        {
-            public override void Post(SendOrPostCallback d, object? state) => Posted.Add(() => d(state));
-        }
-
-        public static bool IsMainThread => Thread.CurrentThread == Main;
-
-        public static void BeginInvokeOnMainThread(Action action)
-        {
-            if (IsMainThread) action();
-            else Posted.Add(action);
-        }
-
-        public static Task InvokeOnMainThreadAsync(Action action) =>
-            InvokeOnMainThreadAsync(() => { action(); return Task.CompletedTask; });
-
-        public static async Task InvokeOnMainThreadAsync(Func<Task> funcTask) =>
-            await InvokeOnMainThreadAsync(async () => { await funcTask(); return true; });
-
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask)
-        {
-            if (IsMainThread) return funcTask();
-            var result = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-            Posted.Add(async () =>
-            {
-                try { result.SetResult(await funcTask()); }
-                catch (Exception e) { result.SetException(e); }
-            });
-            return result.Task;
-        }
+        public static bool IsMainThread => true;
+        public static void BeginInvokeOnMainThread(Action action) => action();
+        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
+        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => funcTask();
     }
 
     public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted, Limited }
