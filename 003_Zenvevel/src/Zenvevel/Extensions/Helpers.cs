@@ -1112,7 +1112,7 @@ namespace Zenvevel.Extensions
             await (await async).WriteWhereStringAsync(where(value), value, encoding, cancel);
         //-------------
         public static bool ToBoolean(this string @this, bool defaultValue = false) =>
-            @this.ToNullableBoolean() ?? defaultValue;
+            @this.Trim().ToNullableBoolean() ?? defaultValue;
         public static bool? ToNullableBoolean(this string? @this, bool? defaultValue = null)
         {
             var str = @this?.Trim();
