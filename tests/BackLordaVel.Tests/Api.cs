@@ -67,9 +67,9 @@ public class Api(Server server) : IClassFixture<Server>
         var read = await Post<Mobile_Category_Read_Result>("/api/category/read", new Mobile_Category_Read_Model { CategoryId = id }, "cat");
         Assert.Equal(("Маникюр", "Руки"), (read.Name, read.Description));
         // a client's list: categories with an offered service
-        Assert.DoesNotContain(id, (await Post<Mobile_Category_List_Result[]>("/api/category/list/4/service", new Mobile_Category_List_Model(), "cat")).Select(v => v.CategoryId));
+        Assert.DoesNotContain(id, (await Post<Mobile_Category_List4Service_Result[]>("/api/category/list/4/service", new Mobile_Category_List4Service_Model(), "cat")).Select(v => v.CategoryId));
         var (offered, _, _) = await Catalogue("cat");
-        Assert.Contains(offered, (await Post<Mobile_Category_List_Result[]>("/api/category/list/4/service", new Mobile_Category_List_Model(), "cat")).Select(v => v.CategoryId!.Value));
+        Assert.Contains(offered, (await Post<Mobile_Category_List4Service_Result[]>("/api/category/list/4/service", new Mobile_Category_List4Service_Model(), "cat")).Select(v => v.CategoryId!.Value));
         Assert.Equal(id, (await Post<Mobile_Category_Delete_Result>("/api/category/delete", new Mobile_Category_Delete_Model { CategoryId = id }, "cat")).Id);
     }
 
@@ -83,7 +83,7 @@ public class Api(Server server) : IClassFixture<Server>
         Assert.Equal(id, (await Post<Mobile_Group_Update_Result>("/api/group/update", new Mobile_Group_Update_Model { GroupId = id, Name = "Тонирование", Description = "Цвет" }, "grp")).Id);
         var read = await Post<Mobile_Group_Read_Result>("/api/group/read", new Mobile_Group_Read_Model { GroupId = id }, "grp");
         Assert.Equal(("Тонирование", "Цвет"), (read.Name, read.Description));
-        var forClients = await Post<Mobile_Group_List_Result[]>("/api/group/list/4/service", new Mobile_Group_List_Model { CategoryId = category }, "grp");
+        var forClients = await Post<Mobile_Group_List4Service_Result[]>("/api/group/list/4/service", new Mobile_Group_List4Service_Model { CategoryId = category }, "grp");
         Assert.Equal(offered, Assert.Single(forClients).GroupId);
         Assert.Equal(id, (await Post<Mobile_Group_Delete_Result>("/api/group/delete", new Mobile_Group_Delete_Model { GroupId = id }, "grp")).Id);
     }
@@ -102,9 +102,9 @@ public class Api(Server server) : IClassFixture<Server>
         Assert.Equal(id, updated.ServiceId);
         var read = await Post<Mobile_Service_Read_Result>("/api/service/read", new Mobile_Service_Read_Model { ServiceId = id }, "svc");
         Assert.Equal(("Стрижка модельная", "С укладкой", 2500f, TimeSpan.FromMinutes(90)), (read.Name, read.Information, read.Price!.Value, read.Duration!.Value));
-        // a client picks this master's services; the master picking for a booking gets their own, whatever MasterId says
+        // a client picks this master's services; the master picking for a booking sends no MasterId and gets their own
         Assert.Equal(id, Assert.Single(await Post<Mobile_Service_List4Service_Result[]>("/api/service/list/4/service", new Mobile_Service_List4Service_Model { MasterId = master }, "cli")).ServiceId);
-        Assert.Equal(id, Assert.Single(await Post<Mobile_Service_List4Service_Result[]>("/api/service/list/4/master", new Mobile_Service_List4Service_Model { MasterId = Guid.NewGuid() }, "svc")).ServiceId);
+        Assert.Equal(id, Assert.Single(await Post<Mobile_Service_List4Service_Result[]>("/api/service/list/4/master", new Mobile_Service_List4Service_Model(), "svc")).ServiceId);
         Assert.Equal(id, (await Post<Mobile_Service_Delete_Result>("/api/service/delete", new Mobile_Service_Delete_Model { ServiceId = id }, "svc")).Id);
     }
 
@@ -182,13 +182,20 @@ public class Api(Server server) : IClassFixture<Server>
     public async Task MastersForAClient()
     {
         var master = await Register("mst", "89990000110", master: true, name: "Ирина");
-        await Catalogue("mst");
+        var (_, _, service) = await Catalogue("mst");
         await Register("cli", "89990000111");
         var masters = await Post<Mobile_Master_List4Service_Result[]>("/api/master/list/4/service", null, "cli");
         Assert.Contains(master, masters.Select(v => v.MasterId!.Value));
-        // the details page posts a result object carrying MasterId
-        var read = await Post<Mobile_Master_Read4Service_Result>("/api/master/read/4/service", new Mobile_Master_Read4Service_Result { MasterId = master }, "cli");
+        var read = await Post<Mobile_Master_Read4Service_Result>("/api/master/read/4/service", new Mobile_Master_Read4Service_Model { MasterId = master }, "cli");
         Assert.Equal(("Ирина", "Иванова"), (read.Name, read.Surname));
+        // the client books a two-hour slot for the one-hour service: the cart has the service, its price and its duration
+        var slot = (await Post<Mobile_Slot_Create_Result>("/api/slot/create", new Mobile_Slot_Create_Model { DateStart = Day.AddHours(16), DateEnd = Day.AddHours(18), Active = true }, "mst")).Id;
+        var cart = (await Post<Mobile_BookingCart_Create_Result>("/api/bookingcart/create/4/service", new Mobile_BookingCart_Create_Model
+        {
+            MasterId = master, SlotId = slot, ServiceIds = [service]
+        }, "cli")).BookingCartId;
+        var booked = await Post<Mobile_BookingCart_Read_Result>("/api/bookingcart/read", new Mobile_BookingCart_Read_Model { BookingCartId = cart }, "cli");
+        Assert.Equal(("Стрижка", 1500f, TimeSpan.FromHours(1)), (Assert.Single(booked.Services!)!.Name, booked.Price!.Value, booked.Duration!.Value));
     }
 
     [Fact]

@@ -69,7 +69,7 @@ public class CategoryJob : Db
         var list = await Cmd.run(new Mobile_Category_List_Model { DeviceId = "dev-a" });
         Assert.Equal(id, Assert.Single(list)!.CategoryId);
         Assert.Equal(id, (await Cmd.run(new Mobile_Category_Update_Model { DeviceId = "dev-a", CategoryId = id, Name = "Причёски" })).Id);
-        var read = await Cmd.run(new Mobile_Category_Read_Model { CategoryId = id });
+        var read = await Cmd.run(new Mobile_Category_Read_Model { DeviceId = "dev-a", CategoryId = id });
         Assert.Equal("Причёски", read.Name);
         Assert.Null(read.Description);
 
@@ -93,9 +93,9 @@ public class GroupJob : Db
         await User("dev-a", "89990000001", master: true);
         var category = (await Cmd.run(new Mobile_Category_Create_Model { DeviceId = "dev-a", Name = "Волосы" })).Id;
         var id = (await Cmd.run(new Mobile_Group_Create_Model { DeviceId = "dev-a", CategoryId = category, Name = "Стрижки" })).Id;
-        Assert.Equal(id, Assert.Single(await Cmd.run(new Mobile_Group_List_Model { CategoryId = category }))!.GroupId);
+        Assert.Equal(id, Assert.Single(await Cmd.run(new Mobile_Group_List_Model { DeviceId = "dev-a", CategoryId = category }))!.GroupId);
         Assert.Equal(id, (await Cmd.run(new Mobile_Group_Update_Model { DeviceId = "dev-a", GroupId = id, Name = "Укладки", Description = "Вечерние" })).Id);
-        var read = await Cmd.run(new Mobile_Group_Read_Model { GroupId = id });
+        var read = await Cmd.run(new Mobile_Group_Read_Model { DeviceId = "dev-a", GroupId = id });
         Assert.Equal((category, "Укладки", "Вечерние"), (read.CategoryId, read.Name, read.Description));
 
         Assert.Empty(await Cmd.run(new Mobile_Group_List4Service_Model { CategoryId = category }));
@@ -103,7 +103,7 @@ public class GroupJob : Db
         Assert.Equal(id, Assert.Single(await Cmd.run(new Mobile_Group_List4Service_Model { CategoryId = category }))!.GroupId);
 
         Assert.Equal(id, (await Cmd.run(new Mobile_Group_Delete_Model { DeviceId = "dev-a", GroupId = id })).Id);
-        Assert.Empty(await Cmd.run(new Mobile_Group_List_Model { CategoryId = category }));
+        Assert.Empty(await Cmd.run(new Mobile_Group_List_Model { DeviceId = "dev-a", CategoryId = category }));
     }
 }
 
@@ -212,9 +212,9 @@ public class SlotJob : Db
         {
             DeviceId = "dev-a", SlotId = late, DateStart = Day.AddHours(12), DateEnd = Day.AddHours(13), Active = true
         })).Id);
-        var read = await Cmd.run(new Mobile_Slot_Read_Model { SlotId = late });
+        var read = await Cmd.run(new Mobile_Slot_Read_Model { DeviceId = "dev-a", SlotId = late });
         Assert.Equal((Day.AddHours(12), Day.AddHours(13)), (read.DateStart!.Value, read.DateEnd!.Value));
-        var read4Master = await Cmd.run(new Mobile_Slot_Read4Master_Model { SlotId = late });
+        var read4Master = await Cmd.run(new Mobile_Slot_Read4Master_Model { DeviceId = "dev-a", SlotId = late });
         Assert.Equal(late, read4Master.Id);
         Assert.Null(read4Master.UserId);
         Assert.Equal(early, (await Cmd.run(new Mobile_Slot_GetPrevSlot_Model { SlotId = late })).SlotId);
@@ -251,9 +251,9 @@ public class BookingCartJob : Db
             DeviceId = "dev-m", UserId = client, SlotId = slot, ServiceIds = [cut], DateStart = Day.AddHours(10),
             Duration = TimeSpan.FromMinutes(60), Alias = "", Male = false
         })).BookingCartId;
-        Assert.Equal(wash, Assert.Single(await Cmd.run(new Mobile_BookingService_Create4BookingCart_Model { BookingCartId = cart, ServiceIds = [wash] }))!.ServiceId);
+        Assert.Equal(wash, Assert.Single(await Cmd.run(new Mobile_BookingService_Create4BookingCart_Model { DeviceId = "dev-m", BookingCartId = cart, ServiceIds = [wash] }))!.ServiceId);
 
-        var read = await Cmd.run(new Mobile_BookingCart_Read_Model { BookingCartId = cart });
+        var read = await Cmd.run(new Mobile_BookingCart_Read_Model { DeviceId = "dev-m", BookingCartId = cart });
         Assert.Equal((client, "Мария", Day.AddHours(10), 2000f), (read.ClientId!.Value, read.ClientName, read.DateStart!.Value, read.Price!.Value));
         Assert.Equal(TimeSpan.FromMinutes(90), read.Duration);
         Assert.Equal(["Мытьё", "Стрижка"], read.Services!.Select(v => v!.Name));
@@ -264,11 +264,11 @@ public class BookingCartJob : Db
         Assert.Single(await Cmd.run(new Mobile_BookingCart_List_Model { DeviceId = "dev-m", UserId = client }));
         var booked = (await Cmd.run(new Mobile_Slot_List_Model { DeviceId = "dev-m", Date = Day })).Single(v => v!.SlotId == slot)!;
         Assert.Equal((true, "Мария"), (booked.IsBooking!.Value, booked.UserName));
-        var bySlot = await Cmd.run(new Mobile_Slot_Read4Master_Model { SlotId = slot });
+        var bySlot = await Cmd.run(new Mobile_Slot_Read4Master_Model { DeviceId = "dev-m", SlotId = slot });
         Assert.Equal((client, cart, Day.AddHours(11.5)), (bySlot.UserId!.Value, bySlot.BookingCartId!.Value, bySlot.SlotDateEnd!.Value));
 
         Assert.Equal(cart, (await Cmd.run(new Mobile_BookingCart_Update_Model { DeviceId = "dev-m", BookingCartId = cart, DateStart = Day.AddHours(10.25), Active = true })).Id);
-        Assert.Equal(Day.AddHours(10.25), (await Cmd.run(new Mobile_BookingCart_Read_Model { BookingCartId = cart })).DateStart);
+        Assert.Equal(Day.AddHours(10.25), (await Cmd.run(new Mobile_BookingCart_Read_Model { DeviceId = "dev-m", BookingCartId = cart })).DateStart);
         await Cmd.run(new Mobile_BookingCart_Update_Model { DeviceId = "dev-m", BookingCartId = cart, DateStart = Day.AddHours(10.25), Active = false });
         Assert.Empty(await Cmd.run(new Mobile_BookingCart_List_Model { DeviceId = "dev-m" }));
     }
@@ -290,7 +290,7 @@ public class RenderedCartJob : Db
         var rendered = (await Cmd.run(new Mobile_RenderedCart_Create_Model { DeviceId = "dev-m", BookingCartId = cart, Comment = "Всё хорошо" })).Id;
         var read = await Cmd.run(new Mobile_RenderedCart_Read_Model { RenderedCartId = rendered });
         Assert.Equal((cart, client, "Мария", 1500f, "Всё хорошо"), (read.BookingCartId!.Value, read.ClientId!.Value, read.ClientName, read.Price!.Value, read.Comment));
-        var services = await Cmd.run(new Mobile_RenderedService_Create4RenderedCart_Model { RenderedCartId = rendered, ServiceIds = [cut] });
+        var services = await Cmd.run(new Mobile_RenderedService_Create4RenderedCart_Model { DeviceId = "dev-m", RenderedCartId = rendered, ServiceIds = [cut] });
         Assert.Equal(cut, Assert.Single(services)!.ServiceId);
     }
 }

@@ -10,6 +10,7 @@ public class Rules : Db
         var id = (await Cmd.run(new Mobile_Category_Create_Model { DeviceId = "dev-a", Name = "Волосы" })).Id;
 
         Assert.Empty(await Cmd.run(new Mobile_Category_List_Model { DeviceId = "dev-b" }));
+        Assert.Null(await Cmd.run(new Mobile_Category_Read_Model { DeviceId = "dev-b", CategoryId = id }));
         Assert.Null(await Cmd.run(new Mobile_Category_Update_Model { DeviceId = "dev-b", CategoryId = id, Name = "Чужое" }));
         Assert.Null(await Cmd.run(new Mobile_Group_Create_Model { DeviceId = "dev-b", CategoryId = id, Name = "Чужое" }));
         Assert.Null(await Cmd.run(new Mobile_Category_Delete_Model { DeviceId = "dev-b", CategoryId = id }));
@@ -43,7 +44,7 @@ public class Rules : Db
         })).BookingCartId;
         var contact = Assert.Single(await Cmd.run(new Mobile_Contact_List4Master_Model { DeviceId = "dev-m" }))!;
         Assert.Equal(("Ольга", "89990000005"), (contact.Alias, contact.Phone));
-        Assert.Equal(contact.UserId, (await Cmd.run(new Mobile_BookingCart_Read_Model { BookingCartId = cart })).ClientId);
+        Assert.Equal(contact.UserId, (await Cmd.run(new Mobile_BookingCart_Read_Model { DeviceId = "dev-m", BookingCartId = cart })).ClientId);
 
         var slots = await Cmd.run(new Mobile_Slot_List_Model { DeviceId = "dev-m", MasterId = Guid.Empty, Date = Day });
         Assert.Equal([(Day.AddHours(9), false), (Day.AddHours(15), true)], slots.Select(v => (v!.DateStart!.Value, v.IsBooking!.Value)));
@@ -67,7 +68,7 @@ public class Rules : Db
 
         // the current user (dev-c) is the client; start and duration come from the slot and the services
         var cart = (await Cmd.run(new Mobile_BookingCart_Create_Model { DeviceId = "dev-c", MasterId = master, SlotId = slot, ServiceIds = [cut] })).BookingCartId;
-        var read = await Cmd.run(new Mobile_BookingCart_Read_Model { BookingCartId = cart });
+        var read = await Cmd.run(new Mobile_BookingCart_Read_Model { DeviceId = "dev-c", BookingCartId = cart });
         Assert.Equal((client, Day.AddHours(10), TimeSpan.FromMinutes(45), 1500f), (read.ClientId!.Value, read.DateStart!.Value, read.Duration!.Value, read.Price!.Value));
 
         var mine = Assert.Single(await Cmd.run(new Mobile_BookingCart_List_Model { DeviceId = "dev-c" }))!;

@@ -11,6 +11,8 @@ using LordaVel.Infrastructure.Base.Pages.ClientServiceList4Master;
 using LordaVel.Infrastructure.Base.Pages.ClientSlotList;
 using LordaVel.Infrastructure.Base.Pages.MasterAppointmentConfirmation;
 using LordaVel.Infrastructure.Base.Pages.MasterAppointmentEdit;
+using LordaVel.Infrastructure.Base.Pages.MasterContactEdit;
+using LordaVel.Infrastructure.Base.Pages.MasterContactList;
 using LordaVel.Infrastructure.Base.Pages.MasterSelectServiceList;
 using LordaVel.Infrastructure.Base.Pages.MasterSelectSlotList;
 using Maui.Stub;
@@ -76,6 +78,15 @@ public class Appointments(Phone phone)
         Assert.True(Screen.Press("ConfirmAppointmentCommand"));
         await MasterApp.Back(home, () => home.PendingAppointments.Any(a => a is { UserName: "Дина", Price: 1200 }
                                                                          && a.DateStart == Day.AddHours(12.5) && a.Duration == TimeSpan.FromMinutes(90)));
+
+        // from the new contact's "+": the master's own services again
+        home.HomeTiles.First(t => t.Title == "Мои клиенты").Command!.Execute(null);
+        var contacts = await app.Shown<MasterContactListPageViewModel>();
+        await Phone.Until(() => contacts.Collection.Any(c => c.Alias == "Дина"));
+        Screen.Press("SelectedItemCommand", contacts.Collection.First(c => c.Alias == "Дина"));
+        await app.Shown<MasterContactEditPageViewModel>();
+        Screen.Press("CreateAppointmentCommand");
+        Assert.Contains((await app.Shown<MasterSelectServiceListViewModel>()).Collection, s => s.Name == "Ламинирование");
     }
 
     [Fact]
@@ -153,7 +164,8 @@ public class Appointments(Phone phone)
         // the slot is taken, and the booking is the client's
         await MasterApp.Back(slots, () => slots.Collection.Count == 0);
         var booked = await app.Post<Mobile_BookingCart_List_Result[]>("/api/bookingcart/list/4/home", new Mobile_BookingCart_List_Model { UserId = master });
-        Assert.Contains(booked, b => b is { IsMaster: false, ServiceName: "Ресницы", Price: 2500, UserName: "Лана Брова" } && b.DateStart == day.AddHours(14));
+        Assert.Contains(booked, b => b is { IsMaster: false, ServiceName: "Ресницы", Price: 2500, UserName: "Лана Брова" }
+                                     && b.DateStart == day.AddHours(14) && b.Duration == TimeSpan.FromMinutes(90));
     }
 
     [Fact]

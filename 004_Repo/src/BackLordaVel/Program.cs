@@ -65,8 +65,7 @@ Run("/api/service/update", (C c, Mobile_Service_Update_Model m) => c.run(m));
 Run("/api/service/delete", (C c, Mobile_Service_Delete_Model m) => c.run(m));
 Run("/api/service/list", (C c, Mobile_Service_List_Model m) => c.run(m));
 Run("/api/service/list/4/service", (C c, Mobile_Service_List4Service_Model m) => c.run(m));
-// the master choosing services for a booking: their own services, whatever MasterId the page sends
-Run("/api/service/list/4/master", (C c, Mobile_Service_List4Service_Model m) => c.run(new Mobile_Service_List4Service_Model { DeviceId = m.DeviceId }));
+Run("/api/service/list/4/master", (C c, Mobile_Service_List4Service_Model m) => c.run(m));
 
 Run("/api/master/list/4/service", (C c, Mobile_Master_List4Service_Model m) => c.run(m));
 Run("/api/master/read/4/service", (C c, Mobile_Master_Read4Service_Model m) => c.run(m));
@@ -88,8 +87,16 @@ Run("/api/contact/list/4/master", (C c, Mobile_Contact_List4Master_Model m) => c
 Run("/api/contact/list/4/coming", (C c, Mobile_Contact_List4Coming_Model m) => c.run(m));
 
 Run("/api/bookingcart/create/4/master", (C c, Mobile_BookingCart_Create_Model m) => c.run(m));
-// the client booking a master's slot (MasterId given: the caller is the client)
-Run("/api/bookingcart/create/4/service", (C c, Mobile_BookingCart_Create_Model m) => c.run(m));
+// the client booking a master's slot (MasterId given: the caller is the client): the cart with no services and no
+// duration of its own, then its services, which add their price and duration to it; both or neither
+Run("/api/bookingcart/create/4/service", async (C c, Mobile_BookingCart_Create_Model m) =>
+{
+	await c.WithTransaction();
+	var cart = await c.run(new Mobile_BookingCart_Create_Model { DeviceId = m.DeviceId, MasterId = m.MasterId, SlotId = m.SlotId, ServiceIds = [], Duration = TimeSpan.Zero });
+	await c.run(new Mobile_BookingService_Create4BookingCart_Model { DeviceId = m.DeviceId, BookingCartId = cart.BookingCartId, ServiceIds = m.ServiceIds });
+	await c.Commit();
+	return cart;
+});
 Run("/api/bookingcart/read", (C c, Mobile_BookingCart_Read_Model m) => c.run(m));
 Run("/api/bookingcart/update/4/master", (C c, Mobile_BookingCart_Update_Model m) => c.run(m));
 Run("/api/bookingcart/list/4/home", (C c, Mobile_BookingCart_List_Model m) => c.run(m));

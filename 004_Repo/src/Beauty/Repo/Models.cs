@@ -41,6 +41,7 @@ public class Mobile_BookingCart_List_Result
 public class Mobile_BookingCart_Read_Model
 {
     public Guid? BookingCartId { get; set; }
+    public string? DeviceId { get; set; }
 }
 
 public class Mobile_BookingCart_Read_Services_Result
@@ -96,6 +97,7 @@ public class Mobile_BookingService_Create4BookingCart_Model
 {
     public Guid? BookingCartId { get; set; }
     public Guid?[] ServiceIds { get; set; }
+    public string? DeviceId { get; set; }
 }
 
 public class Mobile_BookingService_Create4BookingCart_Result
@@ -153,6 +155,7 @@ public class Mobile_Category_List4Service_Result
 public class Mobile_Category_Read_Model
 {
     public Guid? CategoryId { get; set; }
+    public string? DeviceId { get; set; }
 }
 
 public class Mobile_Category_Read_Result
@@ -336,6 +339,7 @@ public class Mobile_Group_Delete_Result
 public class Mobile_Group_List_Model
 {
     public Guid? CategoryId { get; set; }
+    public string? DeviceId { get; set; }
 }
 
 public class Mobile_Group_List_Result
@@ -360,6 +364,7 @@ public class Mobile_Group_List4Service_Result
 public class Mobile_Group_Read_Model
 {
     public Guid? GroupId { get; set; }
+    public string? DeviceId { get; set; }
 }
 
 public class Mobile_Group_Read_Result
@@ -487,6 +492,7 @@ public class Mobile_RenderedService_Create4RenderedCart_Model
 {
     public Guid? RenderedCartId { get; set; }
     public Guid?[] ServiceIds { get; set; }
+    public string? DeviceId { get; set; }
 }
 
 public class Mobile_RenderedService_Create4RenderedCart_Result
@@ -698,6 +704,7 @@ public class Mobile_Slot_List4Service_Result
 public class Mobile_Slot_Read_Model
 {
     public Guid? SlotId { get; set; }
+    public string? DeviceId { get; set; }
 }
 
 public class Mobile_Slot_Read_Result
@@ -711,6 +718,7 @@ public class Mobile_Slot_Read_Result
 public class Mobile_Slot_Read4Master_Model
 {
     public Guid? SlotId { get; set; }
+    public string? DeviceId { get; set; }
 }
 
 public class Mobile_Slot_Read4Master_Result

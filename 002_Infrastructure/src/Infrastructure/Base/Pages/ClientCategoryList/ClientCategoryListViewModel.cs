@@ -8,11 +8,11 @@ public class ClientCategoryListViewModel : TemplateViewModels.RefreshingCollecti
 
     protected override async Task CollectionLoadData()
     {
-        var apiResponse = await this.CallApiPost<Mobile_Category_List_Result[]>(
-            "/api/category/list/4/service", new Mobile_Category_List_Model()
+        var apiResponse = await this.CallApiPost<Mobile_Category_List4Service_Result[]>(
+            "/api/category/list/4/service", new Mobile_Category_List4Service_Model()
         );
 
-        ViewModels.Helper.UpdateCollection<Mobile_Category_List_Result, ServiceCategoryItem>(apiResponse.Data,
+        ViewModels.Helper.UpdateCollection<Mobile_Category_List4Service_Result, ServiceCategoryItem>(apiResponse.Data,
             Collection,
             (item, read) =>
             {

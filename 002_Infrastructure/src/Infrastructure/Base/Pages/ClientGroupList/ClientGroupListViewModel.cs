@@ -19,12 +19,12 @@ public class ClientGroupListViewModel : TemplateViewModels.RefreshingCollectionV
 
     protected override async Task CollectionLoadData()
     {
-        var apiResponse = await this.CallApiPost<Mobile_Group_List_Result[]>(
+        var apiResponse = await this.CallApiPost<Mobile_Group_List4Service_Result[]>(
             "/api/group/list/4/service",
-            new Mobile_Group_List_Model { CategoryId = _categoryId }
+            new Mobile_Group_List4Service_Model { CategoryId = _categoryId }
         );
 
-        ViewModels.Helper.UpdateCollection<Mobile_Group_List_Result, GroupItem>(apiResponse.Data, Collection,
+        ViewModels.Helper.UpdateCollection<Mobile_Group_List4Service_Result, GroupItem>(apiResponse.Data, Collection,
             (item, read) =>
             {
                 item.Id = read.GroupId!.Value;

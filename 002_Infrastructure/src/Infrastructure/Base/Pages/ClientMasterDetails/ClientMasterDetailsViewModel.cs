@@ -69,7 +69,7 @@ public class ClientMasterDetailsViewModel : ViewModels.BaseViewModel
 
             var response = await this.CallApiPost<Mobile_Master_Read4Service_Result>(
                 "/api/master/read/4/service",
-                new Mobile_Master_Read4Service_Result
+                new Mobile_Master_Read4Service_Model
                 {
                     MasterId = _masterId
                 });

@@ -45,10 +45,7 @@ public class MasterSelectServiceListViewModel : RefreshingCollectionViewModel<Se
     {
         try
         {
-            var response = await CallApiPost<Mobile_Service_List4Service_Result[]>("/api/service/list/4/master", new Mobile_Service_List4Service_Model
-            {
-                MasterId = _clientId
-            });
+            var response = await CallApiPost<Mobile_Service_List4Service_Result[]>("/api/service/list/4/master", new Mobile_Service_List4Service_Model());
 
             Helper.UpdateCollection<Mobile_Service_List4Service_Result, ServiceViewModel>(response.Data, Collection, (item, read) => 
             {

@@ -1,4 +1,4 @@
--- The cart with the client's name (the master's alias for the contact first)
+-- The cart with the client's name (the master's alias for the contact first), when the current user is its master or client
 select bc.id as "BookingCartId" /*Property Guid BookingCartId*/,
        bc.client_id as "ClientId" /*Property Guid ClientId*/,
        coalesce(ct.alias, concat_ws(' ', u.name, u.surname)) as "ClientName" /*Property string ClientName*/,
@@ -9,7 +9,8 @@ select bc.id as "BookingCartId" /*Property Guid BookingCartId*/,
 from beauty.booking_carts bc
 join beauty.users u on u.id = bc.client_id
 left join beauty.contacts ct on ct.master_id = bc.master_id and ct.user_id = bc.client_id
-where bc.id = :BookingCartId::uuid;
+where bc.id = :BookingCartId::uuid
+  and (select d.user_id from beauty.devices d where d.code = :DeviceId::text) in (bc.master_id, bc.client_id);
 /*Return object @result*/
 
 -- its services

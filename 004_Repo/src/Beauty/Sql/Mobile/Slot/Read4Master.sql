@@ -17,5 +17,6 @@ left join lateral (
     left join beauty.contacts ct on ct.master_id = bc.master_id and ct.user_id = bc.client_id
     where bc.slot_id = s.id and bc.active
     limit 1) b on true
-where s.id = :SlotId::uuid;
+where s.id = :SlotId::uuid
+  and s.master_id = (select d.user_id from beauty.devices d where d.code = :DeviceId::text);
 /*Return object @result*/
