@@ -34,7 +34,7 @@ public static class PhoneHost
     /// <summary>Android permissions the person has granted.</summary>
     internal static HashSet<string> Granted { get; } = [];
 
-    public static Task<string?> Ask(string kind, string? title, string? message, params string?[] buttons) =>
+    internal static Task<string?> Ask(string kind, string? title, string? message, params string?[] buttons) =>
         Handler?.Invoke(new PhoneRequest(kind, title, message, buttons.OfType<string>().ToArray()))
         ?? Task.FromResult<string?>(null);
 

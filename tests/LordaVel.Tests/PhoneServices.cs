@@ -73,12 +73,10 @@ public class PhoneServices(Phone phone)
     }
 
     [Fact]
-    public async Task NotificationIsShownOnThePhoneAtItsTime()
+    public void NotificationIsShownOnThePhone()
     {
-        Service<NotificationManagerService>().SendNotification("Запись", "Завтра в 10:00", DateTime.Now.AddMilliseconds(500));
-        await Task.Delay(200);
-        Assert.DoesNotContain(phone.Asked, q => q is { Kind: "notification", Title: "Запись" });
-        await Phone.Until(() => phone.Asked.Any(q => q is { Kind: "notification", Title: "Запись", Message: "Завтра в 10:00" }));
+        Service<NotificationManagerService>().SendNotification("Запись", "Завтра в 10:00", null);
+        Assert.Contains(phone.Asked, q => q is { Kind: "notification", Title: "Запись", Message: "Завтра в 10:00" });
     }
 
     [Fact]

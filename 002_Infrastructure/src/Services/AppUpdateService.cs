@@ -1,10 +1,10 @@
-using Maui.Stub;
+using Android.Content;
 
 namespace LordaVel.Services;
 
 /// <summary>
 /// App updates: asks the server for the newest version, downloads its package (reporting the percent received; the
-/// download can be cancelled) and hands it to the phone's package installer (here its stand-in, PhoneHost).
+/// download can be cancelled) and hands it to the phone's package installer.
 /// </summary>
 public class AppUpdateService
 {
@@ -63,8 +63,13 @@ public class AppUpdateService
     }
 
     /// <summary>Hands the downloaded package to the phone's package installer.</summary>
-    public async Task InstallUpdateAsync() =>
-        await PhoneHost.Ask("install", "LordaVel", _package ?? throw new InvalidOperationException("No update has been downloaded"), "Install");
+    public Task InstallUpdateAsync()
+    {
+        var file = Android.Net.Uri.FromFile(new Java.IO.File(_package ?? throw new InvalidOperationException("No update has been downloaded")));
+        Android.App.Application.Context.StartActivity(new Intent(Intent.ActionView).SetDataAndType(file, "application/vnd.android.package-archive")
+            .AddFlags(ActivityFlags.NewTask));
+        return Task.CompletedTask;
+    }
 
     public Task CancelDownloadAsync()
     {

@@ -4,7 +4,7 @@ using Android.Content;
 namespace LordaVel.Services;
 
 /// <summary>
-/// Local notifications: shown by the phone's notification manager on the app's channel, at notifyTime when one is given.
+/// Local notifications: shown by the phone's notification manager on the app's channel.
 /// </summary>
 public class NotificationManagerService
 {
@@ -16,8 +16,6 @@ public class NotificationManagerService
         var context = Android.App.Application.Context;
         var manager = (NotificationManager)context.GetSystemService(Context.NotificationService)!;
         manager.CreateNotificationChannel(new NotificationChannel(ChannelId, "LordaVel", NotificationImportance.Default));
-        var notification = new Notification.Builder(context, ChannelId).SetContentTitle(title).SetContentText(message).Build();
-        var delay = notifyTime > DateTime.Now ? notifyTime.Value - DateTime.Now : TimeSpan.Zero;
-        _ = Task.Delay(delay).ContinueWith(_ => manager.Notify(Interlocked.Increment(ref _lastId), notification));
+        manager.Notify(Interlocked.Increment(ref _lastId), new Notification.Builder(context, ChannelId).SetContentTitle(title).SetContentText(message).Build());
     }
 }

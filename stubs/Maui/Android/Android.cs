@@ -1,6 +1,7 @@
 // Stand-in for the Android SDK types that the app's Android code calls: the application context with its content
 // resolver (ANDROID_ID), package manager (the installed version), shared preferences (kept in memory), permission
-// checks and telephony, Build.VERSION, Java's UUID. Values come from PhoneHost.
+// checks and telephony, activities started (a package to view goes to the package installer), Build.VERSION, Java's
+// UUID and File. Values come from PhoneHost.
 using Android.Content;
 using Android.Content.PM;
 using Maui.Stub;
@@ -53,12 +54,13 @@ namespace Android.Content
 {
     public enum FileCreationMode { Private }
 
+    [Flags] public enum ActivityFlags { NewTask = 0x10000000 }
+
     public sealed class ContentResolver;
 
     public interface ISharedPreferencesEditor
     {
         ISharedPreferencesEditor PutString(string key, string? value);
-        ISharedPreferencesEditor Remove(string key);
         void Apply();
     }
 
@@ -84,7 +86,6 @@ namespace Android.Content
             readonly List<Action<Dictionary<string, string?>>> _changes = [];
 
             public ISharedPreferencesEditor PutString(string key, string? value) { _changes.Add(v => v[key] = value); return this; }
-            public ISharedPreferencesEditor Remove(string key) { _changes.Add(v => v.Remove(key)); return this; }
 
             public void Apply()
             {
@@ -118,11 +119,25 @@ namespace Android.Content
             NotificationService => _notifications,
             _ => null
         };
+
+        /// <summary>The phone opens the intent: a package to view goes to its package installer (PhoneHost "install").</summary>
+        public void StartActivity(Intent intent)
+        {
+            if (intent is { Action: Intent.ActionView, Type: "application/vnd.android.package-archive" })
+                _ = PhoneHost.Ask("install", null, intent.Data?.Path, "Install");
+        }
     }
 
-    public sealed class Intent
+    public sealed class Intent(string? action = null)
     {
+        public const string ActionView = "android.intent.action.VIEW";
+        public string? Action => action;
+        public Android.Net.Uri? Data { get; private set; }
+        public string? Type { get; private set; }
         public Android.OS.Bundle? Extras { get; private set; }
+
+        public Intent SetDataAndType(Android.Net.Uri? data, string? type) { (Data, Type) = (data, type); return this; }
+        public Intent AddFlags(ActivityFlags flags) => this;
 
         public Intent PutExtra(string name, string? value) { (Extras ??= new()).PutString(name, value); return this; }
         public string? GetStringExtra(string name) => Extras?.GetString(name);
@@ -194,6 +209,24 @@ namespace Android.Telephony
     {
         public string? Imei => null;
         public string? Meid => null;
+    }
+}
+
+namespace Android.Net
+{
+    public sealed class Uri
+    {
+        public string? Path { get; private init; }
+
+        public static Uri FromFile(Java.IO.File file) => new() { Path = file.Path };
+    }
+}
+
+namespace Java.IO
+{
+    public sealed class File(string path)
+    {
+        public string Path => path;
     }
 }
 

@@ -15,10 +15,7 @@ namespace Microsoft.Maui
         void DisconnectHandler();
     }
 
-    public readonly struct SizeRequest(Size request)
-    {
-        public Size Request { get; } = request;
-    }
+    public readonly struct SizeRequest(Size request);
 }
 
 namespace Microsoft.Maui.Controls
@@ -83,11 +80,10 @@ namespace Microsoft.Maui.Controls
 
     public readonly record struct LayoutOptions(int Alignment)
     {
-        public static readonly LayoutOptions Fill = new(0);
         public static readonly LayoutOptions Center = new(1);
     }
 
-    public enum FontAttributes { None, Bold, Italic }
+    public enum FontAttributes { Bold = 1 }
 
     public class View : VisualElement
     {
@@ -123,10 +119,7 @@ namespace Microsoft.Maui.Controls
         public double FontSize { get => (double)GetValue(FontSizeProperty)!; set => SetValue(FontSizeProperty, value); }
     }
 
-    public class CheckedChangedEventArgs(bool value) : EventArgs
-    {
-        public bool Value { get; } = value;
-    }
+    public class CheckedChangedEventArgs : EventArgs;
 
     public class CheckBox : View
     {
@@ -139,7 +132,7 @@ namespace Microsoft.Maui.Controls
             {
                 if (field == value) return;
                 field = value;
-                CheckedChanged?.Invoke(this, new CheckedChangedEventArgs(value));
+                CheckedChanged?.Invoke(this, new CheckedChangedEventArgs());
             }
         }
     }

@@ -30,7 +30,6 @@ namespace Microsoft.Maui.Controls
 
     public class Window
     {
-        public Window() { }
         public Window(Page page) => Page = page;
 
         public Page? Page

@@ -13,7 +13,7 @@ namespace Microsoft.Maui.ApplicationModel
         public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => funcTask();
     }
 
-    public enum PermissionStatus { Unknown, Denied, Disabled, Granted, Restricted, Limited }
+    public enum PermissionStatus { Denied, Granted }
 
     public static class Permissions
     {
@@ -105,7 +105,7 @@ namespace Microsoft.Maui.Devices
 
 namespace Microsoft.Maui.Networking
 {
-    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+    public enum NetworkAccess { None, Internet }
 
     public interface IConnectivity
     {
@@ -123,12 +123,8 @@ namespace Microsoft.Maui.Storage
 {
     public static class Preferences
     {
-        static readonly Dictionary<string, object> Values = [];
-
-        public static void Clear()
-        {
-            lock (Values) Values.Clear();
-        }
+        /// <summary>The app keeps nothing in Preferences, so there is nothing to clear.</summary>
+        public static void Clear() { }
     }
 
     public static class SecureStorage
