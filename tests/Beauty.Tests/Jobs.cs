@@ -288,7 +288,7 @@ public class RenderedCartJob : Db
         })).BookingCartId;
 
         var rendered = (await Cmd.run(new Mobile_RenderedCart_Create_Model { DeviceId = "dev-m", BookingCartId = cart, Comment = "Всё хорошо" })).Id;
-        var read = await Cmd.run(new Mobile_RenderedCart_Read_Model { RenderedCartId = rendered });
+        var read = await Cmd.run(new Mobile_RenderedCart_Read_Model { DeviceId = "dev-m", RenderedCartId = rendered });
         Assert.Equal((cart, client, "Мария", 1500f, "Всё хорошо"), (read.BookingCartId!.Value, read.ClientId!.Value, read.ClientName, read.Price!.Value, read.Comment));
         var services = await Cmd.run(new Mobile_RenderedService_Create4RenderedCart_Model { DeviceId = "dev-m", RenderedCartId = rendered, ServiceIds = [cut] });
         Assert.Equal(cut, Assert.Single(services)!.ServiceId);

@@ -474,6 +474,7 @@ public class Mobile_RenderedCart_Create_Result
 public class Mobile_RenderedCart_Read_Model
 {
     public Guid? RenderedCartId { get; set; }
+    public string? DeviceId { get; set; }
 }
 
 public class Mobile_RenderedCart_Read_Result

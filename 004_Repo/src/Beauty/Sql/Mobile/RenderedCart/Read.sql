@@ -9,5 +9,6 @@ select rc.id as "RenderedCartId" /*Property Guid RenderedCartId*/,
 from beauty.rendered_carts rc
 join beauty.users u on u.id = rc.client_id
 left join beauty.contacts ct on ct.master_id = rc.master_id and ct.user_id = rc.client_id
-where rc.id = :RenderedCartId::uuid;
+where rc.id = :RenderedCartId::uuid
+  and rc.master_id = (select d.user_id from beauty.devices d where d.code = :DeviceId::text);
 /*Return object @result*/
