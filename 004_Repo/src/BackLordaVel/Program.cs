@@ -102,10 +102,14 @@ Run("/api/bookingcart/update/4/master", (C c, Mobile_BookingCart_Update_Model m)
 Run("/api/bookingcart/list/4/home", (C c, Mobile_BookingCart_List_Model m) => c.run(m));
 Run("/api/bookingcart/list/4/master", (C c, Mobile_BookingCart_List_Model m) => c.run(m));
 
+// The app's package (Config.AppUpdateEndpoint in the app): the link in invitations and the update's default download
+const string download = "/api/appupdate/download";
+string DownloadLink() => app.Urls.First() + download;
+
 // The contact invitation page: one invitation per number, with the link the app's own invitations carry
 Post("/api/sms/send/invitations", (Invitations m) =>
 {
-	var link = app.Urls.First() + "/api/appupdate/download";
+	var link = DownloadLink();
 	foreach (var phone in m.PhoneNumbers ?? [])
 		sms.Send(phone, "Приглашаем вас установить наше приложение! Скачайте по ссылке: " + link);
 	return Task.FromResult<object?>(m.PhoneNumbers?.Length ?? 0);
@@ -117,13 +121,13 @@ Post("/api/sms/send/invitations", (Invitations m) =>
 app.MapPost("/api/appupdate/check", () =>
 {
 	var update = app.Configuration.GetSection("AppUpdate").Get<AppUpdate>()!;
-	update.DownloadUrl ??= app.Urls.First() + "/api/appupdate/download";
+	update.DownloadUrl ??= DownloadLink();
 	var reply = JsonSerializer.SerializeToNode(update, json)!.AsObject();
 	reply["Data"] = reply.DeepClone();
 	reply["Results"] = JsonSerializer.SerializeToNode(new[] { new Result(2, null) }, json);
 	return Results.Json(reply, json);
 });
-app.MapGet("/api/appupdate/download", () => Results.File(Path.Combine(AppContext.BaseDirectory, app.Configuration["AppUpdate:File"]!),
+app.MapGet(download, () => Results.File(Path.Combine(AppContext.BaseDirectory, app.Configuration["AppUpdate:File"]!),
 	"application/vnd.android.package-archive", "LordaVel.apk"));
 
 app.Run();
