@@ -58,7 +58,10 @@ public class Appointments(Phone phone)
         await Offer(PhoneHost.AndroidId, "Ламинирование", 1200);
         var home = await Screen.Home(app, "Создать встречу");
         var services = await app.Shown<MasterSelectServiceListViewModel>();
+        var continues = 0;
+        services.ContinueCommand.CanExecuteChanged += (_, _) => continues++;
         services.Collection.First(s => s.Name == "Ламинирование").IsSelected = true;
+        Assert.True(continues > 0);
         Assert.Equal(("1 ч 30 мин", "1200 ₽"), (services.FormatTotalTime, services.FormatTotalPrice));
         Assert.True(Screen.Press("ContinueCommand"));
         var slots = await app.Shown<MasterSelectSlotListViewModel>();
@@ -121,10 +124,15 @@ public class Appointments(Phone phone)
         Assert.Equal(day.AddHours(11), edit.DateStart);
         for (var i = 0; i < 30 && Screen.Press("DecreaseTime5MinCommand"); i++) { }
         Assert.Equal(day.AddHours(9), edit.DateStart);
+        // "another slot" moves this booking to the slot at 12:00
         Assert.True(Screen.Press("ChooseDifferentSlotCommand"));
-        await app.Shown<MasterSelectSlotListViewModel>();
-        await NavigationService.Instance.NavigateBack();
-        await MasterApp.Back(edit, () => edit.DateStart == day.AddHours(10).AddMinutes(10) && edit.CanDecreaseTime && edit.FormatTimeDelta == "");
+        var other = await app.Shown<MasterSelectSlotListViewModel>();
+        other.SelectedDate = day;
+        await Phone.Until(() => other.Collection.Count == 3);
+        Screen.Press("SelectedItemCommand", other.Collection.First(s => s.SlotId == slots[12]));
+        await MasterApp.Back(edit, () => edit.DateStart == day.AddHours(12) && edit.CanDecreaseTime && edit.FormatTimeDelta == "");
+        var booked = await app.Post<Mobile_Slot_List_Result[]>("/api/slot/list/4/master", new Mobile_Slot_List_Model { Date = day });
+        Assert.Equal([slots[12]], booked.Where(s => s.IsBooking == true).Select(s => s.SlotId));
 
         app.Answer = "Да";
         Screen.Press("CancelAppointmentCommand");

@@ -75,9 +75,23 @@ public class Contacts(Phone phone)
     {
         await using var app = await MasterApp.Open(phone, profile => profile.RefreshCommand);
         await app.Post<Mobile_Contact_Create4Master_Result>("/api/contact/create/4/master", new Mobile_Contact_Create4Master_Model { Alias = "Вера", Phone = "89990009101" });
+        // a client who books by herself is a contact under her own name
+        await phone.Post<Mobile_User_Create_Result>("/api/user/create", new Mobile_User_Create_Model
+        {
+            Name = "Мира", Surname = "Сама", PhoneNumber = "89990009109", TimeZone = TimeSpan.FromHours(3)
+        }, "test-client-self");
+        await phone.Post<Mobile_BookingCart_Create_Result>("/api/bookingcart/create/4/service", new Mobile_BookingCart_Create_Model
+        {
+            MasterId = (Guid)(await NewPhone.Db("select user_id from beauty.devices where code = @code", app.Device))!, ServiceIds = [],
+            SlotId = (await app.Post<Mobile_Slot_Create_Result>("/api/slot/create", new Mobile_Slot_Create_Model
+            {
+                DateStart = new DateTime(2032, 3, 1, 10, 0, 0), DateEnd = new DateTime(2032, 3, 1, 11, 0, 0), Active = true
+            })).Id
+        }, "test-client-self");
         await Screen.Home(app, "Мои клиенты");
         var list = await app.Shown<MasterContactListPageViewModel>();
-        await Phone.Until(() => list.Collection.Any(c => c.Alias == "Вера" && c.Phone == "89990009101"));
+        await Phone.Until(() => list.Collection.Any(c => c.Alias == "Вера" && c.Phone == "89990009101")
+                                && list.Collection.Any(c => c is { Alias: "Мира Сама", Phone: "89990009109" }));
         await app.Post<Mobile_Contact_Create4Master_Result>("/api/contact/create/4/master", new Mobile_Contact_Create4Master_Model { Alias = "Влада" });
         Assert.True(Screen.Press("RefreshCommand"));
         await Phone.Until(() => list.Collection.Any(c => c.Alias == "Влада"));

@@ -82,6 +82,7 @@ public class Mobile_BookingCart_Read_Result
 
 public class Mobile_BookingCart_Update_Model
 {
+    public Guid? SlotId { get; set; }
     public DateTime? DateStart { get; set; }
     public bool? Active { get; set; }
     public Guid? BookingCartId { get; set; }

@@ -59,6 +59,7 @@ public class MasterSelectServiceListViewModel : RefreshingCollectionViewModel<Se
                     OnPropertyChanged(nameof(HasSelectedItems));
                     OnPropertyChanged(nameof(FormatTotalTime));
                     OnPropertyChanged(nameof(FormatTotalPrice));
+                    ((Command)ContinueCommand).ChangeCanExecute();
                 };
             });
             

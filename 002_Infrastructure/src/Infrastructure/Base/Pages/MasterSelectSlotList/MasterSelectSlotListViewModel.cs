@@ -14,6 +14,7 @@ namespace LordaVel.Infrastructure.Base.Pages.MasterSelectSlotList;
 public class MasterSelectSlotListViewModel : RefreshingCollectionViewModel<TimeSlotViewModel>
 {
     private Guid _contactId;
+    private Guid _bookingCartId;
     private Guid?[] _serviceIds = [];
     private string _serviceName = string.Empty;
     private TimeSpan _totalTime = TimeSpan.Zero;
@@ -87,6 +88,7 @@ public class MasterSelectSlotListViewModel : RefreshingCollectionViewModel<TimeS
     
     protected override async Task OnSetNavigationParams(Dictionary<string, object> parameters)
     {
+        _bookingCartId = ReadParam<Guid>("BookingCartId");
         _contactId = ReadParam<Guid>("ContactId");
         _contactName = ReadParam<string>("ContactName");
         _serviceName = ReadParam<string>("ServiceName");
@@ -97,6 +99,12 @@ public class MasterSelectSlotListViewModel : RefreshingCollectionViewModel<TimeS
     
     protected override async void OnSelectItemCommand(TimeSlotViewModel slot)
     {
+        if (_bookingCartId != Guid.Empty)
+        {
+            await MoveBooking(slot);
+            return;
+        }
+
         await NavigationService.Instance.NavigateTo("MasterAppointmentConfirmationPage", new Dictionary<string, object>
         {
             ["ContactId"] = _contactId,
@@ -109,5 +117,23 @@ public class MasterSelectSlotListViewModel : RefreshingCollectionViewModel<TimeS
             ["StartDate"] = SelectedDate,
             ["StartTime"] = slot.StartTime.TimeOfDay
         });
+    }
+
+    private async Task MoveBooking(TimeSlotViewModel slot)
+    {
+        try
+        {
+            await CallApiPost<Mobile_BookingCart_Update_Result>("/api/bookingcart/update/4/master", new Mobile_BookingCart_Update_Model
+            {
+                BookingCartId = _bookingCartId,
+                SlotId = slot.SlotId,
+                DateStart = slot.StartTime
+            });
+            await NavigationService.Instance.NavigateBack(forceReload: true);
+        }
+        catch (Exception e)
+        {
+            await WrapException(e);
+        }
     }
 }

@@ -5,7 +5,7 @@ select u.id as "UserId" /*Property Guid UserId*/,
        u.surname as "Surname" /*Property string Surname*/,
        u.male as "Male" /*Property bool Male*/,
        u.time_zone as "TimeZone" /*Property TimeSpan TimeZone*/,
-       ct.alias as "Alias" /*Property string Alias*/,
+       coalesce(ct.alias, concat_ws(' ', u.name, u.surname)) as "Alias" /*Property string Alias*/,
        ct.black_list as "BlackList" /*Property bool BlackList*/
 from beauty.contacts ct
 join beauty.users u on u.id = ct.user_id

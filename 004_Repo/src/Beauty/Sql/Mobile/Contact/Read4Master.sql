@@ -1,6 +1,6 @@
 -- One contact (the user UserId) of the current master
 select u.id as "UserId" /*Property Guid UserId*/,
-       ct.alias as "Alias" /*Property string Alias*/,
+       coalesce(ct.alias, concat_ws(' ', u.name, u.surname)) as "Alias" /*Property string Alias*/,
        ct.black_list as "BlackList" /*Property bool BlackList*/,
        ct.comment as "Comment" /*Property string Comment*/,
        u.phone as "Phone" /*Property string Phone*/,
