@@ -45,6 +45,20 @@ public class NpgsqlHelpersTests
         Assert.Null(await conn.CreateCommand("select 1 as id where false").ExecuteReaderAsync().GetFirst<Row>());
     }
 
+    public class Dated
+    {
+        public DateTime? Day { get; set; }
+        public TimeSpan? At { get; set; }
+    }
+
+    [Fact]
+    public async Task ReadsDateAndTimeColumnsAsTheGeneratorMapsThem()
+    {
+        await using var conn = await Pg.Fresh(Db, "create table d (day date, at time); insert into d values ('2024-05-01', '10:30')");
+        var row = await conn.CreateCommand("select * from d").ExecuteReaderAsync().GetFirst<Dated>();
+        Assert.Equal((new DateTime(2024, 5, 1), TimeSpan.FromHours(10.5)), (row!.Day!.Value, row.At!.Value));
+    }
+
     [Fact]
     public async Task CommitsAndRollsBack()
     {
