@@ -758,7 +758,7 @@ public static class Helpers
             var t when t == typeof(byte[]) => NpgsqlDbType.Array | NpgsqlDbType.Bytea,
             var t when t == typeof(string) => NpgsqlDbType.Array | NpgsqlDbType.Text,
             var t when t == typeof(DateTime) => NpgsqlDbType.Array | NpgsqlDbType.Timestamp,
-            var t when t == typeof(TimeSpan) => NpgsqlDbType.Array | NpgsqlDbType.Time,
+            var t when t == typeof(TimeSpan) => NpgsqlDbType.Array | NpgsqlDbType.Interval,
             _ => NpgsqlDbType.Unknown,
         } : @this.ToOriginalType() switch
         {
@@ -773,7 +773,7 @@ public static class Helpers
             var t when t == typeof(byte[]) => NpgsqlDbType.Bytea,
             var t when t == typeof(string) => NpgsqlDbType.Text,
             var t when t == typeof(DateTime) => NpgsqlDbType.Timestamp,
-            var t when t == typeof(TimeSpan) => NpgsqlDbType.Time,
+            var t when t == typeof(TimeSpan) => NpgsqlDbType.Interval,
             _ => NpgsqlDbType.Unknown,
         });
 

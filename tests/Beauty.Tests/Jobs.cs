@@ -8,9 +8,10 @@ public class UserJob : Db
         Assert.False((await Cmd.run(new Mobile_User_Exists_Model { PhoneNumber = "89990000001" })).Exists);
         var created = await Cmd.run(new Mobile_User_Create_Model
         {
-            DeviceId = "dev-a", Name = "Анна", Surname = "Иванова", Male = false, PhoneNumber = "89990000001", TimeZone = TimeSpan.FromHours(3)
+            DeviceId = "dev-a", Name = "Анна", Surname = "Иванова", Male = false, PhoneNumber = "89990000001", TimeZone = TimeSpan.FromHours(-5)
         });
         Assert.Equal("dev-a", created.DeviceId);
+        Assert.Equal(TimeSpan.FromHours(-5), (await Cmd.run(new Mobile_User_Read_Model { UserId = created.UserId })).TimeZone);
         var exists = await Cmd.run(new Mobile_User_Exists_Model { PhoneNumber = "89990000001" });
         Assert.True(exists.Exists);
         Assert.Equal(created.UserId, exists.UserId);
