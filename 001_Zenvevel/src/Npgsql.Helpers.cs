@@ -76,7 +76,7 @@ public static class Helpers
         CancellationToken cancel = default)
     {
         var sql = new StringBuilder();
-        await using var reader = await @this.ExecuteReaderAsync(cancel);
+        var reader = await @this.ExecuteReaderAsync(cancel);
 
         while (await reader.ReadAsync())
             sql.AppendLine($"fetch all from \"{reader[0]}\"; close \"{reader[0]}\";");
@@ -143,7 +143,7 @@ public static class Helpers
 
     public static NpgsqlCommand SetCommandEndsWith(this NpgsqlCommand @this, Type type, string where)
     {
-        @this.CommandText = type.Assembly.GetResource(v => v.Replace('.', '_').EndsWith(where.Replace('.', '_')))
+        @this.CommandText = type.Assembly.GetResource(v => ('.' + v).Replace('.', '_').EndsWith(('.' + where).Replace('.', '_')))
             .AsString();
         return @this;
     }
@@ -992,9 +992,9 @@ public static class Helpers
     {
         var result = new Dictionary<string, object?>();
         var schemas = await @this.GetColumnSchemaAsync(cancel);
-        await @this.ReadAsync(cancel);
+        var read = await @this.ReadAsync(cancel);
 
-        for (var i = 0; i < @this.FieldCount; i++)
+        for (var i = 0; read && i < @this.FieldCount; i++)
             result[schemas[i].ColumnName] = @this.GetValue(i) is DBNull ? null : @this.GetValue(i);
 
         if (useNextResult) await @this.NextResultAsync(cancel);

@@ -38,11 +38,17 @@ public class NpgsqlHelpersTests
     }
 
     [Fact]
+    public void TakesTheResourceOfTheWholeLastName() =>
+        Assert.Equal("select 'Pub';", new NpgsqlCommand().SetCommandEndsWith<NpgsqlHelpersTests>("Pub.Run.sql").CommandText.Trim());
+
+    [Fact]
     public async Task ReadsScalarsAndEmptyResults()
     {
         await using var conn = await Pg.Fresh(Db);
         Assert.Equal(42L, await conn.CreateCommand("select 42::bigint").ExecuteScalar<long>());
         Assert.Null(await conn.CreateCommand("select 1 as id where false").ExecuteReaderAsync().GetFirst<Row>());
+        await using var reader = await conn.CreateCommand("select 1 as id where false").ExecuteReaderAsync();
+        Assert.Empty(await reader.GetDict());
     }
 
     public class Dated
@@ -57,6 +63,15 @@ public class NpgsqlHelpersTests
         await using var conn = await Pg.Fresh(Db, "create table d (day date, at time); insert into d values ('2024-05-01', '10:30')");
         var row = await conn.CreateCommand("select * from d").ExecuteReaderAsync().GetFirst<Dated>();
         Assert.Equal((new DateTime(2024, 5, 1), TimeSpan.FromHours(10.5)), (row!.Day!.Value, row.At!.Value));
+    }
+
+    [Fact]
+    public async Task ReadsTheCursorsOfAFunction()
+    {
+        await using var conn = await Pg.Fresh(Db, "create function two() returns refcursor language plpgsql as $$ declare c refcursor := 'c'; " +
+                                                  "begin open c for select generate_series(1, 2); return c; end $$");
+        await using var cmd = await conn.CreateCommand("select two()").WithTransaction();
+        Assert.Equal(new[] { 1, 2 }, await cmd.ExecuteFuncReader().GetArray<int>());
     }
 
     [Fact]
