@@ -62,6 +62,13 @@ public class HelpersTests
     }
 
     [Fact]
+    public void ThrowPutsThePropertiesOfEachPayloadInData()
+    {
+        var e = Assert.Throws<Exception>(() => "x".Throw("bad", new { Id = 1 }, new { Name = "a" }));
+        Assert.Equal(("bad", 1, "a"), (e.Message, (int)e.Data["Id"]!, (string)e.Data["Name"]!));
+    }
+
+    [Fact]
     public void ConvertsAndEditsStrings()
     {
         Assert.Equal("Name", "name".ToUpperFirstChar());
@@ -72,6 +79,7 @@ public class HelpersTests
         Assert.Equal("-", " ".RetIfNullOrWhiteSpace("-"));
         Assert.Equal(4, "abcd".Func(v => v.Length));
         Assert.Equal("тест", "тест".ToBase64().FromBase64S());
+        Assert.Equal("st", "test"u8.ToArray().AsString(index: 2));
         Assert.Equal(new DateTime(2024, 5, 1), "01.05.2024".ToDateTime("dd.MM.yyyy"));
         Assert.Equal(TimeSpan.FromMinutes(90), "01:30".ToTimeSpan());
     }

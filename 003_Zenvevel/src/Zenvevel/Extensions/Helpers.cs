@@ -33,7 +33,7 @@ namespace Zenvevel.Extensions
         (await @this).ThrowIfFalse(@params);
         public static string? AsString(this byte[]? @this, Encoding? encoding = null, int index = 0, int count = 0) =>
             @this == null ? null :
-            (encoding ?? Encoding.UTF8).GetString(@this, index, count.RetIf0(@this.Length));
+            (encoding ?? Encoding.UTF8).GetString(@this, index, count.RetIf0(@this.Length - index));
         //-----------
         public static T ConsoleWrite<T>(this T @this)
         {
@@ -688,7 +688,7 @@ namespace Zenvevel.Extensions
                 .Select(value => new { type = value.GetType(), value })
                 .Where(v => v.type != typeof(Exception))
                 .Where(v => v.type != typeof(string))
-                .SelectMany(v => v.type.IsArray ? (object[])v.value : [v])
+                .SelectMany(v => v.type.IsArray ? (object[])v.value : [v.value])
                 .SelectMany(obj => obj.GetType().GetProperties()
                     .Select(v => new { Name = v.Name, Value = v.GetValue(obj) })).ToArray();
             foreach (var t in names) exception.Data.Add(t.Name, t.Value);
