@@ -792,7 +792,7 @@ public static class Helpers
                 var t when t == typeof(Guid) => "uuid[]",
                 var t when t == typeof(byte[]) => "bytea",
                 var t when t == typeof(DateTime) => "timestamp[]",
-                var t when t == typeof(TimeSpan) => "time[]",
+                var t when t == typeof(TimeSpan) => "interval[]",
                 _ => throw new Exception("unknown npgsql type"),
             }
             : @this.ToOriginalType() switch
@@ -807,7 +807,7 @@ public static class Helpers
                 var t when t == typeof(string) =>"text",
                 var t when t == typeof(Guid) => "uuid",
                 var t when t == typeof(DateTime) => "timestamp",
-                var t when t == typeof(TimeSpan) => "time",
+                var t when t == typeof(TimeSpan) => "interval",
                 _ => throw new Exception("unknown npgsql type"),
             };
     public static DataTable GetDataTable(this IDataReader reader, LoadOption option = LoadOption.PreserveChanges)

@@ -19,6 +19,7 @@ public class NpgsqlHelpersTests
         public int Id { get; set; }
         public string? Name { get; set; }
         public double? Price { get; set; }
+        public TimeSpan? Duration { get; set; }
     }
 
     [Fact]
@@ -112,11 +113,11 @@ public class NpgsqlHelpersTests
     {
         await using var conn = await Pg.Fresh(Db);
         await conn.CreateTable<Item>("items");
-        await conn.BulkInsert("items", [new Item { Id = 1, Name = "a", Price = 1.5 }, new Item { Id = 2 }]);
-        await conn.InsertInto("items", [new Item { Id = 3, Name = "c" }]);
+        await conn.BulkInsert("items", [new Item { Id = 1, Name = "a", Price = 1.5, Duration = TimeSpan.FromHours(-5) }, new Item { Id = 2 }]);
+        await conn.InsertInto("items", [new Item { Id = 3, Name = "c", Duration = TimeSpan.FromHours(25) }]);
         var rows = await conn.CreateCommand("select * from items order by 1").ExecuteReaderAsync().GetArray<Item>();
-        Assert.Equal<(int, string?, double?)>([(1, "a", 1.5), (2, null, null), (3, "c", null)],
-            rows.Select(v => (v!.Id, v.Name, v.Price)));
+        Assert.Equal<(int, string?, double?, TimeSpan?)>([(1, "a", 1.5, TimeSpan.FromHours(-5)), (2, null, null, null), (3, "c", null, TimeSpan.FromHours(25))],
+            rows.Select(v => (v!.Id, v.Name, v.Price, v.Duration)));
         await conn.TruncateTable("items");
         Assert.Equal(0L, await conn.CreateCommand("select count(*) from items").ExecuteScalar<long>());
         await conn.DropTable("items");
