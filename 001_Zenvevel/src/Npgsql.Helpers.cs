@@ -76,7 +76,7 @@ public static class Helpers
         CancellationToken cancel = default)
     {
         var sql = new StringBuilder();
-        await using var reader = await @this.ExecuteReaderAsync(cancel);
+        var reader = await @this.ExecuteReaderAsync(cancel);
 
         while (await reader.ReadAsync())
             sql.AppendLine($"fetch all from \"{reader[0]}\"; close \"{reader[0]}\";");
@@ -143,7 +143,7 @@ public static class Helpers
 
     public static NpgsqlCommand SetCommandEndsWith(this NpgsqlCommand @this, Type type, string where)
     {
-        @this.CommandText = type.Assembly.GetResource(v => v.Replace('.', '_').EndsWith(where.Replace('.', '_')))
+        @this.CommandText = type.Assembly.GetResource(v => ('.' + v).Replace('.', '_').EndsWith(('.' + where).Replace('.', '_')))
             .AsString();
         return @this;
     }
@@ -758,7 +758,7 @@ public static class Helpers
             var t when t == typeof(byte[]) => NpgsqlDbType.Array | NpgsqlDbType.Bytea,
             var t when t == typeof(string) => NpgsqlDbType.Array | NpgsqlDbType.Text,
             var t when t == typeof(DateTime) => NpgsqlDbType.Array | NpgsqlDbType.Timestamp,
-            var t when t == typeof(TimeSpan) => NpgsqlDbType.Array | NpgsqlDbType.Time,
+            var t when t == typeof(TimeSpan) => NpgsqlDbType.Array | NpgsqlDbType.Interval,
             _ => NpgsqlDbType.Unknown,
         } : @this.ToOriginalType() switch
         {
@@ -773,7 +773,7 @@ public static class Helpers
             var t when t == typeof(byte[]) => NpgsqlDbType.Bytea,
             var t when t == typeof(string) => NpgsqlDbType.Text,
             var t when t == typeof(DateTime) => NpgsqlDbType.Timestamp,
-            var t when t == typeof(TimeSpan) => NpgsqlDbType.Time,
+            var t when t == typeof(TimeSpan) => NpgsqlDbType.Interval,
             _ => NpgsqlDbType.Unknown,
         });
 
@@ -792,7 +792,7 @@ public static class Helpers
                 var t when t == typeof(Guid) => "uuid[]",
                 var t when t == typeof(byte[]) => "bytea",
                 var t when t == typeof(DateTime) => "timestamp[]",
-                var t when t == typeof(TimeSpan) => "time[]",
+                var t when t == typeof(TimeSpan) => "interval[]",
                 _ => throw new Exception("unknown npgsql type"),
             }
             : @this.ToOriginalType() switch
@@ -807,7 +807,7 @@ public static class Helpers
                 var t when t == typeof(string) =>"text",
                 var t when t == typeof(Guid) => "uuid",
                 var t when t == typeof(DateTime) => "timestamp",
-                var t when t == typeof(TimeSpan) => "time",
+                var t when t == typeof(TimeSpan) => "interval",
                 _ => throw new Exception("unknown npgsql type"),
             };
     public static DataTable GetDataTable(this IDataReader reader, LoadOption option = LoadOption.PreserveChanges)
@@ -992,9 +992,9 @@ public static class Helpers
     {
         var result = new Dictionary<string, object?>();
         var schemas = await @this.GetColumnSchemaAsync(cancel);
-        await @this.ReadAsync(cancel);
+        var read = await @this.ReadAsync(cancel);
 
-        for (var i = 0; i < @this.FieldCount; i++)
+        for (var i = 0; read && i < @this.FieldCount; i++)
             result[schemas[i].ColumnName] = @this.GetValue(i) is DBNull ? null : @this.GetValue(i);
 
         if (useNextResult) await @this.NextResultAsync(cancel);

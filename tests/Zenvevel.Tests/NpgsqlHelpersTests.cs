@@ -19,6 +19,7 @@ public class NpgsqlHelpersTests
         public int Id { get; set; }
         public string? Name { get; set; }
         public double? Price { get; set; }
+        public TimeSpan? Duration { get; set; }
     }
 
     [Fact]
@@ -38,11 +39,40 @@ public class NpgsqlHelpersTests
     }
 
     [Fact]
+    public void TakesTheResourceOfTheWholeLastName() =>
+        Assert.Equal("select 'Pub';", new NpgsqlCommand().SetCommandEndsWith<NpgsqlHelpersTests>("Pub.Run.sql").CommandText.Trim());
+
+    [Fact]
     public async Task ReadsScalarsAndEmptyResults()
     {
         await using var conn = await Pg.Fresh(Db);
         Assert.Equal(42L, await conn.CreateCommand("select 42::bigint").ExecuteScalar<long>());
         Assert.Null(await conn.CreateCommand("select 1 as id where false").ExecuteReaderAsync().GetFirst<Row>());
+        await using var reader = await conn.CreateCommand("select 1 as id where false").ExecuteReaderAsync();
+        Assert.Empty(await reader.GetDict());
+    }
+
+    public class Dated
+    {
+        public DateTime? Day { get; set; }
+        public TimeSpan? At { get; set; }
+    }
+
+    [Fact]
+    public async Task ReadsDateAndTimeColumnsAsTheGeneratorMapsThem()
+    {
+        await using var conn = await Pg.Fresh(Db, "create table d (day date, at time); insert into d values ('2024-05-01', '10:30')");
+        var row = await conn.CreateCommand("select * from d").ExecuteReaderAsync().GetFirst<Dated>();
+        Assert.Equal((new DateTime(2024, 5, 1), TimeSpan.FromHours(10.5)), (row!.Day!.Value, row.At!.Value));
+    }
+
+    [Fact]
+    public async Task ReadsTheCursorsOfAFunction()
+    {
+        await using var conn = await Pg.Fresh(Db, "create function two() returns refcursor language plpgsql as $$ declare c refcursor := 'c'; " +
+                                                  "begin open c for select generate_series(1, 2); return c; end $$");
+        await using var cmd = await conn.CreateCommand("select two()").WithTransaction();
+        Assert.Equal(new[] { 1, 2 }, await cmd.ExecuteFuncReader().GetArray<int>());
     }
 
     [Fact]
@@ -83,11 +113,11 @@ public class NpgsqlHelpersTests
     {
         await using var conn = await Pg.Fresh(Db);
         await conn.CreateTable<Item>("items");
-        await conn.BulkInsert("items", [new Item { Id = 1, Name = "a", Price = 1.5 }, new Item { Id = 2 }]);
-        await conn.InsertInto("items", [new Item { Id = 3, Name = "c" }]);
+        await conn.BulkInsert("items", [new Item { Id = 1, Name = "a", Price = 1.5, Duration = TimeSpan.FromHours(-5) }, new Item { Id = 2 }]);
+        await conn.InsertInto("items", [new Item { Id = 3, Name = "c", Duration = TimeSpan.FromHours(25) }]);
         var rows = await conn.CreateCommand("select * from items order by 1").ExecuteReaderAsync().GetArray<Item>();
-        Assert.Equal<(int, string?, double?)>([(1, "a", 1.5), (2, null, null), (3, "c", null)],
-            rows.Select(v => (v!.Id, v.Name, v.Price)));
+        Assert.Equal<(int, string?, double?, TimeSpan?)>([(1, "a", 1.5, TimeSpan.FromHours(-5)), (2, null, null, null), (3, "c", null, TimeSpan.FromHours(25))],
+            rows.Select(v => (v!.Id, v.Name, v.Price, v.Duration)));
         await conn.TruncateTable("items");
         Assert.Equal(0L, await conn.CreateCommand("select count(*) from items").ExecuteScalar<long>());
         await conn.DropTable("items");
