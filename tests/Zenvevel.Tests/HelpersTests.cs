@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Xml;
 using Microsoft.CodeAnalysis;
 using Spectre.Console;
@@ -131,6 +132,9 @@ public class HelpersTests
         var hash = "secret".HashRfc2898();
         Assert.True(hash.VerifyHashRfc2898("secret"));
         Assert.False(hash.VerifyHashRfc2898("other"));
+        Assert.Equal(Rfc2898DeriveBytes.Pbkdf2("secret", hash[1..17], 600000, HashAlgorithmName.SHA256, 32), hash[17..]);
+        byte[] stored = [0, .. new byte[16], .. Rfc2898DeriveBytes.Pbkdf2("secret", new byte[16], 1000, HashAlgorithmName.SHA1, 32)];
+        Assert.True(stored.VerifyHashRfc2898("secret"));
         Assert.True(hash.ToBase64().VerifyHashRfc2898("secret"));
         var guid = "secret".HashRfc2898Guid();
         Assert.True(guid.VerifyHashRfc2898Guid("secret"));

@@ -1263,10 +1263,11 @@ namespace Zenvevel.Extensions
         {
             hash.ThrowIfNull(new System.ArgumentNullException(nameof(hash)));
             using var hashAlgorithm =
-            new Rfc2898DeriveBytes(hash, 16, 1000, HashAlgorithmName.SHA1);
+            new Rfc2898DeriveBytes(hash, 16, 600000, HashAlgorithmName.SHA256);
             var salt = hashAlgorithm.Salt;
             var hashed = hashAlgorithm.GetBytes(32);
             var final = new byte[1 + 16 + 32];
+            final[0] = 1;
             Buffer.BlockCopy(salt, 0, final, 0 + 1, 16);
             Buffer.BlockCopy(hashed, 0, final, 16 + 1, 32);
             return final;
@@ -1280,7 +1281,7 @@ namespace Zenvevel.Extensions
         /// <exception cref="ArgumentNullException">Выбрасывается, если значение password равно null.</exception>
         public static bool VerifyHashRfc2898(this byte[]? src, string password)
         {
-            if (src is not { Length: 49 } || src[0] != 0)
+            if (src is not { Length: 49 } || src[0] > 1)
                 return false;
 
             if (password == null)
@@ -1292,7 +1293,9 @@ namespace Zenvevel.Extensions
             var hash = new byte[32];
             Buffer.BlockCopy(src, 16 + 1, hash, 0, 32);
 
-            using var hashAlgorithm = new Rfc2898DeriveBytes(password, salt, 1000, HashAlgorithmName.SHA1);
+            using var hashAlgorithm = src[0] == 0
+                ? new Rfc2898DeriveBytes(password, salt, 1000, HashAlgorithmName.SHA1)
+                : new Rfc2898DeriveBytes(password, salt, 600000, HashAlgorithmName.SHA256);
 
             var derived = hashAlgorithm.GetBytes(32);
 
