@@ -179,10 +179,10 @@ public class HelpersTests
     public void ParsesXml()
     {
         var reader = XmlReader.Create(new StringReader(
-            "<order><name>a</name><lines><line>x</line><line>y</line></lines><name>b</name></order>"));
+            "<order><name>a</name><name/><lines><line>x</line><line>y</line></lines><name>b</name></order>"));
         reader.MoveToContent();
         var order = new Order(reader);
-        Assert.Equal(["a", "b"], order.Names);
+        Assert.Equal(["a", null, "b"], order.Names);
         Assert.Equal(["x", "y"], order.Lines);
     }
 

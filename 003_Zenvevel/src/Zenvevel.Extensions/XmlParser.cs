@@ -12,6 +12,11 @@ namespace Zenvevel.Extensions.Types
       _reader = reader;
       Tag = reader.Name;
       OnEnter(reader);
+      if (reader.IsEmptyElement)
+      {
+        OnLeave(reader);
+        return;
+      }
 
       while (!Exit && reader.Read())
       {
