@@ -95,6 +95,7 @@ public class HelpersTests
         var stream = await new MemoryStream().WriteJsonAsync(new Named("b"));
         stream.Position = 0;
         Assert.Equal("b", stream.FromJson<Named>()!.Name);
+        Assert.Equal(" \n", (await new MemoryStream().WriteStringAsync(" \n")).AsString());
     }
 
     [Fact]

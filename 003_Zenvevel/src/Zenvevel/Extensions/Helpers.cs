@@ -1119,7 +1119,7 @@ namespace Zenvevel.Extensions
             return str.AsEquals("true") ? true : str.AsEquals("false") ? false : defaultValue;
         }
         //--------------
-        public static byte[]? AsBytes(this string? @this, Encoding? encoding = null) => @this.IsNullOrWhiteSpace()
+        public static byte[]? AsBytes(this string? @this, Encoding? encoding = null) => @this == null
             ? null : (encoding ?? Encoding.UTF8).GetBytes(@this!);
         public static string? ToBase64(this byte[]? @this) => @this?.Func(Convert.ToBase64String);
         public static string? ToBase64(this string? @this) => @this?.AsBytes().ToBase64();
