@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -109,6 +110,9 @@ public class HelpersTests
         Assert.Equal(["x", "y"], file.FileReadAllLines()!);
         Assert.Equal("x\ny"u8.ToArray(), file.FileReadAllBytes());
         Assert.Equal("x\ny", file.FileReadStream().AsString());
+        var zip = new MemoryStream();
+        using (var gz = new GZipStream(zip, CompressionLevel.Fastest, true)) file.FileReadToStream(gz);
+        Assert.Equal("x\ny", new GZipStream(new MemoryStream(zip.ToArray()), CompressionMode.Decompress).AsString());
         Assert.Equal("f.txt", file.FileName());
         Assert.Equal("f", file.FileNameOnly());
         Assert.Equal([file], dir.GetFiles());

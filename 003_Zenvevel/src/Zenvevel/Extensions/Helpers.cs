@@ -224,7 +224,7 @@ namespace Zenvevel.Extensions
         {
             if (File.Exists(path))
             {
-                var start = stream.Position;
+                var start = stream.CanSeek ? stream.Position : 0;
                 using var reader = File.OpenRead(path);
                 reader.CopyTo(stream);
                 if (stream.CanSeek) stream.Seek(start, SeekOrigin.Begin);
@@ -235,7 +235,7 @@ namespace Zenvevel.Extensions
         {
             var path = await @this;
             using var reader = File.OpenRead(path);
-            var start = stream.Position;
+            var start = stream.CanSeek ? stream.Position : 0;
             await reader.CopyToAsync(stream, cancel ?? CancellationToken.None);
             if (stream.CanSeek) stream.Seek(start, SeekOrigin.Begin);
             return path;
