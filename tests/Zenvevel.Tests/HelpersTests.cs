@@ -156,6 +156,7 @@ public class HelpersTests
             ColorSystem = ColorSystemSupport.NoColors, Interactive = InteractionSupport.No
         });
         "marked".ConsoleWriteLine("bold");
+        "list[x]".ConsoleWriteLine("bold");
         "rule".ConsoleRule();
         "panel".ConsolePanel("red", 1);
         "Z".ConsoleFiglet();
@@ -163,7 +164,7 @@ public class HelpersTests
         new Exception("boom").ConsoleWriteLine();
         "status".ConsoleStatus(_ => "inside".ConsoleWrite("green"));
         var text = writer.ToString();
-        foreach (var part in new[] { "marked", "rule", "│ panel", "\"json\"", "boom", "inside" }) Assert.Contains(part, text);
+        foreach (var part in new[] { "marked", "list[x]", "rule", "│ panel", "\"json\"", "boom", "inside" }) Assert.Contains(part, text);
     }
 
     class Order(XmlReader reader) : XmlParser(reader)

@@ -53,7 +53,7 @@ namespace Zenvevel.Extensions
         //------------
         public static T ConsoleWrite<T>(this T @this, string markup)
         {
-            Spectre.Console.AnsiConsole.Markup($"[{markup.Trim()}]{@this}[/]");
+            Spectre.Console.AnsiConsole.Markup($"[{markup.Trim()}]{$"{@this}".EscapeMarkup()}[/]");
             return @this;
         }
         public static async Task<T> ConsoleWrite<T>(this Task<T> @this, string markup) =>
@@ -61,7 +61,7 @@ namespace Zenvevel.Extensions
 
         public static T ConsoleWriteLine<T>(this T @this, string markup)
         {
-            Spectre.Console.AnsiConsole.MarkupLine($"[{markup.Trim()}]{@this}[/]");
+            Spectre.Console.AnsiConsole.MarkupLine($"[{markup.Trim()}]{$"{@this}".EscapeMarkup()}[/]");
             return @this;
         }
         public static async Task<T> ConsoleWriteLine<T>(this Task<T> @this, string markup) =>
@@ -90,7 +90,7 @@ namespace Zenvevel.Extensions
             Spectre.Console.Justify justify = Spectre.Console.Justify.Left)
         {
             Spectre.Console.AnsiConsole.Write(
-                new Spectre.Console.Rule(markup == null ? @this : $"[{markup.Trim()}]{@this}[/]") {
+                new Spectre.Console.Rule(markup == null ? @this : $"[{markup.Trim()}]{@this.EscapeMarkup()}[/]") {
                     Justification = justify
                 });
             return @this;
@@ -98,7 +98,7 @@ namespace Zenvevel.Extensions
         public static string ConsolePanel(this string @this, string? markup = null, int horizontal = 0, int vertical = 0)
         {
             Spectre.Console.AnsiConsole.Write(
-                new Spectre.Console.Panel(markup == null ? @this : $"[{markup.Trim()}]{@this}[/]") {
+                new Spectre.Console.Panel(markup == null ? @this : $"[{markup.Trim()}]{@this.EscapeMarkup()}[/]") {
                     Padding = new Spectre.Console.Padding(horizontal, vertical)
                 });
             return @this;
