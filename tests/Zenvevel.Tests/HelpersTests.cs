@@ -64,6 +64,14 @@ public class HelpersTests
     }
 
     [Fact]
+    public void CopiesOnlyWritablePropertiesOfTheSameType()
+    {
+        Assert.Equal("b", new Named("a").CopyPropertyValuesFrom(new { Name = "b" }).Name);
+        Assert.Equal("a", new Named("a").CopyPropertyValuesFrom(new { Name = 5 }).Name);
+        Assert.Equal("x", new { Name = "x" }.CopyPropertyValuesFrom(new Named("b")).Name);
+    }
+
+    [Fact]
     public void ThrowPutsThePropertiesOfEachPayloadInData()
     {
         var e = Assert.Throws<Exception>(() => "x".Throw("bad", new { Id = 1 }, new { Name = "a" }));

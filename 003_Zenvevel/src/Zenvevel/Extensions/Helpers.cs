@@ -901,6 +901,7 @@ namespace Zenvevel.Extensions
                 (prop) => prop.Name,
                 (val) => val.Name,
                 (prop, val) => new { value = val.GetValue(source), prop },comparer)
+                .Where(v => v.prop.CanWrite && (v.value == null || v.prop.PropertyType.IsInstanceOfType(v.value)))
                 .ForEach(v => v.prop.SetValue(destination, v.value));
         });
         public static TR CopyPropertyValuesTo<T, TR>(this T source, TR destination) =>
