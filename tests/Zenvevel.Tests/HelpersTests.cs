@@ -155,7 +155,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public void RendersConsoleOutput()
+    public async Task RendersConsoleOutput()
     {
         var writer = new StringWriter();
         AnsiConsole.Console = AnsiConsole.Create(new AnsiConsoleSettings
@@ -165,6 +165,8 @@ public class HelpersTests
         });
         "marked".ConsoleWriteLine("bold");
         "list[x]".ConsoleWriteLine("bold");
+        Console.SetOut(writer);
+        await Task.FromResult("awaited").ConsoleWriteLine();
         "rule".ConsoleRule();
         "panel".ConsolePanel("red", 1);
         "Z".ConsoleFiglet();
@@ -172,7 +174,7 @@ public class HelpersTests
         new Exception("boom").ConsoleWriteLine();
         "status".ConsoleStatus(_ => "inside".ConsoleWrite("green"));
         var text = writer.ToString();
-        foreach (var part in new[] { "marked", "list[x]", "rule", "│ panel", "\"json\"", "boom", "inside" }) Assert.Contains(part, text);
+        foreach (var part in new[] { "marked", "list[x]", "awaited", "rule", "│ panel", "\"json\"", "boom", "inside" }) Assert.Contains(part, text);
     }
 
     class Order(XmlReader reader) : XmlParser(reader)

@@ -48,7 +48,7 @@ namespace Zenvevel.Extensions
             Console.WriteLine(@this);
             return @this;
         }
-        public static async Task<T> ConsoleWriteLine<T>(this Task<T> @this, T? @default = default) =>
+        public static async Task<T> ConsoleWriteLine<T>(this Task<T> @this) =>
             (await @this).ConsoleWriteLine();
         //------------
         public static T ConsoleWrite<T>(this T @this, string markup)
