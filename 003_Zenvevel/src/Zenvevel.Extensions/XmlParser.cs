@@ -99,7 +99,9 @@ namespace Zenvevel.Extensions.Types
 
   public class XmlArrayParser<TItem> : XmlParser where TItem : XmlParser
   {
+    [System.ThreadStatic]
     private static string _itemName;
+    private string _name;
 
     public XmlArrayParser(XmlReader reader, string itemName) : base(
       BeforeConstructor(reader, itemName))
@@ -114,9 +116,14 @@ namespace Zenvevel.Extensions.Types
 
     private readonly List<TItem> _items = new List<TItem>();
 
+    protected override void OnEnter(XmlReader reader)
+    {
+      _name = _itemName;
+    }
+
     protected override void OnElement(XmlReader reader)
     {
-      if (reader.Name.AsEquals(_itemName))
+      if (reader.Name.AsEquals(_name))
       {
         reader.Instance<TItem>().Act(_items.Add);
       }
