@@ -234,6 +234,7 @@ namespace Zenvevel.Extensions
         public static async Task<string?> FileReadToStream(this Task<string?> @this, Stream stream, CancellationToken? cancel = null)
         {
             var path = await @this;
+            if (!File.Exists(path)) return path;
             using var reader = File.OpenRead(path);
             var start = stream.CanSeek ? stream.Position : 0;
             await reader.CopyToAsync(stream, cancel ?? CancellationToken.None);
