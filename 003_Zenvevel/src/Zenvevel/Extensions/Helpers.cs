@@ -692,7 +692,7 @@ namespace Zenvevel.Extensions
                 .SelectMany(v => v.type.IsArray ? (object[])v.value : [v.value])
                 .SelectMany(obj => obj.GetType().GetProperties()
                     .Select(v => new { Name = v.Name, Value = v.GetValue(obj) })).ToArray();
-            foreach (var t in names) exception.Data.Add(t.Name, t.Value);
+            foreach (var t in names) exception.Data[t.Name] = t.Value;
             throw exception;
         }
         public static async Task Throw<T>(this Task<T> task, params object?[] @params) =>
