@@ -1069,13 +1069,13 @@ namespace Zenvevel.Extensions
         public static string AsString(this Stream @this, Encoding? encoding = null)
         {
             if (@this.CanSeek) @this.Seek(0, SeekOrigin.Begin);
-            using var rd = new StreamReader(@this, encoding ?? Encoding.UTF8);
+            using var rd = new StreamReader(@this, encoding ?? Encoding.UTF8, leaveOpen: true);
             return rd.ReadToEnd();
         }
         public static async Task<string> AsStringAsync(this Stream @this, Encoding? encoding = null)
         {
             if (@this.CanSeek) @this.Seek(0, SeekOrigin.Begin);
-            using var rd = new StreamReader(@this, encoding ?? Encoding.UTF8);
+            using var rd = new StreamReader(@this, encoding ?? Encoding.UTF8, leaveOpen: true);
             return await rd.ReadToEndAsync();
         }
         public static async Task<Stream> WriteStringAsync(this Stream @this, string? value, Encoding? encoding,
