@@ -1,5 +1,7 @@
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Xml;
 using Microsoft.CodeAnalysis;
 using Spectre.Console;
@@ -62,6 +64,14 @@ public class HelpersTests
     }
 
     [Fact]
+    public void CopiesOnlyWritablePropertiesOfTheSameType()
+    {
+        Assert.Equal("b", new Named("a").CopyPropertyValuesFrom(new { Name = "b" }).Name);
+        Assert.Equal("a", new Named("a").CopyPropertyValuesFrom(new { Name = 5 }).Name);
+        Assert.Equal("x", new { Name = "x" }.CopyPropertyValuesFrom(new Named("b")).Name);
+    }
+
+    [Fact]
     public void ThrowPutsThePropertiesOfEachPayloadInData()
     {
         var e = Assert.Throws<Exception>(() => "x".Throw("bad", new { Id = 1 }, new { Name = "a" }));
@@ -94,6 +104,7 @@ public class HelpersTests
         var stream = await new MemoryStream().WriteJsonAsync(new Named("b"));
         stream.Position = 0;
         Assert.Equal("b", stream.FromJson<Named>()!.Name);
+        Assert.Equal(" \n", (await new MemoryStream().WriteStringAsync(" \n")).AsString());
     }
 
     [Fact]
@@ -107,6 +118,9 @@ public class HelpersTests
         Assert.Equal(["x", "y"], file.FileReadAllLines()!);
         Assert.Equal("x\ny"u8.ToArray(), file.FileReadAllBytes());
         Assert.Equal("x\ny", file.FileReadStream().AsString());
+        var zip = new MemoryStream();
+        using (var gz = new GZipStream(zip, CompressionLevel.Fastest, true)) file.FileReadToStream(gz);
+        Assert.Equal("x\ny", new GZipStream(new MemoryStream(zip.ToArray()), CompressionMode.Decompress).AsString());
         Assert.Equal("f.txt", file.FileName());
         Assert.Equal("f", file.FileNameOnly());
         Assert.Equal([file], dir.GetFiles());
@@ -131,6 +145,9 @@ public class HelpersTests
         var hash = "secret".HashRfc2898();
         Assert.True(hash.VerifyHashRfc2898("secret"));
         Assert.False(hash.VerifyHashRfc2898("other"));
+        Assert.Equal(Rfc2898DeriveBytes.Pbkdf2("secret", hash[1..17], 600000, HashAlgorithmName.SHA256, 32), hash[17..]);
+        byte[] stored = [0, .. new byte[16], .. Rfc2898DeriveBytes.Pbkdf2("secret", new byte[16], 1000, HashAlgorithmName.SHA1, 32)];
+        Assert.True(stored.VerifyHashRfc2898("secret"));
         Assert.True(hash.ToBase64().VerifyHashRfc2898("secret"));
         var guid = "secret".HashRfc2898Guid();
         Assert.True(guid.VerifyHashRfc2898Guid("secret"));
@@ -138,7 +155,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public void RendersConsoleOutput()
+    public async Task RendersConsoleOutput()
     {
         var writer = new StringWriter();
         AnsiConsole.Console = AnsiConsole.Create(new AnsiConsoleSettings
@@ -147,6 +164,9 @@ public class HelpersTests
             ColorSystem = ColorSystemSupport.NoColors, Interactive = InteractionSupport.No
         });
         "marked".ConsoleWriteLine("bold");
+        "list[x]".ConsoleWriteLine("bold");
+        Console.SetOut(writer);
+        await Task.FromResult("awaited").ConsoleWriteLine();
         "rule".ConsoleRule();
         "panel".ConsolePanel("red", 1);
         "Z".ConsoleFiglet();
@@ -154,7 +174,7 @@ public class HelpersTests
         new Exception("boom").ConsoleWriteLine();
         "status".ConsoleStatus(_ => "inside".ConsoleWrite("green"));
         var text = writer.ToString();
-        foreach (var part in new[] { "marked", "rule", "│ panel", "\"json\"", "boom", "inside" }) Assert.Contains(part, text);
+        foreach (var part in new[] { "marked", "list[x]", "awaited", "rule", "│ panel", "\"json\"", "boom", "inside" }) Assert.Contains(part, text);
     }
 
     class Order(XmlReader reader) : XmlParser(reader)
@@ -175,10 +195,10 @@ public class HelpersTests
     public void ParsesXml()
     {
         var reader = XmlReader.Create(new StringReader(
-            "<order><name>a</name><lines><line>x</line><line>y</line></lines><name>b</name></order>"));
+            "<order><name>a</name><name/><lines><line>x</line><line>y</line></lines><name>b</name></order>"));
         reader.MoveToContent();
         var order = new Order(reader);
-        Assert.Equal(["a", "b"], order.Names);
+        Assert.Equal(["a", null, "b"], order.Names);
         Assert.Equal(["x", "y"], order.Lines);
     }
 

@@ -48,12 +48,12 @@ namespace Zenvevel.Extensions
             Console.WriteLine(@this);
             return @this;
         }
-        public static async Task<T> ConsoleWriteLine<T>(this Task<T> @this, T? @default = default) =>
+        public static async Task<T> ConsoleWriteLine<T>(this Task<T> @this) =>
             (await @this).ConsoleWriteLine();
         //------------
         public static T ConsoleWrite<T>(this T @this, string markup)
         {
-            Spectre.Console.AnsiConsole.Markup($"[{markup.Trim()}]{@this}[/]");
+            Spectre.Console.AnsiConsole.Markup($"[{markup.Trim()}]{$"{@this}".EscapeMarkup()}[/]");
             return @this;
         }
         public static async Task<T> ConsoleWrite<T>(this Task<T> @this, string markup) =>
@@ -61,7 +61,7 @@ namespace Zenvevel.Extensions
 
         public static T ConsoleWriteLine<T>(this T @this, string markup)
         {
-            Spectre.Console.AnsiConsole.MarkupLine($"[{markup.Trim()}]{@this}[/]");
+            Spectre.Console.AnsiConsole.MarkupLine($"[{markup.Trim()}]{$"{@this}".EscapeMarkup()}[/]");
             return @this;
         }
         public static async Task<T> ConsoleWriteLine<T>(this Task<T> @this, string markup) =>
@@ -90,7 +90,7 @@ namespace Zenvevel.Extensions
             Spectre.Console.Justify justify = Spectre.Console.Justify.Left)
         {
             Spectre.Console.AnsiConsole.Write(
-                new Spectre.Console.Rule(markup == null ? @this : $"[{markup.Trim()}]{@this}[/]") {
+                new Spectre.Console.Rule(markup == null ? @this : $"[{markup.Trim()}]{@this.EscapeMarkup()}[/]") {
                     Justification = justify
                 });
             return @this;
@@ -98,7 +98,7 @@ namespace Zenvevel.Extensions
         public static string ConsolePanel(this string @this, string? markup = null, int horizontal = 0, int vertical = 0)
         {
             Spectre.Console.AnsiConsole.Write(
-                new Spectre.Console.Panel(markup == null ? @this : $"[{markup.Trim()}]{@this}[/]") {
+                new Spectre.Console.Panel(markup == null ? @this : $"[{markup.Trim()}]{@this.EscapeMarkup()}[/]") {
                     Padding = new Spectre.Console.Padding(horizontal, vertical)
                 });
             return @this;
@@ -224,7 +224,7 @@ namespace Zenvevel.Extensions
         {
             if (File.Exists(path))
             {
-                var start = stream.Position;
+                var start = stream.CanSeek ? stream.Position : 0;
                 using var reader = File.OpenRead(path);
                 reader.CopyTo(stream);
                 if (stream.CanSeek) stream.Seek(start, SeekOrigin.Begin);
@@ -234,8 +234,9 @@ namespace Zenvevel.Extensions
         public static async Task<string?> FileReadToStream(this Task<string?> @this, Stream stream, CancellationToken? cancel = null)
         {
             var path = await @this;
+            if (!File.Exists(path)) return path;
             using var reader = File.OpenRead(path);
-            var start = stream.Position;
+            var start = stream.CanSeek ? stream.Position : 0;
             await reader.CopyToAsync(stream, cancel ?? CancellationToken.None);
             if (stream.CanSeek) stream.Seek(start, SeekOrigin.Begin);
             return path;
@@ -691,7 +692,7 @@ namespace Zenvevel.Extensions
                 .SelectMany(v => v.type.IsArray ? (object[])v.value : [v.value])
                 .SelectMany(obj => obj.GetType().GetProperties()
                     .Select(v => new { Name = v.Name, Value = v.GetValue(obj) })).ToArray();
-            foreach (var t in names) exception.Data.Add(t.Name, t.Value);
+            foreach (var t in names) exception.Data[t.Name] = t.Value;
             throw exception;
         }
         public static async Task Throw<T>(this Task<T> task, params object?[] @params) =>
@@ -901,6 +902,7 @@ namespace Zenvevel.Extensions
                 (prop) => prop.Name,
                 (val) => val.Name,
                 (prop, val) => new { value = val.GetValue(source), prop },comparer)
+                .Where(v => v.prop.CanWrite && (v.value == null || v.prop.PropertyType.IsInstanceOfType(v.value)))
                 .ForEach(v => v.prop.SetValue(destination, v.value));
         });
         public static TR CopyPropertyValuesTo<T, TR>(this T source, TR destination) =>
@@ -1067,13 +1069,13 @@ namespace Zenvevel.Extensions
         public static string AsString(this Stream @this, Encoding? encoding = null)
         {
             if (@this.CanSeek) @this.Seek(0, SeekOrigin.Begin);
-            using var rd = new StreamReader(@this, encoding ?? Encoding.UTF8);
+            using var rd = new StreamReader(@this, encoding ?? Encoding.UTF8, leaveOpen: true);
             return rd.ReadToEnd();
         }
         public static async Task<string> AsStringAsync(this Stream @this, Encoding? encoding = null)
         {
             if (@this.CanSeek) @this.Seek(0, SeekOrigin.Begin);
-            using var rd = new StreamReader(@this, encoding ?? Encoding.UTF8);
+            using var rd = new StreamReader(@this, encoding ?? Encoding.UTF8, leaveOpen: true);
             return await rd.ReadToEndAsync();
         }
         public static async Task<Stream> WriteStringAsync(this Stream @this, string? value, Encoding? encoding,
@@ -1119,7 +1121,7 @@ namespace Zenvevel.Extensions
             return str.AsEquals("true") ? true : str.AsEquals("false") ? false : defaultValue;
         }
         //--------------
-        public static byte[]? AsBytes(this string? @this, Encoding? encoding = null) => @this.IsNullOrWhiteSpace()
+        public static byte[]? AsBytes(this string? @this, Encoding? encoding = null) => @this == null
             ? null : (encoding ?? Encoding.UTF8).GetBytes(@this!);
         public static string? ToBase64(this byte[]? @this) => @this?.Func(Convert.ToBase64String);
         public static string? ToBase64(this string? @this) => @this?.AsBytes().ToBase64();
@@ -1263,10 +1265,11 @@ namespace Zenvevel.Extensions
         {
             hash.ThrowIfNull(new System.ArgumentNullException(nameof(hash)));
             using var hashAlgorithm =
-            new Rfc2898DeriveBytes(hash, 16, 1000, HashAlgorithmName.SHA1);
+            new Rfc2898DeriveBytes(hash, 16, 600000, HashAlgorithmName.SHA256);
             var salt = hashAlgorithm.Salt;
             var hashed = hashAlgorithm.GetBytes(32);
             var final = new byte[1 + 16 + 32];
+            final[0] = 1;
             Buffer.BlockCopy(salt, 0, final, 0 + 1, 16);
             Buffer.BlockCopy(hashed, 0, final, 16 + 1, 32);
             return final;
@@ -1280,7 +1283,7 @@ namespace Zenvevel.Extensions
         /// <exception cref="ArgumentNullException">Выбрасывается, если значение password равно null.</exception>
         public static bool VerifyHashRfc2898(this byte[]? src, string password)
         {
-            if (src is not { Length: 49 } || src[0] != 0)
+            if (src is not { Length: 49 } || src[0] > 1)
                 return false;
 
             if (password == null)
@@ -1292,7 +1295,9 @@ namespace Zenvevel.Extensions
             var hash = new byte[32];
             Buffer.BlockCopy(src, 16 + 1, hash, 0, 32);
 
-            using var hashAlgorithm = new Rfc2898DeriveBytes(password, salt, 1000, HashAlgorithmName.SHA1);
+            using var hashAlgorithm = src[0] == 0
+                ? new Rfc2898DeriveBytes(password, salt, 1000, HashAlgorithmName.SHA1)
+                : new Rfc2898DeriveBytes(password, salt, 600000, HashAlgorithmName.SHA256);
 
             var derived = hashAlgorithm.GetBytes(32);
 
