@@ -19,7 +19,7 @@ namespace Zenvevel.Postgres;
 public static class Helpers
 {
     private const string NpgUrlPattern =
-        @"^(postgres:\/\/)?(?:([^:@\/]+)(?::([^@]+))?@)?([^:\/]+)(?::(\d+))?(?:\/([A-Za-z0-9_]+))?$";
+        @"^(postgres(?:ql)?:\/\/)?(?:([^:@\/]+)(?::([^@]+))?@)?([^:\/]+)(?::(\d+))?(?:\/([A-Za-z0-9_]+))?$";
 
     public static async Task Close(this NpgsqlCommand @this, CancellationToken cancel = default)
     {

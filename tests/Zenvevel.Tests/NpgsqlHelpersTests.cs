@@ -89,6 +89,7 @@ public class NpgsqlHelpersTests
     [InlineData("postgres://u:p@h:5433/db", "u", "p", "h", 5433, "db")]
     [InlineData("postgres://user@host:6000/shop", "user", null, "host", 6000, "shop")]
     [InlineData("postgres://u:p@h/db_2", "u", "p", "h", 5432, "db_2")]
+    [InlineData("postgresql://u:p@h:5433/db", "u", "p", "h", 5433, "db")]
     public void ParsesPostgresUrls(string url, string user, string? password, string host, int port, string db)
     {
         var cs = new NpgsqlConnectionStringBuilder(url.NpgsqlConnectionString());
