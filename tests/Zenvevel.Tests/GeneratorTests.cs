@@ -15,6 +15,8 @@ public class GeneratorTests
         ["List"] = "select id /*property Guid Id*/ , title /*property string Title*/ from item order by title /*return object[] @result*/ ;\n",
         // scalar
         ["Count"] = "select count(*)::int /*return int @result*/ from item;\n",
+        // scalar array of a value type
+        ["Lengths"] = "select array_agg(length(title) order by title) /*return int[]*/ from item;\n",
         // void
         ["Clear"] = "delete from item where title = :Title::text;\n",
         // virtual root; its first child takes the leading property
@@ -71,6 +73,7 @@ public class GeneratorTests
         var list = (Array)(await Run("List"))!;
         Assert.Equal(["Alpha", "Beta"], list.Cast<object>().Select(v => v.GetPropertyValue("Title")));
         Assert.Equal(2, await Run("Count"));
+        Assert.Equal(new[] { 5, 4 }, await Run("Lengths"));
         var card = await Run("Card", new { Title = "Head" });
         Assert.Equal("Head", card.GetPropertyValue("Head").GetPropertyValue("Title"));
         Assert.Equal(2, card.GetPropertyValue("Sum").GetPropertyValue("Total"));

@@ -53,7 +53,7 @@ public class RepoGenerator(string sqlDirectory, string repoDirectory)
             }
             else
             {
-                sb.AppendTabLine(1, $"public static async Task<{tre}?{arr}> run(");
+                sb.AppendTabLine(1, Result.IsScalar ? $"public static async Task<{tre}{arr}?> run(" : $"public static async Task<{tre}?{arr}> run(");
             }
 
             sb.AppendTabLine(2, $"this NpgsqlCommand cmd,");
