@@ -19,6 +19,8 @@ public class GeneratorTests
         ["Lengths"] = "select array_agg(length(title) order by title) /*return int[]*/ from item;\n",
         // void
         ["Clear"] = "delete from item where title = :Title::text;\n",
+        // no return marker: an object of its properties
+        ["Name"] = "select :Title::text as title /*property string Title*/ ;\n",
         // virtual root; its first child takes the leading property
         ["Card"] = "select :Title::text as title /*property string Title*/ /*return object @result.Head*/ ;\n" +
                    "select count(*)::int as total /*property int Total*/ from item /*return object @result.Sum*/ ;\n",
@@ -74,6 +76,7 @@ public class GeneratorTests
         Assert.Equal(["Alpha", "Beta"], list.Cast<object>().Select(v => v.GetPropertyValue("Title")));
         Assert.Equal(2, await Run("Count"));
         Assert.Equal(new[] { 5, 4 }, await Run("Lengths"));
+        Assert.Equal("Head", (await Run("Name", new { Title = "Head" })).GetPropertyValue("Title"));
         var card = await Run("Card", new { Title = "Head" });
         Assert.Equal("Head", card.GetPropertyValue("Head").GetPropertyValue("Title"));
         Assert.Equal(2, card.GetPropertyValue("Sum").GetPropertyValue("Total"));

@@ -37,7 +37,7 @@ public class ResultParser
             var drt = Items.FirstOrDefault(v => v.Action == ResultAction.Return && v.Name == "@result");
             if (drt == null)
             {
-                /* если @result не задан, то вывод будет виртуальным */
+                /* если @result не задан, то вывод будет виртуальным (без вложенных результатов — объект из свойств) */
                 Result = new()
                 {
                     Type = NameGen + "_Result",
@@ -49,6 +49,7 @@ public class ResultParser
                 };
                 Items = [.. first, .. Items];
                 Recursive(Result);
+                Result.IsVirtual = Result.Props.Any(v => v.Action == ResultAction.Return);
             }
             /* если @result без имени и тип не object, то сразу результат */
             else if (drt is { IsObject: false })
@@ -97,6 +98,7 @@ public class ResultParser
                 all.Add(item);
             }
         }
+        parent.Props.AddRange(all);
 
         if (parent.IsArray || !parent.IsObject)
         {
