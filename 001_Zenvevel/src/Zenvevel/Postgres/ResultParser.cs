@@ -64,7 +64,7 @@ public class ResultParser
             {
                 Result = drt;
                 Result.Type += "_Result";
-                Items = Items.Skip(1).ToArray();
+                Items = Items.Where(v => v != drt).ToArray();
                 Result.Props.AddRange(first);
                 Recursive(Result);
             }
