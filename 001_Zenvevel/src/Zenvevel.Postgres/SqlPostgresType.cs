@@ -98,21 +98,21 @@ public class SqlPostgresType
 	{
 		get
 		{
-			yield return new ( ) { SharpKey = SharpKey, SqlKey = SqlTypes[ 0 ], SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsNullable = IsNullable };
+			yield return new ( ) { SharpKey = SharpKey, SqlKey = SqlTypes[ 0 ], SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsNullable = IsNullable, Type = Type };
 
 			if ( MatchNullable )
 			{
-				yield return new ( ) { SharpKey = SharpKey, SqlKey = SqlTypes[ 0 ], SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsNullable = true };
+				yield return new ( ) { SharpKey = SharpKey, SqlKey = SqlTypes[ 0 ], SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsNullable = true, Type = Type };
 			}
 
 			if ( MatchArray )
 			{
-				yield return new ( ) { SharpKey = SharpKey, SqlKey = SqlTypes[ 0 ], SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsArray = true };
+				yield return new ( ) { SharpKey = SharpKey, SqlKey = SqlTypes[ 0 ], SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsArray = true, Type = Type };
 			}
 
 			if ( MatchNullable && MatchArray )
 			{
-				yield return new ( ) { SharpKey = SharpKey, SqlKey = SqlTypes[ 0 ], SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsNullable = true, IsArray = true };
+				yield return new ( ) { SharpKey = SharpKey, SqlKey = SqlTypes[ 0 ], SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsNullable = true, IsArray = true, Type = Type };
 			}
 		}
 	}
@@ -129,11 +129,11 @@ public class SqlPostgresType
 		{
 			foreach ( string match in SqlTypes )
 			{
-				yield return new ( ) { SharpKey = SharpKey, SqlKey = match, SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable };
+				yield return new ( ) { SharpKey = SharpKey, SqlKey = match, SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, Type = Type };
 
 				if ( MatchArray )
 				{
-					yield return new ( ) { SharpKey = SharpKey, SqlKey = match, SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsArray = true };
+					yield return new ( ) { SharpKey = SharpKey, SqlKey = match, SqlTypes = SqlTypes, MatchArray = MatchArray, MatchNullable = MatchNullable, IsArray = true, Type = Type };
 				}
 			}
 		}
