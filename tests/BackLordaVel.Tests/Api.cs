@@ -151,6 +151,9 @@ public class Api(Server server) : IClassFixture<Server>
         Assert.Equal(1, await Post<int>("/api/sms/send/invitations", new { PhoneNumbers = phones }, "con"));
         var sent = Assert.Single(File.ReadAllLines(server.Outbox), v => v.StartsWith("89990000108\t"));
         Assert.Contains("/api/appupdate/download", sent);
+        // a device that is no user's sends none
+        Assert.Equal(0, Assert.Single((await server.Post<object>("/api/sms/send/invitations", new { PhoneNumbers = new[] { "89990000199" } }, "nobody")).Results).Code);
+        Assert.DoesNotContain(File.ReadAllLines(server.Outbox), v => v.StartsWith("89990000199\t"));
     }
 
     [Fact]

@@ -106,13 +106,16 @@ Run("/api/bookingcart/list/4/master", (C c, Mobile_BookingCart_List_Model m) => 
 const string download = "/api/appupdate/download";
 string DownloadLink() => app.Urls.First() + download;
 
-// The contact invitation page: one invitation per number, with the link the app's own invitations carry
-Post("/api/sms/send/invitations", (Invitations m) =>
+// The contact invitation page: one invitation per number, with the link the app's own invitations carry; only for the
+// caller's device (X-Device-Id) when it is bound to a user
+Run("/api/sms/send/invitations", async (C c, Invitations m) =>
 {
+	if ((await c.run(new Mobile_Device_Exists_Model { DeviceId = m.DeviceId })).UserBind != true)
+		throw new InvalidOperationException("Устройство не зарегистрировано");
 	var link = DownloadLink();
 	foreach (var phone in m.PhoneNumbers ?? [])
 		sms.Send(phone, "Приглашаем вас установить наше приложение! Скачайте по ссылке: " + link);
-	return Task.FromResult<object?>(m.PhoneNumbers?.Length ?? 0);
+	return m.PhoneNumbers?.Length ?? 0;
 });
 
 // The app's update, from the settings AppUpdate: the check answers the published version (Version, BuildNumber,
@@ -134,7 +137,7 @@ app.Run();
 
 record Reply(object? Data, Result[] Results);
 record Result(int Code, string? Text);
-class Invitations { public string[]? PhoneNumbers { get; set; } }
+class Invitations { public string? DeviceId { get; set; } public string[]? PhoneNumbers { get; set; } }
 class AppUpdate
 {
 	public string? Version { get; set; }
