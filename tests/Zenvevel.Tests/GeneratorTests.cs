@@ -15,8 +15,12 @@ public class GeneratorTests
         ["List"] = "select id /*property Guid Id*/ , title /*property string Title*/ from item order by title /*return object[] @result*/ ;\n",
         // scalar
         ["Count"] = "select count(*)::int /*return int @result*/ from item;\n",
+        // scalar array of a value type
+        ["Lengths"] = "select array_agg(length(title) order by title) /*return int[]*/ from item;\n",
         // void
         ["Clear"] = "delete from item where title = :Title::text;\n",
+        // no return marker: an object of its properties
+        ["Name"] = "select :Title::text as title /*property string Title*/ ;\n",
         // virtual root; its first child takes the leading property
         ["Card"] = "select :Title::text as title /*property string Title*/ /*return object @result.Head*/ ;\n" +
                    "select count(*)::int as total /*property int Total*/ from item /*return object @result.Sum*/ ;\n",
@@ -71,6 +75,8 @@ public class GeneratorTests
         var list = (Array)(await Run("List"))!;
         Assert.Equal(["Alpha", "Beta"], list.Cast<object>().Select(v => v.GetPropertyValue("Title")));
         Assert.Equal(2, await Run("Count"));
+        Assert.Equal(new[] { 5, 4 }, await Run("Lengths"));
+        Assert.Equal("Head", (await Run("Name", new { Title = "Head" })).GetPropertyValue("Title"));
         var card = await Run("Card", new { Title = "Head" });
         Assert.Equal("Head", card.GetPropertyValue("Head").GetPropertyValue("Title"));
         Assert.Equal(2, card.GetPropertyValue("Sum").GetPropertyValue("Total"));
