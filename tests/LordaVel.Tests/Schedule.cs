@@ -41,6 +41,11 @@ public class Schedule(Phone phone)
         list.NextDayCommand.Execute(null);
         await Phone.Until(() => list.Collection.Select(s => s.SlotId).SequenceEqual([next]));
         Assert.Equal(("12:00 - 13:30", "1 ч 30 мин", "Свободно"), (list.Collection[0].TimeRange, list.Collection[0].DurationDescription, list.Collection[0].StatusText));
+        // a chosen slot tells the view its colour
+        var changed = new List<string?>();
+        list.Collection[0].PropertyChanged += (_, e) => changed.Add(e.PropertyName);
+        list.Collection[0].IsSelected = true;
+        Assert.Contains("SelectionBackgroundColor", changed);
         await app.Shown<MasterSlotListPageViewModel>();
         list.PreviousDayCommand.Execute(null);
         await Phone.Until(() => list.Collection.Select(s => s.SlotId).SequenceEqual([slot]));

@@ -92,7 +92,13 @@ namespace LordaVel.Models
         public bool IsSelected
         {
             get => _isSelected;
-            set => SetProperty(ref _isSelected, value);
+            set
+            {
+                if (SetProperty(ref _isSelected, value))
+                {
+                    OnPropertyChanged(nameof(SelectionBackgroundColor));
+                }
+            }
         }
 
         public Color SelectionBackgroundColor => IsSelected ? Colors.Green : Colors.Transparent;
