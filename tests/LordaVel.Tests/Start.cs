@@ -5,10 +5,12 @@ using LordaVel.Infrastructure.Base;
 using LordaVel.Infrastructure.Base.Navigation;
 using LordaVel.Infrastructure.Base.Pages.ClientMasterDetails;
 using LordaVel.Infrastructure.Base.Pages.Home;
+using LordaVel.Infrastructure.Base.Pages.Profile;
 using LordaVel.Infrastructure.Base.Pages.Registration;
 using LordaVel.Services;
 using Maui.Stub;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls;
 using Microsoft.Maui.Hosting;
 
 /// <summary>The app's start, opening a page, and a call to the server (issue 5's jobs).</summary>
@@ -55,6 +57,12 @@ public class Start(Phone phone)
         await Phone.Until(() => viewModel.MasterName == "Мария Петрова");
 
         Assert.True(await NavigationService.Instance.NavigateBack());
+        Assert.Same(before, PhoneHost.VisiblePage);
+
+        // a modal page, though the shell has a route to it, is shown over the page and closes back to it
+        Assert.True(await NavigationService.Instance.NavigateTo("ProfilePage", [], PageNavigationMode.Modal));
+        Assert.IsType<ProfilePage>(PhoneHost.VisiblePage);
+        await Shell.Current!.Navigation.PopModalAsync(false);
         Assert.Same(before, PhoneHost.VisiblePage);
     }
 

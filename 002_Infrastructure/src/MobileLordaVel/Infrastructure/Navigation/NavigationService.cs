@@ -131,16 +131,16 @@ public class NavigationService
                 {
                     try
                     {
-                        await Shell.Current.GoToAsync($"//{cleanPageName}", parameters);
+                        var page = GetPage(toName, parameters);
+                        if (page == null) return false;
+
+                        await Shell.Current.Navigation.PushModalAsync(new NavigationPage(page), withAnimation);
                     }
                     catch(Exception ex)
                     {
                         
                         ServiceLocator.Logger?.LogError($"Navigation error: {ex.Message}");
-                        var page = GetPage(toName, parameters);
-                        if (page == null) return false;
-
-                        await Shell.Current.Navigation.PushModalAsync(new NavigationPage(page), withAnimation);
+                        return false;
                     }
                     return true;
                 });
