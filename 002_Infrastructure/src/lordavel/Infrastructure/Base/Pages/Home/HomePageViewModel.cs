@@ -115,7 +115,7 @@ public class HomePageViewModel : BaseViewModel
             var bookingCartResponse = await CallApiPost<Mobile_BookingCart_List_Result[]>(
                                               "/api/bookingcart/list/4/home",
                                               new Mobile_BookingCart_List_Model() );
-            Helper.UpdateCollection( bookingCartResponse.Data, PendingAppointments, ( item, readItem ) =>
+            DispatchOnMainThread( () => Helper.UpdateCollection( bookingCartResponse.Data, PendingAppointments, ( item, readItem ) =>
             {
                 item.BookingCartId = readItem.BookingCartId!.Value;
                 item.DateStart = readItem.DateStart!.Value;
@@ -124,7 +124,7 @@ public class HomePageViewModel : BaseViewModel
                 item.ServiceName = readItem.ServiceName!;
                 item.IsMaster = readItem.IsMaster.GetValueOrDefault();
                 item.UserName = readItem.UserName!;
-            } );
+            } ) );
         }
         catch( Exception ex )
         {
