@@ -9,7 +9,7 @@ public class ClientMasterDetailsViewModel : ViewModels.BaseViewModel
 
     private Guid _masterId;
 
-    public string MasterName { get; private set; }
+    public string MasterName { get; private set => SetProperty(ref field, value); }
     public string MasterPhotoUrl { get; private set; }
     public string MasterSpecialty { get; private set; }
     public string MasterRating { get; private set; }
