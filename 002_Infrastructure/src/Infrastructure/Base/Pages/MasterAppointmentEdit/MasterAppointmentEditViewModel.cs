@@ -167,8 +167,6 @@ public class MasterAppointmentEditViewModel : BaseViewModel
                 FormatServiceTotalTime = "0 ч 0 мин";
                 FormatServiceTotalPrice = "0 ₽"; 
             }
-
-            EndBatchUpdate();
         }
         catch (Exception e)
         {
@@ -176,6 +174,7 @@ public class MasterAppointmentEditViewModel : BaseViewModel
         }
         finally
         {
+            EndBatchUpdate();
             IsRefreshing = false;
         }
     }
