@@ -72,13 +72,13 @@ public class MasterAppointmentEditViewModel : BaseViewModel
     public bool CanDecreaseTime
     {
         get => _canDecreaseTime;
-        private set => SetProperty(ref _canDecreaseTime, value);
+        private set => SetProperty(ref _canDecreaseTime, value, ((Command)DecreaseTime5MinCommand).ChangeCanExecute);
     }
     
     public bool CanIncreaseTime
     {
         get => _canIncreaseTime;
-        set => SetProperty(ref _canIncreaseTime, value);
+        set => SetProperty(ref _canIncreaseTime, value, ((Command)IncreaseTime5MinCommand).ChangeCanExecute);
     }
 
     public bool CanSave
