@@ -34,7 +34,7 @@ public class NavigationService
         var pagesDict = new Dictionary<string, Type>();
         foreach (var pageType in pageTypes)
         {
-            var name = pageType.Name.Replace("Page", "");
+            var name = pageType.Name.RemoveEnd("Page");
             if (pagesDict.ContainsKey(name))
             {
                 ServiceLocator.Logger?.LogWarning($"Duplicate page name: {name}");
