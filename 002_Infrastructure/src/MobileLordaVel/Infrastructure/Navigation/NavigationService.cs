@@ -156,6 +156,8 @@ public class NavigationService
                         else if (Application.Current?.Windows.Count > 0)
                         {
                             var page = GetPage(toName, parameters);
+                            if (page == null) return false;
+
                             Application.Current.Windows[0].Page = useNavigationPage 
                                 ? new NavigationPage(page!) 
                                 : page;
@@ -164,6 +166,7 @@ public class NavigationService
                     catch(Exception ex)
                     {
                         ServiceLocator.Logger?.LogError($"Navigation error: {ex.Message}");
+                        return false;
                     }
 
                     return true;
