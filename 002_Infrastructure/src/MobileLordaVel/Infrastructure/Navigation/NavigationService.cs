@@ -220,8 +220,11 @@ public class NavigationService
             }
             
             // Сначала переходим на новую страницу
-            await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
+            return await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
             {
+                var page = GetPage(toName, parameters);
+                if (page == null) return false;
+
                 // 1. Сначала находим или создаем главную страницу (AppShell)
                 if (Shell.Current is not AppShell shell)
                 {
@@ -230,7 +233,6 @@ public class NavigationService
                 }
 
                 // 2. Добавляем новую страницу на вершину стека
-                var page = GetPage(toName, parameters);
                 await Shell.Current.Navigation.PushAsync(page, withAnimation);
 
                 // 3. Удаляем все предыдущие страницы (кроме только что добавленной наверху)
@@ -241,8 +243,8 @@ public class NavigationService
                 {
                     shell.Navigation.RemovePage(navigationStack[i]);
                 }
+                return true;
             });
-            return true;
         }
         catch (Exception ex)
         {
