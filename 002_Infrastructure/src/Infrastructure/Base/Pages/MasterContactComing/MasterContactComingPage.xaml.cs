@@ -210,7 +210,8 @@ public class MasterContactComingPageViewModel : BaseViewModel
             foreach (var contact in selectedContacts)
             {
                 // Отправляем SMS через встроенный SMS менеджер для каждого контакта
-                await SendDirectSms(contact.Phone);
+                if (!await SendDirectSms(contact.Phone))
+                    return;
             }
 
             // Возвращаемся назад
@@ -226,7 +227,7 @@ public class MasterContactComingPageViewModel : BaseViewModel
         }
     }
 
-    private async Task SendDirectSms(string phoneNumber)
+    private async Task<bool> SendDirectSms(string phoneNumber)
     {
         try
         {
@@ -243,6 +244,7 @@ public class MasterContactComingPageViewModel : BaseViewModel
                 };
 
                 await Microsoft.Maui.ApplicationModel.Communication.Sms.Default.ComposeAsync(message);
+                return true;
             }
             else
             {
@@ -253,6 +255,7 @@ public class MasterContactComingPageViewModel : BaseViewModel
         {
             await ShowAlertOk("Ошибка отправки", $"Не удалось отправить SMS через встроенный менеджер: {ex.Message}");
         }
+        return false;
     }
 }
 
