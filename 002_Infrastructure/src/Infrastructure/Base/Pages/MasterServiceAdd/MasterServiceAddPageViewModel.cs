@@ -40,7 +40,7 @@ namespace LordaVel.Infrastructure.Base.Pages.MasterServiceAdd
         
         private void ModifyProperty()
         {
-            CanSave = !string.IsNullOrWhiteSpace(Name) && Duration > TimeSpan.MinValue && Price > 0;
+            CanSave = !string.IsNullOrWhiteSpace(Name) && Duration > TimeSpan.Zero && Price > 0;
             OnPropertyChanged(nameof(CanSave));
         }
 
