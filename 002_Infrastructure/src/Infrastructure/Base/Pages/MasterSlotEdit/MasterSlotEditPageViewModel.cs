@@ -106,7 +106,7 @@ public class MasterSlotEditPageViewModel : BaseViewModel
                               HasClient = true;
                               ClientName = data.UserFirstName + " " + data.UserLastName;
                               _clientId = data.UserId.Value;
-                              _bookingCartId = data.BookingCartId ?? Guid.Empty;
+                              _bookingCartId = data.BookingCartId;
                               IsActive = false;
                               TimeStart = data.SlotDateStart!.Value.TimeOfDay;
                               TimeEnd = data.SlotDateEnd!.Value.TimeOfDay;
