@@ -22,7 +22,7 @@ public class BaseMapViewModel : BaseViewModel
         get => _longitude;
         set
         {
-            if (Math.Abs((_longitude ?? 0) - (value ?? 0)) < 1e-10) return;
+            if (_longitude.HasValue == value.HasValue && Math.Abs((_longitude ?? 0) - (value ?? 0)) < 1e-10) return;
             _longitude = value;
             OnPropertyChanged(nameof(Longitude));
             UpdateCurrentLocation();
@@ -34,7 +34,7 @@ public class BaseMapViewModel : BaseViewModel
         get => _latitude;
         set
         {
-            if (Math.Abs((_latitude ?? 0) - (value ?? 0)) < 1e-10) return;
+            if (_latitude.HasValue == value.HasValue && Math.Abs((_latitude ?? 0) - (value ?? 0)) < 1e-10) return;
             _latitude = value;
             OnPropertyChanged(nameof(Latitude));
             UpdateCurrentLocation();
