@@ -152,6 +152,7 @@ namespace LordaVel.Infrastructure.Base.Pages.MasterSlotList
                 _copiedDate = SelectedDate;
 
                 OnPropertyChanged(nameof(HasCopiedData));
+                OnPropertyChanged(nameof(CopiedDateText));
 
                 await ShowAlertOk("Успех",
                     $"Расписание на {SelectedDate:dd.MM.yyyy} скопировано. Теперь вы можете вставить его на другую дату.");
