@@ -165,6 +165,7 @@ namespace LordaVel.Infrastructure.Base.Pages.Profile
                         .RetIfNullOrWhiteSpace("Не удалось обновить статус мастера.");
 
                     ServiceLocator.Logger.LogDebug("[MasterStatus] Error: " + errorMessage);
+                    await ShowToast(errorMessage);
                     return;
                 }
 
