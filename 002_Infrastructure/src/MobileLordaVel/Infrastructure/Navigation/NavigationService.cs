@@ -34,7 +34,7 @@ public class NavigationService
         var pagesDict = new Dictionary<string, Type>();
         foreach (var pageType in pageTypes)
         {
-            var name = pageType.Name.Replace("Page", "");
+            var name = pageType.Name.RemoveEnd("Page");
             if (pagesDict.ContainsKey(name))
             {
                 ServiceLocator.Logger?.LogWarning($"Duplicate page name: {name}");
@@ -131,16 +131,16 @@ public class NavigationService
                 {
                     try
                     {
-                        await Shell.Current.GoToAsync($"//{cleanPageName}", parameters);
+                        var page = GetPage(toName, parameters);
+                        if (page == null) return false;
+
+                        await Shell.Current.Navigation.PushModalAsync(new NavigationPage(page), withAnimation);
                     }
                     catch(Exception ex)
                     {
                         
                         ServiceLocator.Logger?.LogError($"Navigation error: {ex.Message}");
-                        var page = GetPage(toName, parameters);
-                        if (page == null) return false;
-
-                        await Shell.Current.Navigation.PushModalAsync(new NavigationPage(page), withAnimation);
+                        return false;
                     }
                     return true;
                 });
@@ -156,6 +156,8 @@ public class NavigationService
                         else if (Application.Current?.Windows.Count > 0)
                         {
                             var page = GetPage(toName, parameters);
+                            if (page == null) return false;
+
                             Application.Current.Windows[0].Page = useNavigationPage 
                                 ? new NavigationPage(page!) 
                                 : page;
@@ -164,6 +166,7 @@ public class NavigationService
                     catch(Exception ex)
                     {
                         ServiceLocator.Logger?.LogError($"Navigation error: {ex.Message}");
+                        return false;
                     }
 
                     return true;
@@ -217,8 +220,11 @@ public class NavigationService
             }
             
             // Сначала переходим на новую страницу
-            await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
+            return await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
             {
+                var page = GetPage(toName, parameters);
+                if (page == null) return false;
+
                 // 1. Сначала находим или создаем главную страницу (AppShell)
                 if (Shell.Current is not AppShell shell)
                 {
@@ -227,7 +233,6 @@ public class NavigationService
                 }
 
                 // 2. Добавляем новую страницу на вершину стека
-                var page = GetPage(toName, parameters);
                 await Shell.Current.Navigation.PushAsync(page, withAnimation);
 
                 // 3. Удаляем все предыдущие страницы (кроме только что добавленной наверху)
@@ -238,8 +243,8 @@ public class NavigationService
                 {
                     shell.Navigation.RemovePage(navigationStack[i]);
                 }
+                return true;
             });
-            return true;
         }
         catch (Exception ex)
         {

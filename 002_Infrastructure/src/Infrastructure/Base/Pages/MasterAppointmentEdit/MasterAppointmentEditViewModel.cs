@@ -72,13 +72,13 @@ public class MasterAppointmentEditViewModel : BaseViewModel
     public bool CanDecreaseTime
     {
         get => _canDecreaseTime;
-        private set => SetProperty(ref _canDecreaseTime, value);
+        private set => SetProperty(ref _canDecreaseTime, value, ((Command)DecreaseTime5MinCommand).ChangeCanExecute);
     }
     
     public bool CanIncreaseTime
     {
         get => _canIncreaseTime;
-        set => SetProperty(ref _canIncreaseTime, value);
+        set => SetProperty(ref _canIncreaseTime, value, ((Command)IncreaseTime5MinCommand).ChangeCanExecute);
     }
 
     public bool CanSave
@@ -167,8 +167,6 @@ public class MasterAppointmentEditViewModel : BaseViewModel
                 FormatServiceTotalTime = "0 ч 0 мин";
                 FormatServiceTotalPrice = "0 ₽"; 
             }
-
-            EndBatchUpdate();
         }
         catch (Exception e)
         {
@@ -176,6 +174,7 @@ public class MasterAppointmentEditViewModel : BaseViewModel
         }
         finally
         {
+            EndBatchUpdate();
             IsRefreshing = false;
         }
     }
