@@ -181,6 +181,16 @@ public class Contacts(Phone phone)
         Assert.All(coming.Contacts, c => Assert.True(c.IsSelected));
         coming.Contacts.First(c => c.Alias == "Инна").IsSelected = false;
         Assert.True(coming.IsIndeterminate);
+
+        // the server out of reach: an error, and the page stays
+        var (server, asked) = (Config.CurrentBaseUrl, phone.Asked.Count);
+        Config.CurrentBaseUrl = $"http://127.0.0.1:{Phone.FreePort()}";
+        Screen.Press("SendViaServiceCommand");
+        await Phone.Until(() => phone.Asked.Skip(asked).Any(q => q.Title == "Ошибка"));
+        Config.CurrentBaseUrl = server;
+        Assert.DoesNotContain(phone.Asked.Skip(asked), q => q.Title == "Приглашения отправлены");
+        Assert.Same(coming, PhoneHost.VisiblePage?.BindingContext);
+
         Screen.Press("SendViaServiceCommand");
         await MasterApp.Back(list, () => true);
         var invited = File.ReadLines(outbox).Skip(sent).Select(l => l.Split('\t')[0]).ToList();

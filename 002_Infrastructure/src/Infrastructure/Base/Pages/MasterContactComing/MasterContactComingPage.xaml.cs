@@ -177,6 +177,11 @@ public class MasterContactComingPageViewModel : BaseViewModel
 
             // Отправляем приглашения через API сервиса
             var response = await CallApiPost<object>("/api/sms/send/invitations", new { PhoneNumbers = phoneNumbers });
+            if (response.Data == null)
+            {
+                await ShowAlertOk("Ошибка", response.Results.FirstOrDefault(r => r.IsError)?.Text ?? "Не удалось отправить приглашения");
+                return;
+            }
 
             await ShowAlertOk("Приглашения отправлены", $"Успешно отправлено {selectedContacts.Count} приглашений через сервис");
 
