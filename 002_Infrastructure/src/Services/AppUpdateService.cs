@@ -62,12 +62,13 @@ public class AppUpdateService
         progress?.Invoke(percent);
     }
 
-    /// <summary>Hands the downloaded package to the phone's package installer.</summary>
+    /// <summary>Hands the downloaded package to the phone's package installer, as a content URI of the app's file provider that it may read.</summary>
     public Task InstallUpdateAsync()
     {
-        var file = Android.Net.Uri.FromFile(new Java.IO.File(_package ?? throw new InvalidOperationException("No update has been downloaded")));
+        var file = AndroidX.Core.Content.FileProvider.GetUriForFile(Android.App.Application.Context, Android.App.Application.Context.PackageName + ".fileprovider",
+            new Java.IO.File(_package ?? throw new InvalidOperationException("No update has been downloaded")));
         Android.App.Application.Context.StartActivity(new Intent(Intent.ActionView).SetDataAndType(file, "application/vnd.android.package-archive")
-            .AddFlags(ActivityFlags.NewTask));
+            .AddFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission));
         return Task.CompletedTask;
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Android SDK types that the app's Android code calls: the application context with its content
 // resolver (ANDROID_ID), package manager (the installed version), shared preferences (kept in memory), permission
-// checks and telephony, activities started (a package to view goes to the package installer), Build.VERSION, Java's
-// UUID and File. Values come from PhoneHost.
+// checks and telephony, activities started (a package to view goes to the package installer), AndroidX's FileProvider,
+// Build.VERSION, Java's UUID and File. Values come from PhoneHost.
 using Android.Content;
 using Android.Content.PM;
 using Maui.Stub;
@@ -54,7 +54,7 @@ namespace Android.Content
 {
     public enum FileCreationMode { Private }
 
-    [Flags] public enum ActivityFlags { NewTask = 0x10000000 }
+    [Flags] public enum ActivityFlags { GrantReadUriPermission = 0x1, NewTask = 0x10000000 }
 
     public sealed class ContentResolver;
 
@@ -120,11 +120,17 @@ namespace Android.Content
             _ => null
         };
 
-        /// <summary>The phone opens the intent: a package to view goes to its package installer (PhoneHost "install").</summary>
+        /// <summary>
+        /// The phone opens the intent: a package to view goes to its package installer (PhoneHost "install", with the file
+        /// it reads: only a content URI that the intent grants it). A file URI may not leave the app since Android 7.
+        /// </summary>
         public void StartActivity(Intent intent)
         {
+            if (intent.Data is { Scheme: "file" } && PhoneHost.SdkInt >= 24)
+                throw new InvalidOperationException($"FileUriExposedException: file://{intent.Data.Path} exposed beyond app through Intent.getData()");
             if (intent is { Action: Intent.ActionView, Type: "application/vnd.android.package-archive" })
-                _ = PhoneHost.Ask("install", null, intent.Data?.Path, "Install");
+                _ = PhoneHost.Ask("install", null, intent is { Data.Scheme: "content" } && intent.Flags.HasFlag(ActivityFlags.GrantReadUriPermission)
+                    ? intent.Data.Path : null, "Install");
         }
     }
 
@@ -135,9 +141,10 @@ namespace Android.Content
         public Android.Net.Uri? Data { get; private set; }
         public string? Type { get; private set; }
         public Android.OS.Bundle? Extras { get; private set; }
+        public ActivityFlags Flags { get; private set; }
 
         public Intent SetDataAndType(Android.Net.Uri? data, string? type) { (Data, Type) = (data, type); return this; }
-        public Intent AddFlags(ActivityFlags flags) => this;
+        public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
 
         public Intent PutExtra(string name, string? value) { (Extras ??= new()).PutString(name, value); return this; }
         public string? GetStringExtra(string name) => Extras?.GetString(name);
@@ -214,11 +221,23 @@ namespace Android.Telephony
 
 namespace Android.Net
 {
+    /// <summary>A file URI, or a content URI of the app's FileProvider (its Path is then the file the provider opens).</summary>
     public sealed class Uri
     {
-        public string? Path { get; private init; }
+        public string? Scheme { get; internal init; }
+        public string? Path { get; internal init; }
 
-        public static Uri FromFile(Java.IO.File file) => new() { Path = file.Path };
+        public static Uri FromFile(Java.IO.File file) => new() { Scheme = "file", Path = file.Path };
+    }
+}
+
+namespace AndroidX.Core.Content
+{
+    /// <summary>The app's file provider (declared in its manifest) hands its files to other apps as content URIs.</summary>
+    public static class FileProvider
+    {
+        public static Android.Net.Uri GetUriForFile(Android.Content.Context context, string authority, Java.IO.File file) =>
+            new() { Scheme = "content", Path = file.Path };
     }
 }
 
