@@ -16,6 +16,6 @@ public class NotificationManagerService
         var context = Android.App.Application.Context;
         var manager = (NotificationManager)context.GetSystemService(Context.NotificationService)!;
         manager.CreateNotificationChannel(new NotificationChannel(ChannelId, "LordaVel", NotificationImportance.Default));
-        manager.Notify(Interlocked.Increment(ref _lastId), new Notification.Builder(context, ChannelId).SetContentTitle(title).SetContentText(message).Build());
+        manager.Notify(Interlocked.Increment(ref _lastId), new Notification.Builder(context, ChannelId).SetSmallIcon(Android.Resource.Drawable.IcDialogInfo).SetContentTitle(title).SetContentText(message).Build());
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Android SDK types that the app's Android code calls: the application context with its content
 // resolver (ANDROID_ID), package manager (the installed version), shared preferences (kept in memory), permission
 // checks and telephony, activities started (a package to view goes to the package installer), AndroidX's FileProvider,
-// Build.VERSION, Java's UUID and File. Values come from PhoneHost.
+// notifications (refused without a small icon), the platform's resources, Build.VERSION, Java's UUID and File. Values
+// come from PhoneHost.
 using Android.Content;
 using Android.Content.PM;
 using Maui.Stub;
@@ -31,22 +32,41 @@ namespace Android.App
     public sealed class Notification
     {
         internal string? Title, Text;
+        internal int SmallIcon;
 
         public sealed class Builder(Context context, string channelId)
         {
             readonly Notification _notification = new();
 
+            public Builder SetSmallIcon(int icon) { _notification.SmallIcon = icon; return this; }
             public Builder SetContentTitle(string? title) { _notification.Title = title; return this; }
             public Builder SetContentText(string? text) { _notification.Text = text; return this; }
             public Notification Build() => _notification;
         }
     }
 
-    /// <summary>Shows notifications on the phone (PhoneHost).</summary>
+    /// <summary>Shows notifications on the phone (PhoneHost); one without a small icon is refused, as Android does.</summary>
     public sealed class NotificationManager
     {
         public void CreateNotificationChannel(NotificationChannel channel) { }
-        public void Notify(int id, Notification notification) => _ = PhoneHost.Ask("notification", notification.Title, notification.Text);
+
+        public void Notify(int id, Notification notification)
+        {
+            if (notification.SmallIcon == 0) throw new ArgumentException("Invalid notification (no valid small icon)");
+            _ = PhoneHost.Ask("notification", notification.Title, notification.Text);
+        }
+    }
+}
+
+namespace Android
+{
+    /// <summary>The platform's own resources (android.R).</summary>
+    public static class Resource
+    {
+        public static class Drawable
+        {
+            public const int IcDialogInfo = 17301659;
+        }
     }
 }
 
