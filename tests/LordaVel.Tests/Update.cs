@@ -130,6 +130,12 @@ public class Update(Phone phone) : IAsyncLifetime
             Assert.DoesNotContain(100, progress);
             Assert.Contains(phone.Asked, request => request.Message == "Загрузка отменена");
 
+            // the widget's update fails with the network: the error is shown and the update can be tried again
+            var state = phone.App.Services.GetRequiredService<UpdateStateManager>();
+            state.SetUpdateAvailableState(new AppUpdateInfo { Version = "2.0.0", DownloadUrl = $"http://127.0.0.1:{Phone.FreePort()}/" });
+            await phone.App.Services.GetRequiredService<UpdateProcessService>().ExecuteUpdateAsync();
+            Assert.True(state is { IsErrorState: true, CanUpdate: true });
+
             void Stopped(object? sender, PropertyChangedEventArgs e)
             {
                 if (e.PropertyName == nameof(AppUpdateViewModel.IsUpdateDownloaded)) stopped.TrySetResult();

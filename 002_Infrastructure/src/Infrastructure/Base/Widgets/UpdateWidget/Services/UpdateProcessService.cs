@@ -64,6 +64,10 @@ namespace LordaVel.Infrastructure.Base.Widgets.UpdateWidget.Services
             }
             catch (Exception ex)
             {
+                // Операция прервана: снова можно обновиться
+                _stateManager.IsDownloading = false;
+                _stateManager.IsInstalling = false;
+                _stateManager.IsOperationInProgress = false;
                 _stateManager.SetErrorState(ex.Message);
             }
         }
