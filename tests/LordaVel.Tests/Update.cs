@@ -107,9 +107,15 @@ public class Update(Phone phone) : IAsyncLifetime
         {
             await Publish("2.0.0", 2, file);
             await _page.CheckForUpdatesAsync();
-            // the download reports its progress up to 100, then install hands the whole file to the phone
+            // the download reports its progress up to 100, then tells the page it has ended and install is enabled,
+            // then install hands the whole file to the phone
+            var (ended, installable) = (false, false);
+            _page.PropertyChanged += Ended;
+            _page.InstallUpdateCommand.CanExecuteChanged += Installable;
             _page.DownloadUpdateCommand.Execute(null);
-            await Phone.Until(() => _page.IsUpdateDownloaded);
+            await Phone.Until(() => _page.IsUpdateDownloaded && ended && installable);
+            _page.PropertyChanged -= Ended;
+            _page.InstallUpdateCommand.CanExecuteChanged -= Installable;
             Assert.Equal(100, progress[^1]);
             Assert.Contains(progress, p => p is > 0 and < 100);
             Assert.Equal(100, _page.DownloadProgress);
@@ -136,6 +142,9 @@ public class Update(Phone phone) : IAsyncLifetime
             await phone.App.Services.GetRequiredService<UpdateProcessService>().ExecuteUpdateAsync();
             Assert.True(state is { IsErrorState: true, CanUpdate: true });
 
+            void Ended(object? sender, PropertyChangedEventArgs e) =>
+                ended |= e.PropertyName == nameof(AppUpdateViewModel.IsDownloading) && !_page.IsDownloading;
+            void Installable(object? sender, EventArgs e) => installable |= _page.InstallUpdateCommand.CanExecute(null);
             void Stopped(object? sender, PropertyChangedEventArgs e)
             {
                 if (e.PropertyName == nameof(AppUpdateViewModel.IsUpdateDownloaded)) stopped.TrySetResult();

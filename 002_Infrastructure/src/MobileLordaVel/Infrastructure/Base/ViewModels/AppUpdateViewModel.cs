@@ -253,6 +253,8 @@ public class AppUpdateViewModel : BaseViewModel
         {
             IsLoading = false;
             IsDownloading = false;
+            OnPropertyChanged(nameof(IsDownloading));
+            UpdateCommandStates();
         }
     }
 
