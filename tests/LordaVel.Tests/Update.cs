@@ -53,9 +53,14 @@ public class Update(Phone phone) : IAsyncLifetime
     public async Task ChecksFromThePageAndTheWidget()
     {
         await Publish("2.0.0", 2);
-        // the page's check offers the newer version and opens the update page
+        // the page's check offers the newer version, tells the page's message and badge, and opens the update page
+        var told = new List<string>();
+        PropertyChangedEventHandler tell = (_, e) => told.Add($"{e.PropertyName}={typeof(AppUpdateViewModel).GetProperty(e.PropertyName!)?.GetValue(_page)}");
+        _page.PropertyChanged += tell;
         await _page.CheckForUpdatesAsync();
         Assert.Equal("2.0.0", _page.AvailableUpdate?.Version);
+        Assert.Contains("UpdateNotificationMessage=⚠️ Доступно обновление: 2.0.0", told);
+        Assert.Contains("ShowUpdateBadge=True", told);
         Assert.Same(_page, Assert.IsType<AppUpdatePage>(PhoneHost.VisiblePage).BindingContext);
         // the widget (as the page's view creates it) shows it, from its raw check and from its service's
         var widget = (UpdateWidgetViewModel)new UpdateWidget().BindingContext!;
@@ -68,12 +73,17 @@ public class Update(Phone phone) : IAsyncLifetime
         foreach (var installed in new[] { "2.0.0", "2.1.0" })
         {
             PhoneHost.VersionName = installed;
+            told.Clear();
             await _page.CheckForUpdatesAsync();
             Assert.Null(_page.AvailableUpdate);
+            Assert.Contains("UpdateNotificationMessage=Приложение актуально", told);
+            Assert.Contains("ShowUpdateBadge=False", told);
             state.IsVisible = true;
             await service.CheckForUpdatesAsync();
             Assert.False(state.IsVisible);
         }
+
+        _page.PropertyChanged -= tell;
 
         // a malformed answer (build 0) is refused by the page and by the widget's validator
         PhoneHost.VersionName = "1.0.0";

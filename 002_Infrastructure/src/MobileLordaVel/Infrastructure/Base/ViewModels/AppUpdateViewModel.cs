@@ -182,6 +182,8 @@ public class AppUpdateViewModel : BaseViewModel
                 AvailableUpdate = updateInfo.Data;
                 OnPropertyChanged(nameof(IsUpdateAvailable));
                 OnPropertyChanged(nameof(AvailableUpdate));
+                OnPropertyChanged(nameof(ShowUpdateBadge));
+                OnPropertyChanged(nameof(UpdateNotificationMessage));
                 UpdateCommandStates();
 
                 await ShowUpdateAvailableNotification(updateInfo.Data);
@@ -191,6 +193,8 @@ public class AppUpdateViewModel : BaseViewModel
                 AvailableUpdate = null;
                 OnPropertyChanged(nameof(IsUpdateAvailable));
                 OnPropertyChanged(nameof(AvailableUpdate));
+                OnPropertyChanged(nameof(ShowUpdateBadge));
+                OnPropertyChanged(nameof(UpdateNotificationMessage));
                 UpdateCommandStates();
             }
         }
@@ -200,6 +204,8 @@ public class AppUpdateViewModel : BaseViewModel
             AvailableUpdate = null;
             OnPropertyChanged(nameof(IsUpdateAvailable));
             OnPropertyChanged(nameof(AvailableUpdate));
+            OnPropertyChanged(nameof(ShowUpdateBadge));
+            OnPropertyChanged(nameof(UpdateNotificationMessage));
             UpdateCommandStates();
         }
         finally
