@@ -95,6 +95,9 @@ public class PhoneServices(Phone phone)
         phone.Asked.Clear();
         Assert.True(await permissions.EnsureStoragePermissionAsync());
         Assert.Empty(phone.Asked);
+        // on Android 13+ the media-images permission is requested as itself: allowed above, it is not asked again
+        Assert.True(await permissions.RequestPermissionAsync("android.permission.READ_MEDIA_IMAGES"));
+        Assert.Empty(phone.Asked);
     }
 
     [Fact]

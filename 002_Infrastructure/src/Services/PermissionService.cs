@@ -64,7 +64,7 @@ namespace LordaVel.Services
             {
                 var status = permission switch
                 {
-                    "android.permission.READ_MEDIA_IMAGES" => await Permissions.RequestAsync<Permissions.StorageWrite>(),
+                    "android.permission.READ_MEDIA_IMAGES" => await Permissions.RequestAsync<Permissions.Photos>(),
                     "android.permission.WRITE_EXTERNAL_STORAGE" => await Permissions.RequestAsync<Permissions.StorageWrite>(),
                     "android.permission.POST_NOTIFICATIONS" => await Permissions.RequestAsync<Permissions.PostNotifications>(),
                     _ => PermissionStatus.Denied
