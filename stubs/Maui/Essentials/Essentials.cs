@@ -9,6 +9,7 @@ namespace Microsoft.Maui.ApplicationModel
     {
         public static bool IsMainThread => true;
         public static void BeginInvokeOnMainThread(Action action) => action();
+        public static Task InvokeOnMainThreadAsync(Action action) { action(); return Task.CompletedTask; }
         public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
         public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => funcTask();
     }

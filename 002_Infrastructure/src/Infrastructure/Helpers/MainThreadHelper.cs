@@ -132,7 +132,7 @@ namespace LordaVel.Helpers
             else
             {
                 T result = default(T);
-                MainThread.BeginInvokeOnMainThread(() =>
+                MainThread.InvokeOnMainThreadAsync(() =>
                 {
                     try
                     {
@@ -142,7 +142,7 @@ namespace LordaVel.Helpers
                     {
                         ServiceLocator.Logger?.LogDebug($"[MAIN THREAD ERROR]: {ex.Message}");
                     }
-                });
+                }).GetAwaiter().GetResult();
                 return result;
             }
         }
