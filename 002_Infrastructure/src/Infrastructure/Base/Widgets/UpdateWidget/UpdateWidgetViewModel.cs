@@ -131,7 +131,8 @@ public class UpdateWidgetViewModel : BaseViewModel
 
     private async Task UpdateApp()
     {
-        if (!IsUpdateAvailable) return;
+        if (!IsUpdateAvailable || IsLoading) return;
+        IsLoading = true;
 
         try
         {
@@ -161,6 +162,10 @@ public class UpdateWidgetViewModel : BaseViewModel
             UpdateButtonText = "Повторить загрузку";
             UpdateMessage = "Ошибка загрузки обновления";
             VersionInfo = ex.Message;
+        }
+        finally
+        {
+            IsLoading = false;
         }
     }
 }
