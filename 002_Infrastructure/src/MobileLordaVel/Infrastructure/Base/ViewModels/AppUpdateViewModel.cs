@@ -392,19 +392,20 @@ public class AppUpdateViewModel : BaseViewModel
         {
             _updateReminderTokenSource?.Cancel();
             _updateReminderTokenSource = new CancellationTokenSource();
+            var token = _updateReminderTokenSource.Token;
 
             Task.Run(async () =>
             {
                 while (!IsUpdateDownloaded && IsUpdateAvailable)
                 {
-                    await Task.Delay(TimeSpan.FromMinutes(5), _updateReminderTokenSource.Token);
+                    await Task.Delay(TimeSpan.FromMinutes(5), token);
 
-                    if (_updateReminderTokenSource.IsCancellationRequested)
+                    if (token.IsCancellationRequested)
                         break;
 
                     await ShowPersistentUpdateReminder();
                 }
-            }, _updateReminderTokenSource.Token);
+            }, token);
         }
         catch (Exception ex)
         {
