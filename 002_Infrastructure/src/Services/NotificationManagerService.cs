@@ -4,7 +4,8 @@ using Android.Content;
 namespace LordaVel.Services;
 
 /// <summary>
-/// Local notifications: shown by the phone's notification manager on the app's channel.
+/// Local notifications: shown by the phone's notification manager on the app's channel, at once or, given a later
+/// time, at that time (while the app runs).
 /// </summary>
 public class NotificationManagerService
 {
@@ -13,6 +14,12 @@ public class NotificationManagerService
 
     public void SendNotification(string title, string message, DateTime? notifyTime = null)
     {
+        var delay = notifyTime - DateTime.Now;
+        if (delay > TimeSpan.Zero)
+        {
+            _ = Task.Delay(delay.Value).ContinueWith(_ => SendNotification(title, message));
+            return;
+        }
         var context = Android.App.Application.Context;
         var manager = (NotificationManager)context.GetSystemService(Context.NotificationService)!;
         manager.CreateNotificationChannel(new NotificationChannel(ChannelId, "LordaVel", NotificationImportance.Default));
