@@ -53,9 +53,14 @@ public class Update(Phone phone) : IAsyncLifetime
     public async Task ChecksFromThePageAndTheWidget()
     {
         await Publish("2.0.0", 2);
-        // the page's check offers the newer version and opens the update page
+        // the page's check offers the newer version, tells the page's message and badge, and opens the update page
+        var told = new List<string>();
+        PropertyChangedEventHandler tell = (_, e) => told.Add($"{e.PropertyName}={typeof(AppUpdateViewModel).GetProperty(e.PropertyName!)?.GetValue(_page)}");
+        _page.PropertyChanged += tell;
         await _page.CheckForUpdatesAsync();
         Assert.Equal("2.0.0", _page.AvailableUpdate?.Version);
+        Assert.Contains("UpdateNotificationMessage=⚠️ Доступно обновление: 2.0.0", told);
+        Assert.Contains("ShowUpdateBadge=True", told);
         Assert.Same(_page, Assert.IsType<AppUpdatePage>(PhoneHost.VisiblePage).BindingContext);
         // the widget (as the page's view creates it) shows it, from its raw check and from its service's
         var widget = (UpdateWidgetViewModel)new UpdateWidget().BindingContext!;
@@ -68,12 +73,17 @@ public class Update(Phone phone) : IAsyncLifetime
         foreach (var installed in new[] { "2.0.0", "2.1.0" })
         {
             PhoneHost.VersionName = installed;
+            told.Clear();
             await _page.CheckForUpdatesAsync();
             Assert.Null(_page.AvailableUpdate);
+            Assert.Contains("UpdateNotificationMessage=Приложение актуально", told);
+            Assert.Contains("ShowUpdateBadge=False", told);
             state.IsVisible = true;
             await service.CheckForUpdatesAsync();
             Assert.False(state.IsVisible);
         }
+
+        _page.PropertyChanged -= tell;
 
         // a malformed answer (build 0) is refused by the page and by the widget's validator
         PhoneHost.VersionName = "1.0.0";
@@ -107,9 +117,15 @@ public class Update(Phone phone) : IAsyncLifetime
         {
             await Publish("2.0.0", 2, file);
             await _page.CheckForUpdatesAsync();
-            // the download reports its progress up to 100, then install hands the whole file to the phone
+            // the download reports its progress up to 100, then tells the page it has ended and install is enabled,
+            // then install hands the whole file to the phone
+            var (ended, installable) = (false, false);
+            _page.PropertyChanged += Ended;
+            _page.InstallUpdateCommand.CanExecuteChanged += Installable;
             _page.DownloadUpdateCommand.Execute(null);
-            await Phone.Until(() => _page.IsUpdateDownloaded);
+            await Phone.Until(() => _page.IsUpdateDownloaded && ended && installable);
+            _page.PropertyChanged -= Ended;
+            _page.InstallUpdateCommand.CanExecuteChanged -= Installable;
             Assert.Equal(100, progress[^1]);
             Assert.Contains(progress, p => p is > 0 and < 100);
             Assert.Equal(100, _page.DownloadProgress);
@@ -130,6 +146,15 @@ public class Update(Phone phone) : IAsyncLifetime
             Assert.DoesNotContain(100, progress);
             Assert.Contains(phone.Asked, request => request.Message == "Загрузка отменена");
 
+            // the widget's update fails with the network: the error is shown and the update can be tried again
+            var state = phone.App.Services.GetRequiredService<UpdateStateManager>();
+            state.SetUpdateAvailableState(new AppUpdateInfo { Version = "2.0.0", DownloadUrl = $"http://127.0.0.1:{Phone.FreePort()}/" });
+            await phone.App.Services.GetRequiredService<UpdateProcessService>().ExecuteUpdateAsync();
+            Assert.True(state is { IsErrorState: true, CanUpdate: true });
+
+            void Ended(object? sender, PropertyChangedEventArgs e) =>
+                ended |= e.PropertyName == nameof(AppUpdateViewModel.IsDownloading) && !_page.IsDownloading;
+            void Installable(object? sender, EventArgs e) => installable |= _page.InstallUpdateCommand.CanExecute(null);
             void Stopped(object? sender, PropertyChangedEventArgs e)
             {
                 if (e.PropertyName == nameof(AppUpdateViewModel.IsUpdateDownloaded)) stopped.TrySetResult();

@@ -182,6 +182,8 @@ public class AppUpdateViewModel : BaseViewModel
                 AvailableUpdate = updateInfo.Data;
                 OnPropertyChanged(nameof(IsUpdateAvailable));
                 OnPropertyChanged(nameof(AvailableUpdate));
+                OnPropertyChanged(nameof(ShowUpdateBadge));
+                OnPropertyChanged(nameof(UpdateNotificationMessage));
                 UpdateCommandStates();
 
                 await ShowUpdateAvailableNotification(updateInfo.Data);
@@ -191,6 +193,8 @@ public class AppUpdateViewModel : BaseViewModel
                 AvailableUpdate = null;
                 OnPropertyChanged(nameof(IsUpdateAvailable));
                 OnPropertyChanged(nameof(AvailableUpdate));
+                OnPropertyChanged(nameof(ShowUpdateBadge));
+                OnPropertyChanged(nameof(UpdateNotificationMessage));
                 UpdateCommandStates();
             }
         }
@@ -200,6 +204,8 @@ public class AppUpdateViewModel : BaseViewModel
             AvailableUpdate = null;
             OnPropertyChanged(nameof(IsUpdateAvailable));
             OnPropertyChanged(nameof(AvailableUpdate));
+            OnPropertyChanged(nameof(ShowUpdateBadge));
+            OnPropertyChanged(nameof(UpdateNotificationMessage));
             UpdateCommandStates();
         }
         finally
@@ -253,6 +259,8 @@ public class AppUpdateViewModel : BaseViewModel
         {
             IsLoading = false;
             IsDownloading = false;
+            OnPropertyChanged(nameof(IsDownloading));
+            UpdateCommandStates();
         }
     }
 
@@ -384,19 +392,20 @@ public class AppUpdateViewModel : BaseViewModel
         {
             _updateReminderTokenSource?.Cancel();
             _updateReminderTokenSource = new CancellationTokenSource();
+            var token = _updateReminderTokenSource.Token;
 
             Task.Run(async () =>
             {
                 while (!IsUpdateDownloaded && IsUpdateAvailable)
                 {
-                    await Task.Delay(TimeSpan.FromMinutes(5), _updateReminderTokenSource.Token);
+                    await Task.Delay(TimeSpan.FromMinutes(5), token);
 
-                    if (_updateReminderTokenSource.IsCancellationRequested)
+                    if (token.IsCancellationRequested)
                         break;
 
                     await ShowPersistentUpdateReminder();
                 }
-            }, _updateReminderTokenSource.Token);
+            }, token);
         }
         catch (Exception ex)
         {
