@@ -124,6 +124,11 @@ public class Home(Phone phone)
             Assert.False(Screen.Press("SaveCommand"));
             Assert.DoesNotContain(phone.Log, line => line.Contains("/api/user/create"));
         }
+        // a gender chosen while the app has no text colour of its own: the default colour
+        Application.Current!.Resources.Remove("TextPrimary", out var primary);
+        try { Screen.Press("SelectFemaleGenderCommand"); }
+        finally { Application.Current.Resources["TextPrimary"] = primary!; }
+        Assert.Equal(Microsoft.Maui.Graphics.Colors.Black, registration.MaleTextColor);
         registration.PhoneNumber = "8 999 000 60 02";
         Assert.True(registration.CanSave);
         registration.Name = "";

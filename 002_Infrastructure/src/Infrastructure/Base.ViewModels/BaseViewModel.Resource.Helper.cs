@@ -37,6 +37,7 @@ public partial class BaseViewModel
 
 	protected static T Resource<T>(string key, T @default) where T : class
 	{
-		return (Application.Current.Resources[key] as T) ?? @default;
+		Application.Current.Resources.TryGetValue(key, out object value);
+		return (value as T) ?? @default;
 	}
 }

@@ -115,12 +115,12 @@ public partial class MasterAppointmentConfirmationViewModel : RefreshingViewMode
                 MaleTextColor = Colors.White;
             
                 FemaleBackgroundColor = Colors.Transparent;
-                FemaleTextColor = Application.Current?.Resources["TextPrimary"] as Color ?? Colors.Black;
+                FemaleTextColor = Resource<Color>("TextPrimary", Colors.Black);
             }
             else
             {
                 MaleBackgroundColor = Colors.Transparent;
-                MaleTextColor = Application.Current?.Resources["TextPrimary"] as Color ?? Colors.Black;
+                MaleTextColor = Resource<Color>("TextPrimary", Colors.Black);
             
                 FemaleBackgroundColor = Colors.Chocolate;
                 FemaleTextColor = Colors.White;

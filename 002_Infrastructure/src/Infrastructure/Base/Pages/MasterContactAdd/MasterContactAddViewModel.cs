@@ -91,12 +91,12 @@ public class MasterContactAddViewModel : BaseViewModel
                 MaleBackgroundColor = Colors.Gold;
                 MaleTextColor = Colors.White;
                 FemaleBackgroundColor = Colors.Transparent;
-                FemaleTextColor = Microsoft.Maui.Controls.Application.Current?.Resources["TextPrimary"] as Color ?? Colors.Black;
+                FemaleTextColor = Resource<Color>("TextPrimary", Colors.Black);
             }
             else
             {
                 MaleBackgroundColor = Colors.Transparent;
-                MaleTextColor = Microsoft.Maui.Controls.Application.Current?.Resources["TextPrimary"] as Color ?? Colors.Black;
+                MaleTextColor = Resource<Color>("TextPrimary", Colors.Black);
                 FemaleBackgroundColor = Colors.Gold;
                 FemaleTextColor = Colors.White;
             }
