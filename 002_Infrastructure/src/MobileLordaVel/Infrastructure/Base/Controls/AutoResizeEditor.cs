@@ -47,7 +47,7 @@ public class AutoResizeEditor : Editor
         var baseRequest = base.OnMeasure(widthConstraint, heightConstraint);
         
         // If width is constrained, calculate height based on text
-        if (widthConstraint > 0)
+        if (widthConstraint > 0 && !double.IsInfinity(widthConstraint))
         {
             var requiredHeight = CalculateRequiredHeight();
             if (requiredHeight > 0)
