@@ -184,7 +184,8 @@ public class AutoResizeEditor : Editor
                 {
                     // Word is longer than the entire line, need multiple lines
                     int linesNeeded = (int)Math.Ceiling(wordWidth / maxWidth);
-                    lineCount += linesNeeded;
+                    // The first word starts on the line already counted
+                    lineCount += currentLineWidth > 0 ? linesNeeded : linesNeeded - 1;
                     currentLineWidth = wordWidth - ((linesNeeded - 1) * maxWidth);
                 }
                 else
