@@ -51,34 +51,46 @@ public class BasePropertyChanged : INotifyPropertyChanged
 
 	protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
 	{
-		if (_suppressNotifications && propertyName != null && !_pendingNotifications.Contains(propertyName))
+		lock (_pendingNotifications)
 		{
-			_pendingNotifications.Add(propertyName);
+			if (_suppressNotifications && propertyName != null)
+			{
+				if (!_pendingNotifications.Contains(propertyName))
+				{
+					_pendingNotifications.Add(propertyName);
+				}
+				return;
+			}
 		}
-		else
-		{
-			this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-		}
+		this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 	}
 
 	protected void StartBatchUpdate()
 	{
-		_suppressNotifications = true;
-		_pendingNotifications.Clear();
+		lock (_pendingNotifications)
+		{
+			_suppressNotifications = true;
+			_pendingNotifications.Clear();
+		}
 	}
 
 	protected void EndBatchUpdate()
 	{
-		_suppressNotifications = false;
-		if (_pendingNotifications.Count <= 0)
+		string[] pendingNotifications;
+		lock (_pendingNotifications)
+		{
+			_suppressNotifications = false;
+			pendingNotifications = _pendingNotifications.ToArray();
+			_pendingNotifications.Clear();
+		}
+		if (pendingNotifications.Length <= 0)
 		{
 			return;
 		}
 		this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(string.Empty));
-		foreach (string pendingNotification in _pendingNotifications)
+		foreach (string pendingNotification in pendingNotifications)
 		{
 			this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(pendingNotification));
 		}
-		_pendingNotifications.Clear();
 	}
 }
