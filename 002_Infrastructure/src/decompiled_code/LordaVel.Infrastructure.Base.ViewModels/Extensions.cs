@@ -72,6 +72,6 @@ public static class Helper
 
     public static string FormatInitials(this string userName)
     {
-        return userName.Split(' ').Select(x => new string(x.FirstOrDefault(), 1).ToUpper()).Join();
+        return userName.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(x => new string(x.FirstOrDefault(), 1).ToUpper()).Join();
     }
 }
