@@ -27,7 +27,9 @@ public partial class BaseViewModel
 		ServiceLocator.Logger.LogDebug("[LOAD DATA] " + GetType().Name + " - Data load completed");
 	}
 
-	protected bool IsStartLoading { get; set; }
+	private bool _isStartLoading;
+
+	protected bool IsStartLoading { get => _isStartLoading; set => _isStartLoading = value; }
 
 	public void StartLoadData()
 	{
@@ -36,7 +38,7 @@ public partial class BaseViewModel
 		{
 			try
 			{
-				if (IsStartLoading)
+				if (Interlocked.Exchange(ref _isStartLoading, true))
 				{
 					ServiceLocator.Logger.LogDebug("[LOAD DATA] " + GetType().Name + " - Data loading already in progress, skipping");
 				}
