@@ -51,7 +51,7 @@ public partial class BaseViewModel
 			catch (Exception exception)
 			{
 				await WrapException(exception);
-				bool isRetryable = IsRetryableError(exception);
+				bool isRetryable = IsRetryableError(exception) && !TokenCancel.IsCancellationRequested;
 				if (!isRetryable || retryCount >= 2)
 				{
 					break;
