@@ -56,7 +56,7 @@ public partial class BaseViewModel : BasePropertyChanged, IDisposable
 		}
 		set
 		{
-			SetProperty(ref _isRefreshing, value, "IsRefreshing");
+			SetProperty(ref _isRefreshing, value, () => DispatchOnMainThread(((Command)RefreshCommand).ChangeCanExecute), "IsRefreshing");
 		}
 	}
 
