@@ -79,7 +79,7 @@ namespace LordaVel.Helpers
                 {
                     if (_subscribers.ContainsKey(message))
                     {
-                        foreach (var callback in _subscribers[message])
+                        foreach (var callback in _subscribers[message].ToArray())
                         {
                             callback(parameter);
                         }
@@ -103,7 +103,7 @@ namespace LordaVel.Helpers
                 {
                     if (_subscribersNoParam.TryGetValue(message, out var callbacksNoParam))
                     {
-                        foreach (var callback in callbacksNoParam)
+                        foreach (var callback in callbacksNoParam.ToArray())
                         {
                             callback();
                         }
