@@ -75,19 +75,19 @@ namespace LordaVel.Helpers
         {
             LordaVel.Helpers.MainThreadHelper.BeginInvokeOnMainThread(() =>
             {
-                try
+                if (_subscribers.ContainsKey(message))
                 {
-                    if (_subscribers.ContainsKey(message))
+                    foreach (var callback in _subscribers[message].ToArray())
                     {
-                        foreach (var callback in _subscribers[message].ToArray())
+                        try
                         {
                             callback(parameter);
                         }
+                        catch (System.Exception ex)
+                        {
+                            LordaVel.Infrastructure.Base.ServiceLocator.Logger?.LogError($"[MESSAGE BUS ERROR] {message}: {ex.Message}", ex);
+                        }
                     }
-                }
-                catch (System.Exception ex)
-                {
-                    LordaVel.Infrastructure.Base.ServiceLocator.Logger?.LogDebug($"[MESSAGE BUS ERROR] {message}: {ex.Message}");
                 }
             });
         }
@@ -99,19 +99,19 @@ namespace LordaVel.Helpers
         {
             LordaVel.Helpers.MainThreadHelper.BeginInvokeOnMainThread(() =>
             {
-                try
+                if (_subscribersNoParam.TryGetValue(message, out var callbacksNoParam))
                 {
-                    if (_subscribersNoParam.TryGetValue(message, out var callbacksNoParam))
+                    foreach (var callback in callbacksNoParam.ToArray())
                     {
-                        foreach (var callback in callbacksNoParam.ToArray())
+                        try
                         {
                             callback();
                         }
+                        catch (System.Exception ex)
+                        {
+                            LordaVel.Infrastructure.Base.ServiceLocator.Logger?.LogError($"[MESSAGE BUS ERROR] {message}: {ex.Message}", ex);
+                        }
                     }
-                }
-                catch (System.Exception ex)
-                {
-                    LordaVel.Infrastructure.Base.ServiceLocator.Logger?.LogDebug($"[MESSAGE BUS ERROR] {message}: {ex.Message}");
                 }
             });
         }
