@@ -46,9 +46,10 @@ public class CheckBoxCommandBehavior : Behavior<CheckBox>
     {
         if (sender is CheckBox checkBox && Command is ICommand command)
         {
-            if (command.CanExecute(checkBox.IsChecked))
+            var parameter = CommandParameter ?? checkBox.IsChecked;
+            if (command.CanExecute(parameter))
             {
-                command.Execute(checkBox.IsChecked);
+                command.Execute(parameter);
             }
         }
     }
