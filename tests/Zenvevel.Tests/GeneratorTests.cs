@@ -58,7 +58,7 @@ public class GeneratorTests
         Assert.True(build.ExitCode == 0, log);
 
         var repo = new CustomAssemblyLoadContext()
-            .LoadFromAssemblyPath(Directory.GetFiles(shop.PathCombine("bin"), "Shop.dll", SearchOption.AllDirectories).Single())
+            .LoadFromStream(new MemoryStream(File.ReadAllBytes(Directory.GetFiles(shop.PathCombine("bin"), "Shop.dll", SearchOption.AllDirectories).Single())))
             .GetType("Shop.BaseRepo")!;
         await using var conn = await Pg.Fresh("lordavel_test_zenvevel_gen", "create table item (id uuid primary key, title text, ids uuid[])");
         async Task<object?> Run(string method, object? values = null)
