@@ -290,7 +290,7 @@ public class NavigationService
             {
                 case PageNavigationMode.Normal:
                 {
-                    await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
+                    return await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
                     {
                         try
                         {
@@ -299,16 +299,18 @@ public class NavigationService
                         catch
                         {
                             var page = GetPage(toName, parameters);
+                            if (page == null) return false;
                             await Shell.Current.Navigation.PushAsync(page, withAnimation);
                         }
+                        return true;
                     });
-                    break;
                 }
                 case PageNavigationMode.Modal:
                 {
-                    await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
+                    return await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
                     {
                         var page = GetPage(toName, parameters);
+                        if (page == null) return false;
 
                         if (newNavigationStack)
                         {
@@ -316,12 +318,12 @@ public class NavigationService
                         }
 
                         await Shell.Current.Navigation.PushModalAsync(page, withAnimation);
+                        return true;
                     });
-                    break;
                 }
                 case PageNavigationMode.RootPage:
                 {
-                    await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
+                    return await MainThreadHelper.InvokeOnMainThreadAsync(async () =>
                     {
                         if (Shell.Current is not null)
                         {
@@ -330,6 +332,7 @@ public class NavigationService
                         else if (Application.Current?.Windows.Count > 0)
                         {
                             var page = GetPage(toName, parameters);
+                            if (page == null) return false;
                             Application.Current.Windows[0].Page = useNavigationPage 
                                 ? new NavigationPage(page!) 
                                 : page;
@@ -339,8 +342,8 @@ public class NavigationService
                                 currentPage.Title = toTitle;
                             }
                         }
+                        return true;
                     });
-                    break;
                 }
             }
             return true;
