@@ -44,7 +44,6 @@ public partial class BaseViewModel
 				}
 				else
 				{
-					IsStartLoading = true;
 					ServiceLocator.Logger.LogDebug("[LOAD DATA] " + GetType().Name + " - Data loading started");
 					await Task.Delay(100, TokenCancel);
 					await LoadData();
