@@ -51,7 +51,7 @@ public class GeneratorTests
         // the template's reference to Zenvevel.Npgsql pointed at this checkout, built already in this test's configuration
         var build = Process.Start(new ProcessStartInfo("dotnet", ["build", shop.PathCombine("Shop.csproj"), "--no-dependencies",
             "-c", new DirectoryInfo(AppContext.BaseDirectory).Parent!.Name,
-            "-p:ZenvevelNpgsqlProject=" + Root().PathCombine("001_Zenvevel", "src", "Zenvevel.Npgsql", "Zenvevel.Npgsql.csproj")])
+            "-p:ZenvevelNpgsqlProject=" + Root().PathCombine("src", "Zenvevel.Npgsql", "Zenvevel.Npgsql.csproj")])
         { RedirectStandardOutput = true })!;
         var log = await build.StandardOutput.ReadToEndAsync();
         await build.WaitForExitAsync();
