@@ -432,7 +432,7 @@ public static class Helpers
 
         if (match.Success)
         {
-            if (!int.TryParse(match.Groups[5].Value, out var port)) port = 5432;
+            if (!int.TryParse(match.Groups[5].Value, out var port)) port = NpgsqlConnection.DefaultPort;
 
             var connectionString = new NpgsqlConnectionStringBuilder
             {
