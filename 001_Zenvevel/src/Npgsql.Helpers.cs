@@ -684,10 +684,10 @@ public static class Helpers
             if (table.Rows.Count <= 0) return default;
 
             var val = Activator.CreateInstance<T>();
-            var propTypes = typeof(T).GetProperties().ToArray();
+            var props = typeof(T).GetProperties();
             var cols = table.Columns.Cast<DataColumn>().ToArray();
 
-            foreach (var prop in propTypes)
+            foreach (var prop in props)
             {
                 foreach (var col in cols)
                 {
@@ -708,11 +708,11 @@ public static class Helpers
             var elType = res.GetElementType()!;
             var val = Array.CreateInstance(elType, table.Rows.Count);
             var cols = table.Columns.Cast<DataColumn>().ToArray();
-            var propTypes = elType.GetProperties();
-            var propInfos = propTypes.SelectMany(v => cols
+            var props = elType.GetProperties();
+            var propInfos = props.SelectMany(v => cols
                     .Select(c => new { prop = v, col = c }))
                 .Where(v => v.prop.Name.Equals(v.col.ColumnName, StringComparison.OrdinalIgnoreCase))
-                .Select(v => new { v.prop, v.col }).ToArray();
+                .ToArray();
 
             for (var index = 0; index < table.Rows.Count; index++)
             {
