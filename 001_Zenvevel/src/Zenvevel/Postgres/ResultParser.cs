@@ -34,8 +34,8 @@ public class ResultParser
                 .DynamicForEach(v => v.NameGen = null)
                 .ToArray();
             Items = Items.Skip(first.Length).ToArray();
-            var drt = Items.FirstOrDefault(v => v.Action == ResultAction.Return && v.Name == "@result");
-            if (drt == null)
+            var root = Items.FirstOrDefault(v => v.Action == ResultAction.Return && v.Name == "@result");
+            if (root == null)
             {
                 /* если @result не задан, то вывод будет виртуальным (без вложенных результатов — объект из свойств) */
                 Result = new()
@@ -52,19 +52,19 @@ public class ResultParser
                 Result.IsVirtual = Result.Props.Any(v => v.Action == ResultAction.Return);
             }
             /* если @result без имени и тип не object, то сразу результат */
-            else if (drt is { IsObject: false })
+            else if (root is { IsObject: false })
             {
-                Result = drt;
+                Result = root;
                 Result.NameGen = null;
                 IsScalar = true;
                 Items = Items.Skip(1).ToArray();
             }
             /* если @result есть, то начнется рекурсия для массивов и объектов */
-            else if (drt.Name == "@result")
+            else if (root.Name == "@result")
             {
-                Result = drt;
+                Result = root;
                 Result.Type += "_Result";
-                Items = Items.Where(v => v != drt).ToArray();
+                Items = Items.Where(v => v != root).ToArray();
                 Result.Props.AddRange(first);
                 Recursive(Result);
             }
