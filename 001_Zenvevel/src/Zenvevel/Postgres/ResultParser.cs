@@ -82,32 +82,32 @@ public class ResultParser
 
     private void Recursive(ResultParserItem parent)
     {
-        var all = new List<ResultParserItem>();
-        var bad = new List<ResultParserItem>();
+        var props = new List<ResultParserItem>();
+        var children = new List<ResultParserItem>();
         foreach (var item in Items)
         {
             if (item.Action == ResultAction.Return)
             {
-                item.Props.AddRange(all);
-                all.Clear();
-                bad.Add(item);
+                item.Props.AddRange(props);
+                props.Clear();
+                children.Add(item);
             }
             else if (item.Action == ResultAction.Property)
             {
                 item.NameGen = null;
-                all.Add(item);
+                props.Add(item);
             }
         }
-        parent.Props.AddRange(all);
+        parent.Props.AddRange(props);
 
         if (parent.IsArray || !parent.IsObject)
         {
-            (bad.Any()).ThrowIfTrue("ошибка количества результатов для " + parent.Name);
+            children.Any().ThrowIfTrue("ошибка количества результатов для " + parent.Name);
         }
         else
         {
             Items = [];
-            bad.Select(item => new
+            children.Select(item => new
                 {
                     names = item.Name.EmptyIfNull().Split('.').Skip(1).ToArray(),
                     item
