@@ -46,14 +46,14 @@ public class RepoGenerator(string sqlDirectory, string repoDirectory)
         {
             var res = Result.Result;
             var arr = (res?.IsArray ?? false) ? "[]" : string.Empty;
-            var tre = res?.Type ?? string.Empty;
+            var type = res?.Type ?? string.Empty;
             if (Result.IsVoid)
             {
                 sb.AppendTabLine(1, $"public static async Task run(");
             }
             else
             {
-                sb.AppendTabLine(1, Result.IsScalar ? $"public static async Task<{tre}{arr}?> run(" : $"public static async Task<{tre}?{arr}> run(");
+                sb.AppendTabLine(1, Result.IsScalar ? $"public static async Task<{type}{arr}?> run(" : $"public static async Task<{type}?{arr}> run(");
             }
 
             sb.AppendTabLine(2, $"this NpgsqlCommand cmd,");
@@ -79,7 +79,7 @@ public class RepoGenerator(string sqlDirectory, string repoDirectory)
             if (Result.IsScalar)
             {
                 sb.AppendLine();
-                sb.AppendTabLine(2, ".ExecuteScalarAsync(cancel) is " + tre + arr + " scalar ? scalar : null;");
+                sb.AppendTabLine(2, ".ExecuteScalarAsync(cancel) is " + type + arr + " scalar ? scalar : null;");
                 sb.AppendLine();
             }
             else if (Result.IsVoid)
@@ -94,7 +94,7 @@ public class RepoGenerator(string sqlDirectory, string repoDirectory)
                 sb.AppendTabLine(2, $"await using var reader = await cmd.ExecuteReaderAsync(cancel);");
                 if (res.IsVirtual)
                 {
-                    sb.AppendTabLine(2, $"var result = new {tre}();");
+                    sb.AppendTabLine(2, $"var result = new {type}();");
                     foreach (var item in res.Props.Where(v => v.Action == ResultAction.Return))
                         PrintReader(item);
                 }
