@@ -33,7 +33,7 @@ public class ModelParserItem
 
     internal void Print(StringBuilder sb)
     {
-        var isArray = Type.IsArray ? "[]" : string.Empty;
-        sb.AppendLine($"    public {Type.SharpKey}?{isArray} {Name} {{ get; set; }}");
+        var array = Type.IsArray ? "[]" : string.Empty;
+        sb.AppendLine($"    public {Type.SharpKey}?{array} {Name} {{ get; set; }}");
     }
 }
