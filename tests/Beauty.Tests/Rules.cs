@@ -94,7 +94,7 @@ public class Generated
         }
         var root = new DirectoryInfo(AppContext.BaseDirectory);
         while (!File.Exists(Path.Combine(root.FullName, "LordaVel.slnx"))) root = root.Parent!;
-        var models = File.ReadAllText(Path.Combine(root.FullName, "004_Repo/src/Beauty/Repo/Models.cs"));
+        var models = File.ReadAllText(Path.Combine(root.FullName, "src/Beauty/Repo/Models.cs"));
         Assert.Equal(sb.ToString(), models[(models.IndexOf('\n', models.IndexOf("namespace Beauty;")) + 1)..]);
     }
 }
