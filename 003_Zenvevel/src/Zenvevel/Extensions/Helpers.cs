@@ -20,8 +20,8 @@ namespace Zenvevel.Extensions
         public static T[] InArray<T>(this T @this) => new[] { @this };
         public static Stream GetResource(this Assembly @this, Func<string, bool> @where)
         {
-            var index = @this.GetManifestResourceNames().Where(@where).FirstOrDefault().ThrowIfNull();
-            return @this.GetManifestResourceStream(index!);
+            var name = @this.GetManifestResourceNames().Where(@where).FirstOrDefault().ThrowIfNull();
+            return @this.GetManifestResourceStream(name!);
         }
         public static bool ThrowIfTrue(this bool @this, params object[] @params) =>
             @this.ThrowWhere(v => v, @params);
