@@ -333,8 +333,7 @@ namespace Zenvevel.Extensions
             foreach (var item in @this)
             {
                 var param = func?.Invoke([item])?.ToArray() ?? [item];
-                var result = (TR)Activator.CreateInstance(typeof(TR), param)!;
-                yield return result!;
+                yield return (TR)Activator.CreateInstance(typeof(TR), param)!;
             }
         }
         public static IEnumerable<T> DynamicForEach<T>(this IEnumerable<T> @this, Action<T> action)
