@@ -683,7 +683,7 @@ namespace Zenvevel.Extensions
             var message = @params.OfType<string>().FirstOrDefault() ?? "error item of " + typeof(T).Name;
             var exception = @params.OfType<Exception>().FirstOrDefault() ?? new Exception(message);
             exception.Data["this"] = @this;
-            var names = @params
+            var properties = @params
                 .WhereNotNull()
                 .Select(value => new { type = value.GetType(), value })
                 .Where(v => v.type != typeof(Exception))
@@ -691,7 +691,7 @@ namespace Zenvevel.Extensions
                 .SelectMany(v => v.type.IsArray ? (object[])v.value : [v.value])
                 .SelectMany(obj => obj.GetType().GetProperties()
                     .Select(v => new { Name = v.Name, Value = v.GetValue(obj) })).ToArray();
-            foreach (var t in names) exception.Data[t.Name] = t.Value;
+            foreach (var property in properties) exception.Data[property.Name] = property.Value;
             throw exception;
         }
         public static async Task Throw<T>(this Task<T> task, params object?[] @params) =>
