@@ -1227,8 +1227,8 @@ namespace Zenvevel.Extensions
                 .Replace(',', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])
                 .Replace('.', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]);
             if (text == string.Empty) return defaultValue;
-            return double.TryParse(text, CultureInfo.CurrentCulture, out var dtt) ?
-                Math.Abs(dtt) < 1e-10 ? defaultValue : dtt : defaultValue;
+            return double.TryParse(text, CultureInfo.CurrentCulture, out var number) ?
+                Math.Abs(number) < 1e-10 ? defaultValue : number : defaultValue;
         }
         public static double? ToNullableDouble(this string? @this, double? defaultValue = null)
         {
@@ -1237,8 +1237,8 @@ namespace Zenvevel.Extensions
                 Replace(',', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])
                 .Replace('.', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]);
             if (text == string.Empty) return defaultValue;
-            return double.TryParse(text, CultureInfo.CurrentCulture, out var dtt) ?
-                Math.Abs(dtt) < 1e-10 ? defaultValue : dtt : defaultValue;
+            return double.TryParse(text, CultureInfo.CurrentCulture, out var number) ?
+                Math.Abs(number) < 1e-10 ? defaultValue : number : defaultValue;
         }
         public static Guid ToGuid(this string @this, Guid? defaultValue = null) =>
             Guid.TryParse(@this, out var gui) ? gui : defaultValue ?? Guid.Empty;
@@ -1376,8 +1376,8 @@ namespace Zenvevel.Extensions
             if (@this == null) return defaultValue;
             var text = @this.ClearWithOut("-0123456789");
             if (text == string.Empty) return defaultValue;
-            return int.TryParse(text, CultureInfo.CurrentCulture, out var dtt)
-                ? dtt
+            return int.TryParse(text, CultureInfo.CurrentCulture, out var number)
+                ? number
                 : defaultValue;
         }
         public static int? ToNullableInt(this string @this, int? defaultValue = null)
@@ -1385,8 +1385,8 @@ namespace Zenvevel.Extensions
             if (@this == null) return defaultValue;
             var text = @this.ClearWithOut("-0123456789");
             if (text == string.Empty) return defaultValue;
-            return int.TryParse(text, CultureInfo.CurrentCulture, out var dtt)
-                ? dtt
+            return int.TryParse(text, CultureInfo.CurrentCulture, out var number)
+                ? number
                 : defaultValue;
         }
         public static int ToThrowInt(this string @this) => int.Parse(@this);
