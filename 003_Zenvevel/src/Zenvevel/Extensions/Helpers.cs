@@ -1167,7 +1167,7 @@ namespace Zenvevel.Extensions
             return @this.Equals(value, StringComparison.InvariantCultureIgnoreCase);
         }
         public static string? ClearWithOut(this string? @this, string pattern) =>
-        @this == null ? null : new(@this.Where(pattern.Contains).Cast<char>().ToArray());
+        @this == null ? null : new(@this.Where(pattern.Contains).ToArray());
 
         public static string? ClearOf(this string? @this, string pattern) => @this.WhereNot(pattern.Contains).AsString();
 
