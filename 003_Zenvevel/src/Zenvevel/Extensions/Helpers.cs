@@ -310,7 +310,7 @@ namespace Zenvevel.Extensions
         /// <param name="this">Исходная коллекция.</param>
         /// <typeparam name="T">Тип элементов в коллекции.</typeparam>
         /// <returns>Новая коллекция, содержащая элементы в указанном типе.</returns>
-        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> @this) => @this.Where(v => v != null).Select(v => v);
+        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> @this) => @this.Where(v => v != null);
         public static bool NotAny<T>(this IEnumerable<T> @this) => !@this.Any();
         public static bool NotAny<T>(this IEnumerable<T> @this, Func<T, bool> @where) => !@this.Any(@where);
         public static TThis[]? ActIfAny<TThis>(this IEnumerable<TThis>? @this, Action<TThis[]> method)
