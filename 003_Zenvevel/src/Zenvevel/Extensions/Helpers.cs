@@ -1445,11 +1445,11 @@ namespace Zenvevel.Extensions
         /// <returns>Новая строка, в которой удалено начало, совпадающее с указанным значением.</returns>
         public static string RemoveStart(this string @this, string value)
         {
-            var len1 = value.Length;
-            var len2 = @this.Length;
-            if (len2 < len1) return @this;
-            var val = @this[..len1];
-            return val == value ? @this[len1..] : @this;
+            var valueLength = value.Length;
+            var length = @this.Length;
+            if (length < valueLength) return @this;
+            var val = @this[..valueLength];
+            return val == value ? @this[valueLength..] : @this;
         }
         /// <summary>
         /// Удаляет начало текущей строки, если оно совпадает с указанными значениями.
@@ -1466,12 +1466,12 @@ namespace Zenvevel.Extensions
         /// <returns>Новая строка, в которой удален конец, совпадающий с указанным значением.</returns>
         public static string RemoveEnd(this string @this, string value)
         {
-            var len1 = value.Length;
-            var len2 = @this.Length;
-            if (len2 < len1) return @this;
-            len2 -= len1;
-            var val = @this[len2..];
-            return val == value ? @this[..len2] : @this;
+            var valueLength = value.Length;
+            var length = @this.Length;
+            if (length < valueLength) return @this;
+            length -= valueLength;
+            var val = @this[length..];
+            return val == value ? @this[..length] : @this;
         }
         /// <summary>
         /// Удаляет конец текущей строки, если он совпадает с указанными значениями.
