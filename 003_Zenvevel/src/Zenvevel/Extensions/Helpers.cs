@@ -1029,7 +1029,7 @@ namespace Zenvevel.Extensions
             CancellationToken cancel = default)
         {
             if (value != null)
-                await JsonSerializer.SerializeAsync(@this, value, jso ?? Seropt, cancel);
+                await JsonSerializer.SerializeAsync(@this, value, jso ?? SerializeOptions, cancel);
             return @this;
         }
         public static async Task<Stream> WriteJsonAsync<T>(this Stream @this, T value,
@@ -1398,21 +1398,21 @@ namespace Zenvevel.Extensions
         /// <param name="options">Опции настройки сериализации.</param>
         /// <returns>Объект указанного типа, созданный из строки JSON.</returns>
         public static T? FromJson<T>(this string @this, JsonSerializerOptions? options = null) =>
-        !string.IsNullOrWhiteSpace(@this) ? JsonSerializer.Deserialize<T>(@this,options ?? Deropt) : default;
+        !string.IsNullOrWhiteSpace(@this) ? JsonSerializer.Deserialize<T>(@this,options ?? DeserializeOptions) : default;
         public static async Task<T?> FromJson<T>(this Task<string?> @async, JsonSerializerOptions? options = null) => (await @async).FromJson<T>(options);
         public static object? FromJson(this string @this, Type type, JsonSerializerOptions? options = null) =>
-        string.IsNullOrWhiteSpace(@this) ? null : JsonSerializer.Deserialize(@this, type, options ?? Deropt);
+        string.IsNullOrWhiteSpace(@this) ? null : JsonSerializer.Deserialize(@this, type, options ?? DeserializeOptions);
         public static JsonElement? FromJson(this string @this, JsonSerializerOptions? options = null) =>
-    !string.IsNullOrWhiteSpace(@this) ? (JsonElement?)JsonSerializer.Deserialize(@this, typeof(JsonElement), options ?? Deropt) : null;
+    !string.IsNullOrWhiteSpace(@this) ? (JsonElement?)JsonSerializer.Deserialize(@this, typeof(JsonElement), options ?? DeserializeOptions) : null;
         public static async Task<JsonElement?> FromJson(this Task<string?> @async, JsonSerializerOptions? options = null) => (await @async).FromJson(options);
         public static JsonElement? FromJson(this Stream @this, JsonSerializerOptions? options = null) =>
-    (JsonElement?)JsonSerializer.Deserialize(@this, typeof(JsonElement), options ?? Deropt);
+    (JsonElement?)JsonSerializer.Deserialize(@this, typeof(JsonElement), options ?? DeserializeOptions);
         public static T? FromJson<T>(this Stream @this, JsonSerializerOptions? options = null) =>
-        JsonSerializer.Deserialize<T>(@this, options ?? Deropt);
+        JsonSerializer.Deserialize<T>(@this, options ?? DeserializeOptions);
         public static async Task<T?> FromJson<T>(this Task<Stream> async, JsonSerializerOptions? options = null) => (await async).FromJson<T>(options);
         public static async Task<object?> FromJson(this Task<string?> @async, Type type, JsonSerializerOptions? options = null) => (await @async).FromJson(type, options);
         public static string? ToJson<T>(this T @this, JsonSerializerOptions? options = null) =>
-        @this == null ? null : JsonSerializer.Serialize(@this, options ?? Seropt);
+        @this == null ? null : JsonSerializer.Serialize(@this, options ?? SerializeOptions);
         /// <summary>
         /// Преобразует объект в формат JSON и возвращает его в виде строки.
         /// </summary>
@@ -1600,9 +1600,9 @@ namespace Zenvevel.Extensions
         @this.GetResourceAsString(v=>v.EndsWith(@where));
         //---------------
 
-        private static readonly JsonSerializerOptions Seropt =
+        private static readonly JsonSerializerOptions SerializeOptions =
         new() { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-        private static readonly JsonSerializerOptions Deropt =
+        private static readonly JsonSerializerOptions DeserializeOptions =
         new() { PropertyNameCaseInsensitive = true };
     }
 }
