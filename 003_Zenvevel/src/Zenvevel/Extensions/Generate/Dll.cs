@@ -14,9 +14,9 @@ public static class Dll
     public static byte[] Compile(this string sharpCode, MetadataReference[] references)
     {
         using var stream = new MemoryStream();
-        var guid = $"_{System.Guid.NewGuid():N}";
+        var assemblyName = $"_{System.Guid.NewGuid():N}";
         var result = CSharpCompilation.Create(
-            guid,
+            assemblyName,
             Helpers.InArray(CSharpSyntaxTree.ParseText(sharpCode)),
             references,
             Options
