@@ -52,8 +52,7 @@ namespace Zenvevel.Extensions.Types
 
     public bool GetBool(string s)
     {
-      var r = this[s]?.ToBoolean();
-      return r != null && r == true;
+      return this[s]?.ToBoolean() == true;
     }
 
     public bool? GetNullableBool(string s)
