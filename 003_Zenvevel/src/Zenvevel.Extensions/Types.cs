@@ -6,19 +6,19 @@ namespace Zenvevel.Extensions.Types
 {
   public class FxcDictSd : Dictionary<string, object>
   {
-    public new object this[string data]
+    public new object this[string key]
     {
-      get => ContainsKey(data) ? base[data] : null;
-      set => base[data] = value;
+      get => ContainsKey(key) ? base[key] : null;
+      set => base[key] = value;
     }
   }
 
   public class FxcDictSo : Dictionary<string, object>
   {
-    public new object this[string data]
+    public new object this[string key]
     {
-      get => ContainsKey(data) ? base[data] : null;
-      set => base[data] = value;
+      get => ContainsKey(key) ? base[key] : null;
+      set => base[key] = value;
     }
 
     public TR Get<TR>(string s)
@@ -39,10 +39,10 @@ namespace Zenvevel.Extensions.Types
 
   public class FxcDictSs : Dictionary<string, string>
   {
-    public new string this[string data]
+    public new string this[string key]
     {
-      get => ContainsKey(data) ? base[data] : null;
-      set => base[data] = value;
+      get => ContainsKey(key) ? base[key] : null;
+      set => base[key] = value;
     }
 
     public string GetString(string s)
