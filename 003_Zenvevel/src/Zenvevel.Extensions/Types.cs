@@ -21,19 +21,19 @@ namespace Zenvevel.Extensions.Types
       set => base[key] = value;
     }
 
-    public TR Get<TR>(string s)
+    public TR Get<TR>(string key)
     {
-      return this[s].AsType<TR>();
+      return this[key].AsType<TR>();
     }
 
-    public string GetString(string s)
+    public string GetString(string key)
     {
-      return this[s].AsType<string>();
+      return this[key].AsType<string>();
     }
 
-    public bool GetBool(string s)
+    public bool GetBool(string key)
     {
-      return this[s].AsType<bool>();
+      return this[key].AsType<bool>();
     }
   }
 
@@ -45,60 +45,60 @@ namespace Zenvevel.Extensions.Types
       set => base[key] = value;
     }
 
-    public string GetString(string s)
+    public string GetString(string key)
     {
-      return this[s];
+      return this[key];
     }
 
-    public bool GetBool(string s)
+    public bool GetBool(string key)
     {
-      return this[s]?.ToBoolean() == true;
+      return this[key]?.ToBoolean() == true;
     }
 
-    public bool? GetNullableBool(string s)
+    public bool? GetNullableBool(string key)
     {
-      return this[s]?.ToNullableBoolean();
+      return this[key]?.ToNullableBoolean();
     }
 
-    public int GetInt(string s)
+    public int GetInt(string key)
     {
-      return this[s].ToInt();
+      return this[key].ToInt();
     }
 
-    public int? GetNullableInt(string s)
+    public int? GetNullableInt(string key)
     {
-      return this[s].ToNullableInt();
+      return this[key].ToNullableInt();
     }
 
-    public double GetDouble(string s)
+    public double GetDouble(string key)
     {
-      return this[s].ToDouble();
+      return this[key].ToDouble();
     }
 
-    public double? GetNullableDouble(string s)
+    public double? GetNullableDouble(string key)
     {
-      return this[s].ToNullableDouble();
+      return this[key].ToNullableDouble();
     }
 
-    public DateTime GetDateTime(string s)
+    public DateTime GetDateTime(string key)
     {
-      return this[s].ToDateTime();
+      return this[key].ToDateTime();
     }
 
-    public DateTime? GetNullableDateTime(string s)
+    public DateTime? GetNullableDateTime(string key)
     {
-      return this[s].ToNullableDateTime();
+      return this[key].ToNullableDateTime();
     }
 
 
-    public Guid GetGuid(string s)
+    public Guid GetGuid(string key)
     {
-      return this[s].ToGuid();
+      return this[key].ToGuid();
     }
 
-    public Guid? GetNullableGuid(string s)
+    public Guid? GetNullableGuid(string key)
     {
-      return this[s].ToNullableGuid();
+      return this[key].ToNullableGuid();
     }
   }
 }
