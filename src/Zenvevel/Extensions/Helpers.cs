@@ -20,8 +20,8 @@ namespace Zenvevel.Extensions
         public static T[] InArray<T>(this T @this) => new[] { @this };
         public static Stream GetResource(this Assembly @this, Func<string, bool> @where)
         {
-            var index = @this.GetManifestResourceNames().Where(@where).FirstOrDefault().ThrowIfNull();
-            return @this.GetManifestResourceStream(index!);
+            var name = @this.GetManifestResourceNames().Where(@where).FirstOrDefault().ThrowIfNull();
+            return @this.GetManifestResourceStream(name!);
         }
         public static bool ThrowIfTrue(this bool @this, params object[] @params) =>
             @this.ThrowWhere(v => v, @params);
@@ -310,7 +310,7 @@ namespace Zenvevel.Extensions
         /// <param name="this">Исходная коллекция.</param>
         /// <typeparam name="T">Тип элементов в коллекции.</typeparam>
         /// <returns>Новая коллекция, содержащая элементы в указанном типе.</returns>
-        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> @this) => @this.Where(v => v != null).Select(v => v);
+        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> @this) => @this.Where(v => v != null);
         public static bool NotAny<T>(this IEnumerable<T> @this) => !@this.Any();
         public static bool NotAny<T>(this IEnumerable<T> @this, Func<T, bool> @where) => !@this.Any(@where);
         public static TThis[]? ActIfAny<TThis>(this IEnumerable<TThis>? @this, Action<TThis[]> method)
@@ -333,8 +333,7 @@ namespace Zenvevel.Extensions
             foreach (var item in @this)
             {
                 var param = func?.Invoke([item])?.ToArray() ?? [item];
-                var result = (TR)Activator.CreateInstance(typeof(TR), param)!;
-                yield return result!;
+                yield return (TR)Activator.CreateInstance(typeof(TR), param)!;
             }
         }
         public static IEnumerable<T> DynamicForEach<T>(this IEnumerable<T> @this, Action<T> action)
@@ -684,7 +683,7 @@ namespace Zenvevel.Extensions
             var message = @params.OfType<string>().FirstOrDefault() ?? "error item of " + typeof(T).Name;
             var exception = @params.OfType<Exception>().FirstOrDefault() ?? new Exception(message);
             exception.Data["this"] = @this;
-            var names = @params
+            var properties = @params
                 .WhereNotNull()
                 .Select(value => new { type = value.GetType(), value })
                 .Where(v => v.type != typeof(Exception))
@@ -692,7 +691,7 @@ namespace Zenvevel.Extensions
                 .SelectMany(v => v.type.IsArray ? (object[])v.value : [v.value])
                 .SelectMany(obj => obj.GetType().GetProperties()
                     .Select(v => new { Name = v.Name, Value = v.GetValue(obj) })).ToArray();
-            foreach (var t in names) exception.Data[t.Name] = t.Value;
+            foreach (var property in properties) exception.Data[property.Name] = property.Value;
             throw exception;
         }
         public static async Task Throw<T>(this Task<T> task, params object?[] @params) =>
@@ -1030,7 +1029,7 @@ namespace Zenvevel.Extensions
             CancellationToken cancel = default)
         {
             if (value != null)
-                await JsonSerializer.SerializeAsync(@this, value, jso ?? Seropt, cancel);
+                await JsonSerializer.SerializeAsync(@this, value, jso ?? SerializeOptions, cancel);
             return @this;
         }
         public static async Task<Stream> WriteJsonAsync<T>(this Stream @this, T value,
@@ -1168,7 +1167,7 @@ namespace Zenvevel.Extensions
             return @this.Equals(value, StringComparison.InvariantCultureIgnoreCase);
         }
         public static string? ClearWithOut(this string? @this, string pattern) =>
-        @this == null ? null : new(@this.Where(pattern.Contains).Cast<char>().ToArray());
+        @this == null ? null : new(@this.Where(pattern.Contains).ToArray());
 
         public static string? ClearOf(this string? @this, string pattern) => @this.WhereNot(pattern.Contains).AsString();
 
@@ -1228,8 +1227,8 @@ namespace Zenvevel.Extensions
                 .Replace(',', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])
                 .Replace('.', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]);
             if (text == string.Empty) return defaultValue;
-            return double.TryParse(text, CultureInfo.CurrentCulture, out var dtt) ?
-                Math.Abs(dtt) < 1e-10 ? defaultValue : dtt : defaultValue;
+            return double.TryParse(text, CultureInfo.CurrentCulture, out var number) ?
+                Math.Abs(number) < 1e-10 ? defaultValue : number : defaultValue;
         }
         public static double? ToNullableDouble(this string? @this, double? defaultValue = null)
         {
@@ -1238,8 +1237,8 @@ namespace Zenvevel.Extensions
                 Replace(',', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0])
                 .Replace('.', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]);
             if (text == string.Empty) return defaultValue;
-            return double.TryParse(text, CultureInfo.CurrentCulture, out var dtt) ?
-                Math.Abs(dtt) < 1e-10 ? defaultValue : dtt : defaultValue;
+            return double.TryParse(text, CultureInfo.CurrentCulture, out var number) ?
+                Math.Abs(number) < 1e-10 ? defaultValue : number : defaultValue;
         }
         public static Guid ToGuid(this string @this, Guid? defaultValue = null) =>
             Guid.TryParse(@this, out var gui) ? gui : defaultValue ?? Guid.Empty;
@@ -1377,8 +1376,8 @@ namespace Zenvevel.Extensions
             if (@this == null) return defaultValue;
             var text = @this.ClearWithOut("-0123456789");
             if (text == string.Empty) return defaultValue;
-            return int.TryParse(text, CultureInfo.CurrentCulture, out var dtt)
-                ? dtt
+            return int.TryParse(text, CultureInfo.CurrentCulture, out var number)
+                ? number
                 : defaultValue;
         }
         public static int? ToNullableInt(this string @this, int? defaultValue = null)
@@ -1386,8 +1385,8 @@ namespace Zenvevel.Extensions
             if (@this == null) return defaultValue;
             var text = @this.ClearWithOut("-0123456789");
             if (text == string.Empty) return defaultValue;
-            return int.TryParse(text, CultureInfo.CurrentCulture, out var dtt)
-                ? dtt
+            return int.TryParse(text, CultureInfo.CurrentCulture, out var number)
+                ? number
                 : defaultValue;
         }
         public static int ToThrowInt(this string @this) => int.Parse(@this);
@@ -1399,21 +1398,21 @@ namespace Zenvevel.Extensions
         /// <param name="options">Опции настройки сериализации.</param>
         /// <returns>Объект указанного типа, созданный из строки JSON.</returns>
         public static T? FromJson<T>(this string @this, JsonSerializerOptions? options = null) =>
-        !string.IsNullOrWhiteSpace(@this) ? JsonSerializer.Deserialize<T>(@this,options ?? Deropt) : default;
+        !string.IsNullOrWhiteSpace(@this) ? JsonSerializer.Deserialize<T>(@this,options ?? DeserializeOptions) : default;
         public static async Task<T?> FromJson<T>(this Task<string?> @async, JsonSerializerOptions? options = null) => (await @async).FromJson<T>(options);
         public static object? FromJson(this string @this, Type type, JsonSerializerOptions? options = null) =>
-        string.IsNullOrWhiteSpace(@this) ? null : JsonSerializer.Deserialize(@this, type, options ?? Deropt);
+        string.IsNullOrWhiteSpace(@this) ? null : JsonSerializer.Deserialize(@this, type, options ?? DeserializeOptions);
         public static JsonElement? FromJson(this string @this, JsonSerializerOptions? options = null) =>
-    !string.IsNullOrWhiteSpace(@this) ? (JsonElement?)JsonSerializer.Deserialize(@this, typeof(JsonElement), options ?? Deropt) : null;
+    !string.IsNullOrWhiteSpace(@this) ? (JsonElement?)JsonSerializer.Deserialize(@this, typeof(JsonElement), options ?? DeserializeOptions) : null;
         public static async Task<JsonElement?> FromJson(this Task<string?> @async, JsonSerializerOptions? options = null) => (await @async).FromJson(options);
         public static JsonElement? FromJson(this Stream @this, JsonSerializerOptions? options = null) =>
-    (JsonElement?)JsonSerializer.Deserialize(@this, typeof(JsonElement), options ?? Deropt);
+    (JsonElement?)JsonSerializer.Deserialize(@this, typeof(JsonElement), options ?? DeserializeOptions);
         public static T? FromJson<T>(this Stream @this, JsonSerializerOptions? options = null) =>
-        JsonSerializer.Deserialize<T>(@this, options ?? Deropt);
+        JsonSerializer.Deserialize<T>(@this, options ?? DeserializeOptions);
         public static async Task<T?> FromJson<T>(this Task<Stream> async, JsonSerializerOptions? options = null) => (await async).FromJson<T>(options);
         public static async Task<object?> FromJson(this Task<string?> @async, Type type, JsonSerializerOptions? options = null) => (await @async).FromJson(type, options);
         public static string? ToJson<T>(this T @this, JsonSerializerOptions? options = null) =>
-        @this == null ? null : JsonSerializer.Serialize(@this, options ?? Seropt);
+        @this == null ? null : JsonSerializer.Serialize(@this, options ?? SerializeOptions);
         /// <summary>
         /// Преобразует объект в формат JSON и возвращает его в виде строки.
         /// </summary>
@@ -1446,11 +1445,11 @@ namespace Zenvevel.Extensions
         /// <returns>Новая строка, в которой удалено начало, совпадающее с указанным значением.</returns>
         public static string RemoveStart(this string @this, string value)
         {
-            var len1 = value.Length;
-            var len2 = @this.Length;
-            if (len2 < len1) return @this;
-            var val = @this[..len1];
-            return val == value ? @this[len1..] : @this;
+            var valueLength = value.Length;
+            var length = @this.Length;
+            if (length < valueLength) return @this;
+            var val = @this[..valueLength];
+            return val == value ? @this[valueLength..] : @this;
         }
         /// <summary>
         /// Удаляет начало текущей строки, если оно совпадает с указанными значениями.
@@ -1467,12 +1466,12 @@ namespace Zenvevel.Extensions
         /// <returns>Новая строка, в которой удален конец, совпадающий с указанным значением.</returns>
         public static string RemoveEnd(this string @this, string value)
         {
-            var len1 = value.Length;
-            var len2 = @this.Length;
-            if (len2 < len1) return @this;
-            len2 -= len1;
-            var val = @this[len2..];
-            return val == value ? @this[..len2] : @this;
+            var valueLength = value.Length;
+            var length = @this.Length;
+            if (length < valueLength) return @this;
+            length -= valueLength;
+            var val = @this[length..];
+            return val == value ? @this[..length] : @this;
         }
         /// <summary>
         /// Удаляет конец текущей строки, если он совпадает с указанными значениями.
@@ -1601,9 +1600,9 @@ namespace Zenvevel.Extensions
         @this.GetResourceAsString(v=>v.EndsWith(@where));
         //---------------
 
-        private static readonly JsonSerializerOptions Seropt =
+        private static readonly JsonSerializerOptions SerializeOptions =
         new() { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-        private static readonly JsonSerializerOptions Deropt =
+        private static readonly JsonSerializerOptions DeserializeOptions =
         new() { PropertyNameCaseInsensitive = true };
     }
 }

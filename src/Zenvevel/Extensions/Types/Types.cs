@@ -6,100 +6,99 @@ namespace Zenvevel.Extensions.Types
 {
   public class FxcDictSd : Dictionary<string, object>
   {
-    public new object this[string data]
+    public new object this[string key]
     {
-      get => ContainsKey(data) ? base[data] : null;
-      set => base[data] = value;
+      get => ContainsKey(key) ? base[key] : null;
+      set => base[key] = value;
     }
   }
 
   public class FxcDictSo : Dictionary<string, object>
   {
-    public new object this[string data]
+    public new object this[string key]
     {
-      get => ContainsKey(data) ? base[data] : null;
-      set => base[data] = value;
+      get => ContainsKey(key) ? base[key] : null;
+      set => base[key] = value;
     }
 
-    public TR Get<TR>(string s)
+    public TR Get<TR>(string key)
     {
-      return this[s].AsType<TR>();
+      return this[key].AsType<TR>();
     }
 
-    public string GetString(string s)
+    public string GetString(string key)
     {
-      return this[s].AsType<string>();
+      return this[key].AsType<string>();
     }
 
-    public bool GetBool(string s)
+    public bool GetBool(string key)
     {
-      return this[s].AsType<bool>();
+      return this[key].AsType<bool>();
     }
   }
 
   public class FxcDictSs : Dictionary<string, string>
   {
-    public new string this[string data]
+    public new string this[string key]
     {
-      get => ContainsKey(data) ? base[data] : null;
-      set => base[data] = value;
+      get => ContainsKey(key) ? base[key] : null;
+      set => base[key] = value;
     }
 
-    public string GetString(string s)
+    public string GetString(string key)
     {
-      return this[s];
+      return this[key];
     }
 
-    public bool GetBool(string s)
+    public bool GetBool(string key)
     {
-      var r = this[s]?.ToBoolean();
-      return r != null && r == true;
+      return this[key]?.ToBoolean() == true;
     }
 
-    public bool? GetNullableBool(string s)
+    public bool? GetNullableBool(string key)
     {
-      return this[s]?.ToNullableBoolean();
+      return this[key]?.ToNullableBoolean();
     }
 
-    public int GetInt(string s)
+    public int GetInt(string key)
     {
-      return this[s].ToInt();
+      return this[key].ToInt();
     }
 
-    public int? GetNullableInt(string s)
+    public int? GetNullableInt(string key)
     {
-      return this[s].ToNullableInt();
+      return this[key].ToNullableInt();
     }
 
-    public double GetDouble(string s)
+    public double GetDouble(string key)
     {
-      return this[s].ToDouble();
+      return this[key].ToDouble();
     }
 
-    public double? GetNullableDouble(string s)
+    public double? GetNullableDouble(string key)
     {
-      return this[s].ToNullableDouble();
+      return this[key].ToNullableDouble();
     }
 
-    public DateTime GetDateTime(string s)
+    public DateTime GetDateTime(string key)
     {
-      return this[s].ToDateTime();
+      return this[key].ToDateTime();
     }
 
-    public DateTime? GetNullableDateTime(string s)
+    public DateTime? GetNullableDateTime(string key)
     {
-      return this[s].ToNullableDateTime();
+      return this[key].ToNullableDateTime();
     }
 
 
-    public Guid GetGuid(string s)
+    public Guid GetGuid(string key)
     {
-      return this[s].ToGuid();
+      return this[key].ToGuid();
     }
 
-    public Guid? GetNullableGuid(string s)
+    public Guid? GetNullableGuid(string key)
     {
-      return this[s].ToNullableGuid();
+      return this[key].ToNullableGuid();
     }
   }
 }
