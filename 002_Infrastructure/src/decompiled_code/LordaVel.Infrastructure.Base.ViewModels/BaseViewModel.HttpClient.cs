@@ -45,8 +45,7 @@ public partial class BaseViewModel
 				ApiClientService service = ServiceLocator.GetService<LordaVel.Services.ApiClientService>();
 				ServiceLocator.Logger.LogDebug("[API CALL] " + GetType().Name + " request to " + endpoint);
 				TResponse response = await service?.PostAsync<TResponse>(endpoint, requestData, TokenCancel, useConnectionHandler);
-				TResponse result = response;
-				return result != null ? result : Activator.CreateInstance<TResponse>();
+				return response != null ? response : Activator.CreateInstance<TResponse>();
 			}
 			catch (Exception exception)
 			{
@@ -58,7 +57,7 @@ public partial class BaseViewModel
 				}
 				retryCount++;
 				int delayMs = 1000 * retryCount;
-				ServiceLocator.Logger.LogDebug($"[API RETRY] {GetType().Name}: Will retry in {delayMs}ms (attempt {retryCount}/{2})");
+				ServiceLocator.Logger.LogDebug($"[API RETRY] {GetType().Name}: Will retry in {delayMs}ms (attempt {retryCount}/2)");
 				await Task.Delay(delayMs, TokenCancel);
 			}
 		}
@@ -78,17 +77,13 @@ public partial class BaseViewModel
 		}
 		if (ex is OperationCanceledException operationCanceledException)
 		{
-			OperationCanceledException operationCanceledException2 = operationCanceledException;
-			string message = operationCanceledException2.Message;
-			return !message.Contains("canceled by caller", StringComparison.OrdinalIgnoreCase);
+			return !operationCanceledException.Message.Contains("canceled by caller", StringComparison.OrdinalIgnoreCase);
 		}
 		if (ex is HttpRequestException httpRequestException)
 		{
-			HttpRequestException httpRequestException2 = httpRequestException;
-			HttpStatusCode? statusCode = httpRequestException2.StatusCode;
-			if (statusCode.HasValue)
+			if (httpRequestException.StatusCode.HasValue)
 			{
-				switch (httpRequestException2.StatusCode.Value)
+				switch (httpRequestException.StatusCode.Value)
 				{
 				case HttpStatusCode.ServiceUnavailable:
 				case HttpStatusCode.TooManyRequests:
