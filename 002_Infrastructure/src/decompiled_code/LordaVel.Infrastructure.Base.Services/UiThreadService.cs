@@ -39,9 +39,9 @@ public static class UiThreadService
 				{
 					action();
 				}
-				catch (Exception ex2)
+				catch (Exception ex)
 				{
-					ServiceLocator.Logger.LogDebug("[UI THREAD ERROR]: " + ex2.Message);
+					ServiceLocator.Logger.LogDebug("[UI THREAD ERROR]: " + ex.Message);
 				}
 			});
 		}
@@ -68,9 +68,9 @@ public static class UiThreadService
 			{
 				await action();
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ServiceLocator.Logger.LogDebug("[UI THREAD ERROR]: " + ex2.Message);
+				ServiceLocator.Logger.LogDebug("[UI THREAD ERROR]: " + ex.Message);
 			}
 		});
 	}
@@ -95,9 +95,9 @@ public static class UiThreadService
 			{
 				return await function();
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				ServiceLocator.Logger?.LogDebug("[UI THREAD ERROR]: " + ex2.Message);
+				ServiceLocator.Logger?.LogDebug("[UI THREAD ERROR]: " + ex.Message);
 				return default(T);
 			}
 		});
