@@ -11,20 +11,20 @@ namespace LordaVel.Infrastructure.Base.ViewModels;
 public static class Helper
 {
 
-    public static ObservableCollection<TR> UpdateCollection<T, TR>(this T[] enumerable, ObservableCollection<TR> @this, Action<TR, T> updateAction) where TR : new()
+    public static ObservableCollection<TR> UpdateCollection<T, TR>(this T[] enumerable, ObservableCollection<TR> collection, Action<TR, T> updateAction) where TR : new()
     {
-        @this.Clear();
+        collection.Clear();
         if(enumerable == null || enumerable.Length < 1)
-            return @this;
+            return collection;
         foreach (T item in enumerable)
         {
             if(item == null)
                 continue;
-            TR tmp = new TR();
-            updateAction(tmp, item);
-            @this.Add(tmp);
+            TR newItem = new TR();
+            updateAction(newItem, item);
+            collection.Add(newItem);
         }
-        return @this;
+        return collection;
     }
 
     /// <summary>
