@@ -36,16 +36,16 @@ public partial class BaseViewModel
 		}
 	}
 
-	protected async Task WrapException(string exception, bool alert = false, [CallerFilePath] string filePath = null, [CallerMemberName] string methodName = null)
+	protected async Task WrapException(string message, bool alert = false, [CallerFilePath] string filePath = null, [CallerMemberName] string methodName = null)
 	{
 		Task.Run(delegate
 		{
-			ServiceLocator.Logger.LogError("ERROR: " + exception);
+			ServiceLocator.Logger.LogError("ERROR: " + message);
 			ServiceLocator.Logger.LogError("PLACE: " + filePath + "-" + methodName);
 		}, TokenCancel);
 		if (alert)
 		{
-			await ShowToast(exception);
+			await ShowToast(message);
 		}
 	}
 }
