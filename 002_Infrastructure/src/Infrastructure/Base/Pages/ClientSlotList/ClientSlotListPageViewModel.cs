@@ -15,8 +15,6 @@ public class ClientSlotListPageViewModel : RefreshingCollectionViewModel< TimeSl
     private string _serviceName = string.Empty;
     private string _totalDuration = string.Empty;
     private string _totalPrice = string.Empty;
-    public readonly static BindableProperty PreviousDayCommandProperty = BindableProperty.Create(nameof( PreviousDayCommand ), typeof( object ),
-                                                                                                 typeof( ClientSlotListPageViewModel ) );
 
     public ICommand PreviousDayCommand { get; }
     public ICommand NextDayCommand { get; }
