@@ -50,9 +50,9 @@ public class MasterGroupAddPageViewModel : BaseViewModel
                 Name = Name,
                 Description = string.IsNullOrWhiteSpace(Description) ? null : Description
             });
-            var r = response.Data;
+            var data = response.Data;
 
-            if (r is not null && r.Id.HasValue)
+            if (data is not null && data.Id.HasValue)
             {
                 await NavigationService.Instance.NavigateBack();
                 return;

@@ -29,7 +29,7 @@ public class MasterGroupEditPageViewModel : BaseViewModel
 
     private void ModifyProperty()
     {
-        CanSave = CanSave = Name != _originalName || Description != _originalDescription;
+        CanSave = Name != _originalName || Description != _originalDescription;
         OnPropertyChanged(nameof(CanSave));
     }
     
@@ -91,9 +91,9 @@ public class MasterGroupEditPageViewModel : BaseViewModel
                 Name = Name,
                 Description = string.IsNullOrWhiteSpace(Description) ? null : Description
             });
-            var r = response.Data;
+            var data = response.Data;
 
-            if (r is not null && r.Id.HasValue)
+            if (data is not null && data.Id.HasValue)
             {
                 await NavigationService.Instance.NavigateBack();
                 return;
@@ -124,8 +124,8 @@ public class MasterGroupEditPageViewModel : BaseViewModel
                 GroupId = _groupId
             });
             
-            var t = response.Data;
-            if (t is not null && t.Id.HasValue)
+            var data = response.Data;
+            if (data is not null && data.Id.HasValue)
             {
                 await NavigationService.Instance.NavigateBack();
                 return;

@@ -74,9 +74,9 @@ namespace LordaVel.Infrastructure.Base.Pages.MasterServiceAdd
                     Duration = Duration,
                     Active = true
                 });
-                var r = response.Data;
+                var data = response.Data;
 
-                if (r is not null && r.ServiceId.HasValue && r.LinkId.HasValue)
+                if (data is not null && data.ServiceId.HasValue && data.LinkId.HasValue)
                 {
                     await NavigationService.Instance.NavigateBack();
                     return;

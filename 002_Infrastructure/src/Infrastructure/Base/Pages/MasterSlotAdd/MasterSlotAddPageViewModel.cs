@@ -72,9 +72,9 @@ public class MasterSlotAddPageViewModel : BaseViewModel
                   };
 
                   var response = await CallApiPost<Mobile_Slot_Create_Result>("/api/slot/create", createRequest);
-                  var r = response.Data;
+                  var data = response.Data;
 
-                  if (r is not null && r.Id.HasValue)
+                  if (data is not null && data.Id.HasValue)
                   {
 
                         await Navigation.NavigationService.Instance.NavigateBack(true,true);

@@ -149,9 +149,9 @@ public class MasterSlotEditPageViewModel : BaseViewModel
                   };
 
                   var response = await CallApiPost<Mobile_Slot_Update_Result>("/api/slot/update", request);
-                  var r = response.Data;
+                  var data = response.Data;
 
-                  if (r is not null && r.Id.HasValue)
+                  if (data is not null && data.Id.HasValue)
                   {
 
                         await Navigation.NavigationService.Instance.NavigateBack(true, true);
@@ -182,8 +182,8 @@ public class MasterSlotEditPageViewModel : BaseViewModel
                   };
 
                   var response = await CallApiPost<Mobile_Slot_Delete_Result>("/api/slot/delete", request);
-                  var r = response.Data;
-                  if (r is not null && r.Id.HasValue)
+                  var data = response.Data;
+                  if (data is not null && data.Id.HasValue)
                   {
 
                         await Navigation.NavigationService.Instance.NavigateBack(true, true);
