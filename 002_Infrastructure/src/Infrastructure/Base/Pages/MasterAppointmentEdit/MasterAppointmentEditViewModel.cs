@@ -244,7 +244,7 @@ public class MasterAppointmentEditViewModel : BaseViewModel
                 });
             
             var updateResult = updateResponse.Data;
-            if (updateResult is not null && updateResult is { Id: not null })
+            if (updateResult is { Id: not null })
             {
                 await NavigationService.Instance.NavigateBack(forceReload: true);
             }
@@ -283,7 +283,7 @@ public class MasterAppointmentEditViewModel : BaseViewModel
                 });
             
             var updateResult = updateResponse.Data;
-            if (updateResult is not null && updateResult is { Id: not null })
+            if (updateResult is { Id: not null })
             {
                 await NavigationService.Instance.NavigateBack(forceReload: true);
             }

@@ -51,7 +51,7 @@ public class MasterCategoryAddPageViewModel : BaseViewModel
                 });
             
             var result = response.Data;
-            if (result is not null && result is { Id: not null })
+            if (result is { Id: not null })
             {
                 await NavigationService.Instance.NavigateBack(forceReload: true);
             }
