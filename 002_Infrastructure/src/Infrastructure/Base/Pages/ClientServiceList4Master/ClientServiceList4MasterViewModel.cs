@@ -9,10 +9,10 @@ public class ClientServiceList4MasterViewModel : TemplateViewModels.RefreshingCo
     #region Properties
     private Guid _masterId = Guid.Empty;
     private string _masterName = string.Empty;
-    private IEnumerable<ServiceModel> SelectItems => Collection.Where(x => x.IsSelected);
-    public bool HasSelectedItems => SelectItems.Any();
-    public string FormatTotalTime => ViewModels.Helper.FormatDuration(SelectItems.Sum(v => v.Duration.TotalMinutes).Func(TimeSpan.FromMinutes));
-    public string FormatTotalPrice => ViewModels.Helper.FormatPrice(SelectItems.Sum(v => v.Price));
+    private IEnumerable<ServiceModel> SelectedItems => Collection.Where(x => x.IsSelected);
+    public bool HasSelectedItems => SelectedItems.Any();
+    public string FormatTotalTime => ViewModels.Helper.FormatDuration(SelectedItems.Sum(v => v.Duration.TotalMinutes).Func(TimeSpan.FromMinutes));
+    public string FormatTotalPrice => ViewModels.Helper.FormatPrice(SelectedItems.Sum(v => v.Price));
 
     #endregion
 
@@ -77,7 +77,7 @@ public class ClientServiceList4MasterViewModel : TemplateViewModels.RefreshingCo
 
     private async void NavigateToSchedule()
     {
-        if (!SelectItems.Any())
+        if (!SelectedItems.Any())
         {
             await ShowAlertOk("Внимание", "Пожалуйста, выберите хотя бы одну услугу");
             return;
@@ -86,8 +86,8 @@ public class ClientServiceList4MasterViewModel : TemplateViewModels.RefreshingCo
         var navigationParams = new Dictionary<string, object>
         {
             { "MasterId", _masterId },
-            { "ServiceIds", SelectItems.Select(v => v.Id).ToArray() },
-            { "ServiceName", SelectItems.Select(v => v.Name).Join(", ") },
+            { "ServiceIds", SelectedItems.Select(v => v.Id).ToArray() },
+            { "ServiceName", SelectedItems.Select(v => v.Name).Join(", ") },
             { "TotalDuration", FormatTotalTime },
             { "TotalPrice", FormatTotalPrice },
             { "MasterName", _masterName } 

@@ -17,14 +17,14 @@ public class MasterSelectServiceListViewModel : RefreshingCollectionViewModel<Se
 {
     private Guid _clientId;
     
-    private IEnumerable<ServiceViewModel> SelectItems => Collection.Where(v => v.IsSelected);
-    public bool HasSelectedItems => SelectItems.Any();
+    private IEnumerable<ServiceViewModel> SelectedItems => Collection.Where(v => v.IsSelected);
+    public bool HasSelectedItems => SelectedItems.Any();
     
-    public TimeSpan TotalTime => SelectItems.Sum(v => v.Duration.TotalMinutes).Func(TimeSpan.FromMinutes);
+    public TimeSpan TotalTime => SelectedItems.Sum(v => v.Duration.TotalMinutes).Func(TimeSpan.FromMinutes);
 
     public string FormatTotalTime => Helper.FormatDuration(TotalTime);
     
-    public string FormatTotalPrice => Helper.FormatPrice(SelectItems.Sum(v => v.Price));
+    public string FormatTotalPrice => Helper.FormatPrice(SelectedItems.Sum(v => v.Price));
     
     public ICommand ContinueCommand { get; }
     
@@ -78,8 +78,8 @@ public class MasterSelectServiceListViewModel : RefreshingCollectionViewModel<Se
         {
             ["ContactId"] = _clientId,
             ["ContactName"] = _clientName,
-            ["ServiceName"] = SelectItems.Select(v => v.Name).Join(", "),
-            ["ServiceIds"] = SelectItems.Select(v => v.Id).ToArray(),
+            ["ServiceName"] = SelectedItems.Select(v => v.Name).Join(", "),
+            ["ServiceIds"] = SelectedItems.Select(v => v.Id).ToArray(),
             ["TotalTime"] = TotalTime,
             ["TotalPrice"] = FormatTotalPrice
         });
