@@ -47,11 +47,11 @@ public class MasterSelectSlotListViewModel : RefreshingCollectionViewModel<TimeS
     {
         PreviousDayCommand = new Command(() => SelectedDate = SelectedDate.AddDays(-1));
         NextDayCommand = new Command(() => SelectedDate = SelectedDate.AddDays(1));
-        CreateNewSlotCommand = new Command(GoToSelectCreateNewSlot);
+        CreateNewSlotCommand = new Command(GoToCreateNewSlot);
         SelectedDate = DateTime.Now;
     }
     
-    private async void GoToSelectCreateNewSlot()
+    private async void GoToCreateNewSlot()
     {
         await NavigationService.Instance.NavigateTo("MasterAppointmentConfirmationPage", new Dictionary<string, object>
         {
