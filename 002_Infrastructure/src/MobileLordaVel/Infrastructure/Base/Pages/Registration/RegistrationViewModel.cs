@@ -24,7 +24,7 @@ namespace LordaVel.Infrastructure.Base.Pages.Registration
             set
             {
                 var preValue = value.ToUpperFirstChar().Trim();
-                SetProperty(ref name, preValue, FieldChage);
+                SetProperty(ref name, preValue, FieldChange);
             }
         }
 
@@ -37,7 +37,7 @@ namespace LordaVel.Infrastructure.Base.Pages.Registration
             set
             {
                 var preValue = value.ToUpperFirstChar().Trim();
-                SetProperty(ref surname, preValue, FieldChage);
+                SetProperty(ref surname, preValue, FieldChange);
             }
         }
 
@@ -51,7 +51,7 @@ namespace LordaVel.Infrastructure.Base.Pages.Registration
                 // 📌 Сначала заменяем +7 на 8
                 var preValue = value.Replace("+7", "8").ClearWithOut("+1234567890") ?? string.Empty;
 
-                SetProperty(ref phoneNumber, preValue, FieldChage);
+                SetProperty(ref phoneNumber, preValue, FieldChange);
             }
         }
 
@@ -62,7 +62,7 @@ namespace LordaVel.Infrastructure.Base.Pages.Registration
             get => male;
             set
             {
-                if (SetProperty(ref male, value, FieldChage))
+                if (SetProperty(ref male, value, FieldChange))
                 {
                     if (male)
                     {
@@ -94,7 +94,7 @@ namespace LordaVel.Infrastructure.Base.Pages.Registration
         /// <summary>
         /// Изменение поля
         /// </summary>
-        private void FieldChage()
+        private void FieldChange()
         {
             // 📌 Активность кнопки сохранения зависит от имени, фамилии и телефона
             // Если есть имя, фамилия и валидный номер (11 цифр, начинается с 89), кнопка активна
