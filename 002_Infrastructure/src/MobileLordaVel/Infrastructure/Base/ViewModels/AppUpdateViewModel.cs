@@ -35,7 +35,7 @@ public class AppUpdateViewModel : BaseViewModel
         _permissionService = permissionService;
         _deviceService = deviceService;
 
-        // ✅ Инициализация команд
+        // Инициализация команд
         _checkForUpdatesCommand = new Command(async () => await CheckForUpdatesAsync(), () => !IsLoading);
         _downloadUpdateCommand = new Command(DownloadUpdateAsync, () => !IsLoading && AvailableUpdate != null);
         _installUpdateCommand = new Command(InstallUpdateAsync, () => !IsLoading && IsUpdateDownloaded);
@@ -70,7 +70,7 @@ public class AppUpdateViewModel : BaseViewModel
     public ICommand CancelDownloadCommand { get; }
     public ICommand NavigateToUpdateHistory { get; }
 
-    // ✅ Обработка параметров навигации
+    // Обработка параметров навигации
     protected override async Task OnSetNavigationParams(Dictionary<string, object> parameters)
     {
         try
@@ -138,7 +138,7 @@ public class AppUpdateViewModel : BaseViewModel
     {
         try
         {
-            // Временная заглушка, пока сервер не поддерживает история
+            // Временная заглушка, пока сервер не поддерживает историю
             var history = new List<UpdateHistoryItem>
             {
                 new UpdateHistoryItem("1.2.3", DateTime.Now.AddDays(-7), true),
@@ -159,7 +159,7 @@ public class AppUpdateViewModel : BaseViewModel
         }
     }
 
-    // ✅ Проверка обновлений
+    // Проверка обновлений
     public async Task CheckForUpdatesAsync()
     {
         try
@@ -173,10 +173,10 @@ public class AppUpdateViewModel : BaseViewModel
             // Выполняем запрос на сервер через BaseViewModel
             var updateInfo = await CallApiPost<AppUpdateInfo>(
                 Config.AppCheckEndpoint,
-                new { currentVersion = currentVersion, platform = "android", deviceId = deviceId },
+                new { currentVersion, platform = "android", deviceId },
                 useConnectionHandler: false);
 
-            // ✅ Проверяем обновление перед сохранением
+            // Проверяем обновление перед сохранением
             if (updateInfo?.Data != null && await IsValidUpdate(updateInfo.Data, currentVersion))
             {
                 AvailableUpdate = updateInfo.Data;
@@ -216,7 +216,7 @@ public class AppUpdateViewModel : BaseViewModel
         }
     }
 
-    // ✅ Скачивание обновления
+    // Скачивание обновления
     public async void DownloadUpdateAsync()
     {
         try
@@ -264,7 +264,7 @@ public class AppUpdateViewModel : BaseViewModel
         }
     }
 
-    // ✅ Установка и перезапуск
+    // Установка и перезапуск
     public async void InstallUpdateAsync()
     {
         try
@@ -294,7 +294,7 @@ public class AppUpdateViewModel : BaseViewModel
         }
     }
 
-    // ✅ Отмена загрузки
+    // Отмена загрузки
     public async void CancelDownloadAsync()
     {
         try
@@ -362,7 +362,7 @@ public class AppUpdateViewModel : BaseViewModel
 
     #region Методы обработки обновлений
 
-    // ✅ Показ уведомления
+    // Показ уведомления
     private async Task ShowUpdateAvailableNotification(AppUpdateInfo updateInfo)
     {
         try
@@ -375,7 +375,7 @@ public class AppUpdateViewModel : BaseViewModel
                 $"⚠️ Доступна новая версия {updateInfo.Version}.\n\n" +
                 "Нажмите 'ОК' для перехода на страницу обновления.");
 
-            // ✅ Автоматический переход на страницу обновления (когда она ещё не открыта)
+            // Автоматический переход на страницу обновления (когда она ещё не открыта)
             if (Shell.Current?.CurrentPage is not Pages.AppUpdatePage)
                 await NavigationService.Instance.NavigateTo("AppUpdatePage");
         }
@@ -385,7 +385,7 @@ public class AppUpdateViewModel : BaseViewModel
         }
     }
 
-    // ✅ Напоминание о необходимости обновления
+    // Напоминание о необходимости обновления
     private void StartUpdateReminder()
     {
         try
@@ -426,7 +426,7 @@ public class AppUpdateViewModel : BaseViewModel
         }
     }
 
-    // ✅ Остановка напоминания о необходимости обновления
+    // Остановка напоминания о необходимости обновления
     public void StopUpdateReminder()
     {
         try
@@ -440,7 +440,7 @@ public class AppUpdateViewModel : BaseViewModel
         }
     }
 
-    // ✅ Обработка прогресса скачивания
+    // Обработка прогресса скачивания
     private void OnDownloadProgressChanged(int progress)
     {
         DownloadProgress = progress;
@@ -450,7 +450,7 @@ public class AppUpdateViewModel : BaseViewModel
 
     public async void GoToUpdateHistory()
     {
-        await LordaVel.Infrastructure.Base.Navigation.NavigationService.Instance.NavigateTo("UpdateHistoryPage",
+        await NavigationService.Instance.NavigateTo("UpdateHistoryPage",
             new Dictionary<string, object> { ["showHistory"] = true });
     }
 
@@ -458,7 +458,7 @@ public class AppUpdateViewModel : BaseViewModel
 
     #region Вспомогательные методы
 
-    // ✅ Обновление состояния команд
+    // Обновление состояния команд
     private void UpdateCommandStates()
     {
         _checkForUpdatesCommand.ChangeCanExecute();
@@ -468,7 +468,7 @@ public class AppUpdateViewModel : BaseViewModel
         _navigateToUpdateHistoryCommand.ChangeCanExecute();
     }
 
-    // ✅ Очистка ресурсов
+    // Очистка ресурсов
     protected override void Dispose(bool disposing)
     {
         if (disposing)
