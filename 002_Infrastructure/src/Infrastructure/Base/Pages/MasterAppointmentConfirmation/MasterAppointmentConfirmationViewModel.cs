@@ -75,7 +75,7 @@ public partial class MasterAppointmentConfirmationViewModel : RefreshingViewMode
         return (!SlotId.HasValue || SlotId.GetValueOrDefault() != Guid.Empty) || StartTime.HasValue;
     }
     
-    // Новые команды для выбора пола
+    // Команды для выбора пола
     public ICommand SelectMaleGenderCommand { get; }
     public ICommand SelectFemaleGenderCommand { get; }
     public Color MaleBackgroundColor { get => field; private set => SetProperty(ref field, value); } = Colors.Transparent;
@@ -134,7 +134,7 @@ public partial class MasterAppointmentConfirmationViewModel : RefreshingViewMode
     {
         ConfirmAppointmentCommand = new Command(ConfirmAppointment);
         
-        // Новые команды для пола
+        // Команды для пола
         SelectMaleGenderCommand = new Command(() => IsMale = true);
         SelectFemaleGenderCommand = new Command(() => IsMale = false);
         

@@ -49,7 +49,7 @@ namespace LordaVel.Infrastructure.Base.Widgets.UpdateWidget.State
         bool IsInstallationCompleted { get; set; }
         
         /// <summary>
-        /// Установка APK запущена (нужен автерт после возврата)
+        /// Установка APK запущена (нужен алерт после возврата)
         /// </summary>
         bool IsInstallationLaunched { get; set; }
         
