@@ -63,11 +63,10 @@ namespace LordaVel
         
         /// <summary>
         /// Получает текущую версию приложения без кеширования для проверки обновлений
-        /// (public interface from IVersionService)
         /// </summary>
         public string GetCurrentVersionNoCache()
         {
-            // Получаем версию из PackageManager напрямую без кеширования (public method)
+            // Получаем версию из PackageManager напрямую без кеширования
             return GetActualPackageVersion();
         }
         
@@ -84,8 +83,7 @@ namespace LordaVel
                 
                 if (packageInfo != null && !string.IsNullOrEmpty(packageInfo.VersionName))
                 {
-                    var actualVersion = packageInfo.VersionName;
-                    return actualVersion;
+                    return packageInfo.VersionName;
                 }
             }
             catch (Exception ex)
