@@ -69,8 +69,7 @@ namespace LordaVel
                 }
 
                 // Finally fall back to an identifier kept in secure storage
-                var persistentId = await GetOrCreatePersistentDeviceId();
-                return persistentId;
+                return await GetOrCreatePersistentDeviceId();
             }
             catch (Exception)
             {

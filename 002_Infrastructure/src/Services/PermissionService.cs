@@ -171,8 +171,7 @@ namespace LordaVel.Services
             {
                 try
                 {
-                    var status = await RequestPermissionAsync("android.permission.POST_NOTIFICATIONS");
-                    return status;
+                    return await RequestPermissionAsync("android.permission.POST_NOTIFICATIONS");
                 }
                 catch (Exception ex)
                 {
