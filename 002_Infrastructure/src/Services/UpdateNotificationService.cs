@@ -45,7 +45,7 @@ namespace LordaVel.Services
         /// </summary>
         public void ShowUpdateAvailableNotification(AppUpdateInfo updateInfo)
         {
-            var title = $"📱 App Update Available";
+            var title = "📱 App Update Available";
             var message = $"Version {updateInfo.Version} is available! Tap to update.";
 
             // Показываем обычное уведомление с информацией об обновлении

@@ -71,7 +71,7 @@ public class NavigationService
         }
         catch (Exception e)
         {
-            ServiceLocator.Logger?.LogError($"GetPage error", e);
+            ServiceLocator.Logger?.LogError("GetPage error", e);
         }
 
         return null;
@@ -172,7 +172,7 @@ public class NavigationService
                     return true;
                 });
             default:
-                ServiceLocator.Logger?.LogDebug($"Navigation error: DEFAULT");
+                ServiceLocator.Logger?.LogDebug("Navigation error: DEFAULT");
                 return false;
         }
     }
@@ -281,7 +281,7 @@ public class NavigationService
     {
         try
         {
-            var parameters = navParams?.ToDictionary(k => k.Key, v => v.Value as object) ?? [];
+            var parameters = navParams?.ToDictionary(k => k.Key, v => v.Value) ?? [];
             
             // Remove "Page" suffix for Shell routing if present
             string cleanPageName = toName.EndsWith("Page") ? toName[..^4] : toName;

@@ -125,7 +125,7 @@ namespace LordaVel.Infrastructure.Base.Widgets.UpdateWidget.Services
                     
                     if (isValidUpdate && updateInfo.IsNewerThan(currentVersionString))
                     {
-                        ServiceLocator.Logger?.LogDebug($"[UPDATE WIDGET] ✅ Valid update available - showing widget");
+                        ServiceLocator.Logger?.LogDebug("[UPDATE WIDGET] ✅ Valid update available - showing widget");
                         _stateManager.SetUpdateAvailableState(updateInfo);
                     }
                     else if (!updateInfo.IsNewerThan(currentVersionString))
