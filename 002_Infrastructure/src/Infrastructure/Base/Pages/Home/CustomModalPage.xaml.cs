@@ -8,13 +8,4 @@ public partial class CustomModalPage : BaseContentPage
     {
         InitializeComponent();
     }
-
-    protected override void OnAppearing()
-    {
-        base.OnAppearing();
-
-        if( BindingContext is CustomModalPageViewModel viewModel )
-        {
-        }
-    }
 }
